@@ -1,0 +1,9 @@
+namespace Utils.Ngs.SiteGraph
+{
+	/// <summary>
+	/// Holds no members.
+	/// </summary>
+	public class Transcript
+	{
+	}
+}
