@@ -1,6 +1,5 @@
 #region using
 
-using BaseLibS.Api.Param;
 using PerseusApi.Document;
 using PerseusApi.Generic;
 using PerseusApi.Matrix;
@@ -8,16 +7,11 @@ using PerseusApi.Network;
 using PerseusApi.Utils;
 using PerseusLibS.Api;
 using PerseusLibS.Data;
-using PerseusLibS.Mq;
-using PerseusLibS.Param;
-using PerseusLibS.Tabl;
-using PerseusLibS.Utils;
 using PerseusLibS.Workflow;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using PerseusLibS.Network;
 using BaseLibS.Param;
 using System.Xml.Serialization;
 using System.IO;
@@ -86,6 +80,9 @@ namespace PerseusCmdLib
                 // that scheduled it.
                 var processingTask = continueWhenAll.Length == 0 ? RunTask(unit, dataRepository, pluginManager) :
              Task.Factory.ContinueWhenAll(continueWhenAll, resolved => RunTask(unit, dataRepository, pluginManager)).Unwrap();
+                // Every unit is awaited with the analyses, also one without output data nodes such as
+                // a final export.
+                analysisTasks.Add(processingTask);
             
                 foreach (var output in unit.Item3)
                 {
@@ -106,7 +103,7 @@ namespace PerseusCmdLib
             // The returned task completes only after every processing and analysis task has
             // finished; Task.WaitAll then rethrows any fault, so one failed unit or analysis
             // faults the whole workflow task.
-            return Task.Factory.ContinueWhenAll(processingTasks.Values.Concat(analysisTasks).ToArray(), Task.WaitAll);
+            return Task.Factory.ContinueWhenAll(analysisTasks.ToArray(), Task.WaitAll);
         }
         #endregion
 
@@ -272,6 +269,11 @@ namespace PerseusCmdLib
                 var parameters = dataNode.analysisParameters[i];
                 var processInfo = CreateProcessInfo(analysis, parameters);
                 IAnalysisResult result = data.AnalysisAction(analysis, parameters, processInfo);
+                // A failed analysis fails the workflow, as a failed processing does.
+                if (!string.IsNullOrEmpty(processInfo.ErrString) || result == null)
+                {
+                    throw new Exception(string.IsNullOrEmpty(processInfo.ErrString) ? analysis.Name + " gave no result." : processInfo.ErrString);
+                }
                 // Analyses of different nodes run in parallel; this check-then-add is only as safe
                 // under concurrency as the repository implementation makes it.
                 if (analysisRepository.ContainsKey(data))

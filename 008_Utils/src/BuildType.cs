@@ -1,0 +1,10 @@
+namespace Utils
+{
+    public static class BuildType
+    {
+        /// <summary>
+        /// False in this build: the non-public plug-ins and features are on.
+        /// </summary>
+        public static readonly bool publicVersion = false;
+    }
+}

@@ -1,0 +1,45 @@
+using BaseLibS.Param;
+using PerseusApi.Generic;
+using PerseusApi.Matrix;
+using PerseusLibS.Api;
+
+namespace PerseusApi.Network
+{
+    /// <summary>
+    /// A collection of networks, with one annotation row per network.
+    /// </summary>
+    public interface INetworkData : IData2, IDataWithAnnotationColumns
+    {
+    }
+
+    public interface INetworkActivity : IActivity
+    {
+    }
+
+    public interface INetworkProcessing : IProcessing, INetworkActivity
+    {
+        Parameters GetParameters(INetworkData ndata, ref string errString);
+        void ProcessData(INetworkData ndata, Parameters param, ref IData[] supplData, ProcessInfo processInfo);
+    }
+
+    public interface INetworkFromMatrix : IFromMatrix, INetworkActivity
+    {
+        Parameters GetParameters(IMatrixData mdata, ref string errString);
+        void ProcessData(IMatrixData inData, INetworkData outData, Parameters param, ref IData[] supplData,
+            ProcessInfo processInfo);
+    }
+
+    public interface INetworkMergeWithMatrix : IMergeWithMatrix, INetworkActivity
+    {
+        Parameters GetParameters(INetworkData ndata, IMatrixData mdata, ref string errString);
+        INetworkData ProcessData(INetworkData ndata, IMatrixData mdata, Parameters param, ref IData[] supplData,
+            ProcessInfo processInfo);
+    }
+
+    public interface INetworkMultiProcessing : IMultiProcessing, INetworkActivity
+    {
+        Parameters GetParameters(INetworkData[] inputData, ref string errString);
+        INetworkData ProcessData(INetworkData[] inputData, Parameters param, ref IData[] supplData,
+            ProcessInfo processInfo);
+    }
+}

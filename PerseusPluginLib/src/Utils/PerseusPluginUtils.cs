@@ -1,0 +1,9 @@
+namespace PerseusPluginLib.Utils
+{
+    /// <summary>
+    /// Helpers shared by the matrix plug-ins.
+    /// </summary>
+    public static class PerseusPluginUtils
+    {
+    }
+}
