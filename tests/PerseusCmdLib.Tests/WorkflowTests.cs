@@ -65,13 +65,13 @@ namespace PerseusCmdLib.Tests
         }
 
         [Fact]
-        public void RunsWorkflowFileAndSavesSession()
+        public async Task RunsWorkflowFileAndSavesSession()
         {
             string file = WriteWorkflow("A\tB\tC\tG\n1\tNaN\t3\tx\n2\t4\t\ty\n");
             WorkflowData workflow = Helper.ReadWorkflow(file);
             DataRepository data = new DataRepository();
             AnalysisRepository analyses = new AnalysisRepository();
-            Helper.RunWorkflow(workflow, data, analyses, new PerseusConstantsPluginManager()).Wait();
+            await Helper.RunWorkflow(workflow, data, analyses, new PerseusConstantsPluginManager());
             Helper.SaveSession(workflow, data, analyses, file + ".sps");
 
             Assert.Equal(new[] { "A\tB\tC\tG", "#!{Type}E\tE\tE\tT", "1\t2\t3\tx", "2\t4\t3\ty" },
@@ -88,23 +88,23 @@ namespace PerseusCmdLib.Tests
         }
 
         [Fact]
-        public void FailingUnitFailsWorkflow()
+        public async Task FailingUnitFailsWorkflow()
         {
             string file = WriteWorkflow("A\tB\tC\tG\n1\tNaN\t3\tx\nNaN\tNaN\tNaN\ty\n");
             Task run = Helper.RunWorkflow(Helper.ReadWorkflow(file), new DataRepository(), new AnalysisRepository(),
                 new PerseusConstantsPluginManager());
-            AggregateException error = Assert.Throws<AggregateException>(() => run.Wait());
+            AggregateException error = await Assert.ThrowsAsync<AggregateException>(() => run);
             Assert.Contains(error.Flatten().InnerExceptions, e => e.Message == "Matrix contains empty rows");
         }
 
         [Fact]
-        public void FailingAnalysisFailsWorkflow()
+        public async Task FailingAnalysisFailsWorkflow()
         {
             string file = WriteWorkflow("A\tB\tC\tG\n1\t2\t3\tx\n",
                 @"<Analysis Name=""Failing analysis""><Parameters /></Analysis>");
             Task run = Helper.RunWorkflow(Helper.ReadWorkflow(file), new DataRepository(), new AnalysisRepository(),
                 new PluginManager());
-            AggregateException error = Assert.Throws<AggregateException>(() => run.Wait());
+            AggregateException error = await Assert.ThrowsAsync<AggregateException>(() => run);
             Assert.Contains(error.Flatten().InnerExceptions, e => e.Message == "Failing analysis gave no result.");
         }
 
