@@ -7,7 +7,6 @@ using BaseLibS.Num;
 using BaseLibS.Param;
 using BaseLibS.Table;
 using NumPluginBase.Distance;
-using PerseusApi.Annotation;
 using PerseusApi.Document;
 using PerseusApi.Generic;
 using PerseusApi.Matrix;

@@ -4,6 +4,7 @@ using System.Linq;
 using BaseLibS.Num;
 using BaseLibS.Num.Test;
 using BaseLibS.Param;
+using PerseusApi.Document;
 using PerseusApi.Generic;
 using PerseusApi.Matrix;
 using PerseusPluginLib.Utils;
@@ -40,14 +41,14 @@ namespace PluginBase.Annot {
                     .Select(values => {
                         var allValues = values.ToArray();
                         // Background selects '<None>', index 0, by default. Foreground lists the
-                        // values without '<None>' and preselects all of them, so its indices start
-                        // at 1 against the full list.
+                        // values without '<None>' and preselects all of them; its indices refer to
+                        // that shorter list.
                         var backgroundParam = new MultiChoiceParam("Background", new[] {0}) {
                             Values = allValues,
                             Help = backgroundHelp
                         };
                         var foregroundParam = new MultiChoiceParam("Foreground",
-                            Enumerable.Range(1, allValues.Length - 1).ToArray()) {
+                            Enumerable.Range(0, allValues.Length - 1).ToArray()) {
                             Values = allValues.Skip(1).ToArray(),
                             Help = "Select how the foreground should be determined, usually '+' or 'Significant'."
                         };
@@ -83,6 +84,34 @@ namespace PluginBase.Annot {
             };
 
             return new Parameters(pColumns, pBackground, pCategories, pTruncation, pThreshold, pNumerator);
+        }
+
+        public void ProcessData(IMatrixData mdata, Parameters param, ref IMatrixData[] supplTables,
+            ref IDocumentData[] documents, ProcessInfo processInfo) {
+            var pValues = param.GetParamWithSubParams<int>("Values");
+            var sub = pValues.GetSubParameters();
+            var values = mdata.GetCategoryColumnValuesAt(pValues.Value);
+            var background = new[] {"<None>"}.Concat(values).ToArray().SubArray(sub.GetParam<int[]>("Background").Value);
+            var foreground = values.SubArray(sub.GetParam<int[]>("Foreground").Value);
+            var annotInds = param.GetParam<int[]>("Annotations").Value;
+            var annotations = annotInds.Select(mdata.GetCategoryColumnAt).ToList();
+            // The identifier column rides along as one more annotation, so that it is filtered to
+            // the same rows; it then gives the groups of rows that count once.
+            var idCol = param.GetParam<int>("Relative enrichment").Value;
+            if (idCol > 0) {
+                annotations.Add(mdata.StringColumns[idCol - 1].Select(id => new[] {id}).ToArray());
+            }
+            var (annots, newCat) = ExtractFromBackground(annotations.ToArray(), mdata.GetCategoryColumnAt(pValues.Value),
+                background, foreground, sub.GetParam<bool>("Collapse foreground to single category").Value);
+            var collapse = idCol > 0 ? annots.Last().Select((id, i) => (id[0], i)).GroupBy(t => t.Item1)
+                .Select(g => g.Select(t => t.Item2).ToArray()).ToArray() : null;
+            var result = new EnrichmentResult2();
+            CalcEnrichments(mdata.CategoryColumnNames[pValues.Value], newCat, mdata.CategoryColumnNames.SubArray(annotInds),
+                annots.Take(annotInds.Length), param.GetParam<double>("Threshold value").Value,
+                param.GetParam<int>("Use for truncation").Value == 1, collapse, result);
+            result.Sort();
+            mdata.Clear();
+            CreateMatrixData(mdata, result);
         }
 
         /// <summary>
@@ -122,8 +151,8 @@ namespace PluginBase.Annot {
                 var inForeground = val.Intersect(foregroundValues).Any();
                 if (inBackground) {
                     val = NonSigValue;
-                } else if (inForeground && collapseForeground) {
-                    val = SigValue;
+                } else if (inForeground) {
+                    if (collapseForeground) val = SigValue;
                 } else {
                     // Remove from all lists
                     continue;

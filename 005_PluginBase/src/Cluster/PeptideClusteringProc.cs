@@ -59,7 +59,7 @@ namespace PluginBase.Cluster{
 	        string[] seqs = mdata.StringColumns[seqInd];
 	        int[][] inds;
 	        int[] lens;
-	        string[][] sortedseqs = SortByLength(seqs, out inds, out lens);
+	        string[][] sortedseqs = SortByLength(CutSemicolon(seqs), out inds, out lens);
 	        int ngroups = 0;
 	        int[] groupids = new int[seqs.Length];
 	        int[] grouplens = new int[seqs.Length];
@@ -67,7 +67,6 @@ namespace PluginBase.Cluster{
 	        bool unique = lens.Length > 1;
 	        for (int i = 0; i < sortedseqs.Length; i++) {
 		        string[] seqGroup = sortedseqs[i];
-		        seqGroup = CutSemicolon(seqGroup);
 		        int[] inds2 = inds[i];
 		        int[] ids = ClusterPeptides(seqGroup, nclusters, processInfo);
 		        // Cluster ids within a group are shifted by the clusters already used, so they are

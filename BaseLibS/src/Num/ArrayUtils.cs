@@ -31,6 +31,65 @@ namespace BaseLibS.Num
             return n % 2 == 1 ? s[n / 2] : (s[n / 2 - 1] + s[n / 2]) / 2;
         }
 
-        public static T[] SubArray<T>(IList<T> array, IList<int> indices) => indices.Select(i => array[i]).ToArray();
+        public static T[] SubArray<T>(this IList<T> array, IList<int> indices) => indices.Select(i => array[i]).ToArray();
+
+        /// <summary>
+        /// The indices that sort x ascending; ties keep their order and NaN goes last.
+        /// </summary>
+        public static int[] Order<T>(IList<T> x) where T : IComparable<T> =>
+            Enumerable.Range(0, x.Count).OrderBy(i => IsNaN(x[i])).ThenBy(i => x[i]).ToArray();
+
+        private static bool IsNaN<T>(T v) => v is double d && double.IsNaN(d) || v is float f && float.IsNaN(f);
+
+        /// <summary>
+        /// Reverses x in place.
+        /// </summary>
+        public static void Revert<T>(this IList<T> x)
+        {
+            for (int i = 0, j = x.Count - 1; i < j; i++, j--)
+            {
+                T t = x[i];
+                x[i] = x[j];
+                x[j] = t;
+            }
+        }
+
+        public static List<T> SubList<T>(this IList<T> list, IList<int> indices) => indices.Select(i => list[i]).ToList();
+
+        /// <summary>
+        /// The arrays joined one after the other.
+        /// </summary>
+        public static T[] Concat<T>(IList<T[]> arrays) => arrays.SelectMany(a => a).ToArray();
+
+        /// <summary>
+        /// The distinct values, sorted.
+        /// </summary>
+        public static T[] UniqueValues<T>(this IList<T> x) => x.Distinct().OrderBy(v => v).ToArray();
+
+        /// <summary>
+        /// The largest value that is not NaN; NaN if there is none.
+        /// </summary>
+        public static double Max(IList<double> x) => x.Where(v => !double.IsNaN(v)).DefaultIfEmpty(double.NaN).Max();
+
+        public static int Max(IList<int> x) => x.Max();
+
+        public static float Median(IList<float> x) => (float)Median(x.Select(v => (double)v).ToArray());
+
+        /// <summary>
+        /// x without the elements equal to value.
+        /// </summary>
+        public static T[] Remove<T>(T[] x, T value) => x.Where(v => !Equals(v, value)).ToArray();
+
+        /// <summary>
+        /// Maps each element to its index.
+        /// </summary>
+        public static Dictionary<T, int> InverseMap<T>(IList<T> x)
+        {
+            Dictionary<T, int> map = new Dictionary<T, int>();
+            for (int i = 0; i < x.Count; i++) map[x[i]] = i;
+            return map;
+        }
+
+        public static float[] ToFloats(this IList<double> x) => x.Select(v => (float)v).ToArray();
     }
 }
