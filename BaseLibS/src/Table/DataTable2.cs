@@ -9,7 +9,8 @@ namespace BaseLibS.Table
     [Serializable]
     public class DataTable2
     {
-        private readonly List<string> columnNames = new List<string>();
+        private readonly List<(string name, int width, ColumnType type, string description)> columns =
+            new List<(string, int, ColumnType, string)>();
         private readonly List<DataRow2> rows = new List<DataRow2>();
 
         public DataTable2(string name, string description)
@@ -20,25 +21,17 @@ namespace BaseLibS.Table
 
         public string Name { get; }
         public string Description { get; }
-        public List<int> ColumnWidths { get; } = new List<int>();
-        public List<ColumnType> ColumnTypes { get; } = new List<ColumnType>();
-        public List<string> ColumnDescriptions { get; } = new List<string>();
         public int RowCount => rows.Count;
 
-        public void AddColumn(string name, int width, ColumnType type, string description)
-        {
-            columnNames.Add(name);
-            ColumnWidths.Add(width);
-            ColumnTypes.Add(type);
-            ColumnDescriptions.Add(description);
-        }
+        public void AddColumn(string name, int width, ColumnType type, string description) =>
+            columns.Add((name, width, type, description));
 
-        public int GetColumnIndex(string name) => columnNames.IndexOf(name);
+        public int GetColumnIndex(string name) => columns.FindIndex(c => c.name == name);
 
         /// <summary>
-        /// A row of this table's columns; it joins the table with <see cref="AddRow"/>.
+        /// An empty row of this table's columns; it joins the table with <see cref="AddRow"/>.
         /// </summary>
-        public DataRow2 NewRow() => new DataRow2(this, new object[columnNames.Count]);
+        public DataRow2 NewRow() => new DataRow2(this, new object[columns.Count]);
 
         public void AddRow(DataRow2 row) => rows.Add(row);
 
@@ -49,25 +42,18 @@ namespace BaseLibS.Table
     public class DataRow2
     {
         private readonly DataTable2 table;
+        private readonly object[] items;
 
         internal DataRow2(DataTable2 table, object[] items)
         {
             this.table = table;
-            ItemArray = items;
-        }
-
-        public object[] ItemArray { get; }
-
-        public object this[int column]
-        {
-            get => ItemArray[column];
-            set => ItemArray[column] = value;
+            this.items = items;
         }
 
         public object this[string column]
         {
-            get => ItemArray[table.GetColumnIndex(column)];
-            set => ItemArray[table.GetColumnIndex(column)] = value;
+            get => items[table.GetColumnIndex(column)];
+            set => items[table.GetColumnIndex(column)] = value;
         }
     }
 }
