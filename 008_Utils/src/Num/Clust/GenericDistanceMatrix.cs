@@ -1,5 +1,5 @@
-using System;
 using BaseLibS.Api;
+using BaseLibS.Num;
 using BaseLibS.Num.Matrix;
 
 namespace Utils.Num.Clust
@@ -14,7 +14,7 @@ namespace Utils.Num.Clust
         public GenericDistanceMatrix(FloatMatrixIndexer data, IDistance distance)
         {
             float[][] rows = new float[data.RowCount][];
-            for (int i = 0; i < rows.Length; i++) rows[i] = Array.ConvertAll(data.GetRow(i), v => (float)v);
+            for (int i = 0; i < rows.Length; i++) rows[i] = data.GetRow(i).ToFloats();
             distances = new float[rows.Length][];
             for (int i = 0; i < rows.Length; i++)
             {
