@@ -127,8 +127,8 @@ namespace PluginBase.Norm {
                 }
             }
 
-            // The residuals, sums and count are computed but not returned.
-            return null;
+            // The sums and the count, then the standardized residuals when op is set.
+            return BaseLibS.Num.ArrayUtils.Concat(new double[] {ssq, sumlog, nu}, op ? rsResid : new double[0]);
         }
     }
 }

@@ -56,12 +56,12 @@ namespace PluginBase.Norm {
             }
 
             HierarchicalClustering hieclu = new HierarchicalClustering();
-            int minClusterSize = 1;
-            int maxClusterSize = int.MaxValue;
-            int maxIterations = 300;
+            int numKMeansClusters = 300;
+            int numRestarts = 1;
+            int maxIterations = 10;
             // x is the same indexer as mdata.Values, so clustering sees the standardized values.
             var hieresult = hieclu.TreeClusterKmeans(new FloatMatrixIndexer(ArrayUtils.ToFloats(x)), MatrixAccess.Rows, new EuclideanDistance(), HierarchicalClusterLinkage.Average, false, false,
-                processInfo.NumThreads, maxIterations, minClusterSize, maxClusterSize, processInfo.Progress);
+                processInfo.NumThreads, numKMeansClusters, numRestarts, maxIterations, processInfo.Progress);
             // Cuts the tree between its nclus-th and (nclus-1)-th highest merges. Needs 2 <= nclus
             // <= number of merges, or the index leaves the array.
             double distThreshold = 0.5 * (hieresult[hieresult.Length - nclus + 1].distance + hieresult[hieresult.Length - nclus].distance);

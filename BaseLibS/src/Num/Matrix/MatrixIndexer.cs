@@ -64,6 +64,26 @@ namespace BaseLibS.Num.Matrix
         public MatrixIndexer ExtractColumns(int[] columns) => new DoubleMatrixIndexer(Extract(ArrayUtils.ConsecutiveInts(RowCount), columns));
 
         public MatrixIndexer ExtractRows(int[] rows) => new DoubleMatrixIndexer(Extract(rows, ArrayUtils.ConsecutiveInts(ColumnCount)));
+
+        /// <summary>
+        /// True when some row (or column, by <paramref name="access"/>) holds no finite value.
+        /// </summary>
+        public bool HasNanOrInf(MatrixAccess access)
+        {
+            int n = access == MatrixAccess.Rows ? RowCount : ColumnCount;
+            int m = access == MatrixAccess.Rows ? ColumnCount : RowCount;
+            for (int i = 0; i < n; i++)
+            {
+                bool valid = false;
+                for (int j = 0; j < m && !valid; j++)
+                {
+                    double v = access == MatrixAccess.Rows ? Get(i, j) : Get(j, i);
+                    valid = !double.IsNaN(v) && !double.IsInfinity(v);
+                }
+                if (!valid) return true;
+            }
+            return false;
+        }
     }
 
     [Serializable]
