@@ -3,7 +3,7 @@ using System;
 namespace BaseLibS.Num
 {
     /// <summary>
-    /// A seeded random generator with random permutations.
+    /// A seeded random generator with random permutations and normal draws.
     /// </summary>
     [Serializable]
     public class Random2 : Random
@@ -24,6 +24,15 @@ namespace BaseLibS.Num
                 perm[j] = t;
             }
             return perm;
+        }
+
+        /// <summary>
+        /// A standard normal draw (Box-Muller).
+        /// </summary>
+        public double NextGaussian()
+        {
+            double u = 1.0 - NextDouble();
+            return Math.Sqrt(-2.0 * Math.Log(u)) * Math.Cos(2.0 * Math.PI * NextDouble());
         }
     }
 }
