@@ -202,11 +202,11 @@ namespace PluginBase.Outlier {
             }
             // Names, string columns and category rows are copied out first because Clear below
             // discards them, and the supplementary table still needs the original rows.
-            var colNames = mdata.StringColumnNames;
-            var catColNames = mdata.CategoryColumnNames;
-            var strColumns = mdata.StringColumns;
-            var rowNames = mdata.ColumnNames;
-            var catRowNames = mdata.CategoryRowNames;
+            var colNames = new List<string>(mdata.StringColumnNames);
+            var catColNames = new List<string>(mdata.CategoryColumnNames);
+            var strColumns = new List<string[]>(mdata.StringColumns);
+            var rowNames = new List<string>(mdata.ColumnNames);
+            var catRowNames = new List<string>(mdata.CategoryRowNames);
             var catRows = new string[mdata.CategoryRowCount][][];
             for (int i = 0; i < catRows.Length; i++) {
                 catRows[i] = mdata.GetCategoryRowAt(i);

@@ -124,6 +124,7 @@ namespace PluginBase.Test {
 				// This stays -1 unless permutation FDR is chosen, and it is read only on that
 				// path.
 				int nrand = -1;
+				int[][] preserve = null;
 				if (num == 2) {
 					Parameters pp = truncationParam.GetSubParameters();
 					nrand = pp.GetParam<int>("Number of randomizations").Value;
@@ -140,9 +141,10 @@ namespace PluginBase.Test {
 						int[] a = ArrayUtils.Concat(inds);
 						int[] b = ArrayUtils.UniqueValues(a);
 						if (a.Length != b.Length) { processInfo.ErrString = "The grouping for randomizations is not unique"; return; }
+						preserve = inds;
 					}
 				}
-				ComputeCorrelations(mdata, uniqueGroupNames, type, pValMethod, colInds, numRow, truncation, threshold, toLog, nrand, suffix);
+				ComputeCorrelations(mdata, uniqueGroupNames, type, pValMethod, colInds, numRow, truncation, threshold, toLog, nrand, preserve, suffix);
 			} else {
 				ComputeAssociations(mdata, uniqueGroupNames, type, colInds, numRow, suffix);
 			}
@@ -165,13 +167,9 @@ namespace PluginBase.Test {
 					// so the two must stay aligned.
 					groupNames = mdata.GetCategoryRowValuesAt(gNum);
 					string[][] row = mdata.GetCategoryRowAt(gNum);
-					// This concatenates each column's categories. If a column has exactly one
-					// category, entry i belongs to column i. Otherwise the positions shift against
-					// the column index.
-					var allGroupNames = ArrayUtils.Concat(row);
 					var res = new int[groupNames.Length][];
 					for (int i = 0; i < res.Length; i++) {
-						res[i] = GetColIndsForGroup(groupNames[i], mdata, numRow, allGroupNames);
+						res[i] = GetColIndsForGroup(groupNames[i], mdata, numRow, row);
 					}
 					return res;
 				default:
@@ -195,14 +193,14 @@ namespace PluginBase.Test {
 			return list.ToArray();
 		}
 
-		private static int[] GetColIndsForGroup(string groupName, IMatrixData mdata, IList<double> numRow, string[] allGroupNames) {
+		private static int[] GetColIndsForGroup(string groupName, IMatrixData mdata, IList<double> numRow, string[][] allGroupNames) {
 			var list = new List<int>();
 			for (int i = 0; i < mdata.ColumnCount; i++) {
 				double val = numRow[i];
 				if (double.IsNaN(val) || double.IsInfinity(val)) {
 					continue;
 				}
-				if (allGroupNames[i].Equals(groupName)) {
+				if (allGroupNames[i].Contains(groupName)) {
 					list.Add(i);
 				}
 			}
@@ -232,7 +230,7 @@ namespace PluginBase.Test {
 			}
 		}
 
-		private static void ComputeCorrelations(IMatrixData mdata, string[] uniqueGroupNames, CorrelationFormula type, CorrelationFormula pValMethod, int[][] colInds, double[] numRow, TestTruncation truncation, double threshold, bool toLog, int nrand, string suffix) {
+		private static void ComputeCorrelations(IMatrixData mdata, string[] uniqueGroupNames, CorrelationFormula type, CorrelationFormula pValMethod, int[][] colInds, double[] numRow, TestTruncation truncation, double threshold, bool toLog, int nrand, int[][] preserve, string suffix) {
 			int numGr = colInds.Length;
 			int numRows = mdata.RowCount;
 			var corrCfs = new double[numGr][];
@@ -291,7 +289,7 @@ namespace PluginBase.Test {
 						var numRowValues = GetNumRowValues(colInds[k], numRow);
 						double a;
 						double[] fdrsf;
-						var b = CalcPermutationBasedFdr(pvalues[k], nrand, mdata, pValMethod, colInds[k], threshold, out a, numRowValues, out fdrsf);
+						var b = CalcPermutationBasedFdr(pvalues[k], nrand, mdata, pValMethod, colInds[k], preserve, threshold, out a, numRowValues, out fdrsf);
 						mdata.AddCategoryColumn(significanceColumnName + suff[k], "", b);
 						mdata.AddNumericColumn(fdrColumnName + suff[k], "", fdrsf);
 					}
@@ -309,14 +307,20 @@ namespace PluginBase.Test {
 			return res;
 		}
 
-		private static void ComputePermutations(int[] inds, out int[] indsOut) {
+		private static void ComputePermutations(int[] inds, int[][] preserve, out int[] indsOut) {
 			// The shared generator has a fixed seed of 7, so repeated runs in one process continue
 			// the same random stream rather than restarting it.
-			var permutation = r2.NextPermutation(inds.Length);
-			indsOut = ArrayUtils.SubArray(inds, permutation);
+			// With a preserved grouping, columns are shuffled only among those of the same subgroup
+			// (columns in no subgroup among themselves).
+			indsOut = new int[inds.Length];
+			foreach (var block in Enumerable.Range(0, inds.Length).GroupBy(p => preserve == null ? -1 : Array.FindIndex(preserve, g => g.Contains(inds[p])))) {
+				int[] pos = block.ToArray();
+				var permutation = r2.NextPermutation(pos.Length);
+				for (int i = 0; i < pos.Length; i++) { indsOut[pos[i]] = inds[pos[permutation[i]]]; }
+			}
 		}
 
-		private static string[][] CalcPermutationBasedFdr(IList<double> pvals, int nperm, IMatrixData data, CorrelationFormula pValMethod, int[] colIndsGr, double threshold, out double modPvalueThreshold, double[] numRowVals, out double[] fdrs) {
+		private static string[][] CalcPermutationBasedFdr(IList<double> pvals, int nperm, IMatrixData data, CorrelationFormula pValMethod, int[] colIndsGr, int[][] preserve, double threshold, out double modPvalueThreshold, double[] numRowVals, out double[] fdrs) {
 			var pv1 = new List<double>();
 			var ind1 = new List<int>();
 
@@ -331,7 +335,7 @@ namespace PluginBase.Test {
 			// RowCount null p-values tagged -1 after the real ones.
 			for (int k = 0; k < nperm; k++) {
 				int[] colIndsGrPerm;
-				ComputePermutations(colIndsGr, out colIndsGrPerm);
+				ComputePermutations(colIndsGr, preserve, out colIndsGrPerm);
 				for (int i = 0; i < data.RowCount; i++) {
 					var values = GetValues(i, colIndsGrPerm, data);
 					double[] x, y;

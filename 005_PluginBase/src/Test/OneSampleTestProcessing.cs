@@ -297,10 +297,10 @@ namespace PluginBase.Test {
                     side = TestSide.BOTH;
                     break;
                 case 1:
-                    side = TestSide.LEFT;
+                    side = TestSide.RIGHT;
                     break;
                 case 2:
-                    side = TestSide.RIGHT;
+                    side = TestSide.LEFT;
                     break;
                 default:
                     throw new Exception("Never get here.");

@@ -32,5 +32,26 @@ namespace BaseLibS.Num
         }
 
         public static T[] SubArray<T>(IList<T> array, IList<int> indices) => indices.Select(i => array[i]).ToArray();
+
+        /// <summary>
+        /// The arrays one after another.
+        /// </summary>
+        public static T[] Concat<T>(this IList<T[]> arrays) => arrays.SelectMany(a => a).ToArray();
+
+        /// <summary>
+        /// The distinct values, sorted ascending.
+        /// </summary>
+        public static T[] UniqueValues<T>(this IList<T> array) => array.Distinct().OrderBy(x => x, Comparer<T>.Default).ToArray();
+
+        /// <summary>
+        /// The distinct values in the order they first occur.
+        /// </summary>
+        public static T[] UniqueValuesPreserveOrder<T>(this IList<T> array) => array.Distinct().ToArray();
+
+        /// <summary>
+        /// The indices that sort the values ascending; equal values keep their order.
+        /// </summary>
+        public static int[] Order<T>(this IList<T> array) where T : IComparable<T> =>
+            Enumerable.Range(0, array.Count).OrderBy(i => array[i], Comparer<T>.Create((a, b) => a.CompareTo(b))).ToArray();
     }
 }
