@@ -36,7 +36,7 @@ namespace BaseLibS.Num
         /// <summary>
         /// The indices that sort x ascending; ties keep their order and NaN goes last.
         /// </summary>
-        public static int[] Order<T>(IList<T> x) where T : IComparable<T> =>
+        public static int[] Order<T>(this IList<T> x) where T : IComparable<T> =>
             Enumerable.Range(0, x.Count).OrderBy(i => IsNaN(x[i])).ThenBy(i => x[i]).ToArray();
 
         private static bool IsNaN<T>(T v) => v is double d && double.IsNaN(d) || v is float f && float.IsNaN(f);
@@ -59,7 +59,7 @@ namespace BaseLibS.Num
         /// <summary>
         /// The arrays joined one after the other.
         /// </summary>
-        public static T[] Concat<T>(IList<T[]> arrays) => arrays.SelectMany(a => a).ToArray();
+        public static T[] Concat<T>(this IList<T[]> arrays) => arrays.SelectMany(a => a).ToArray();
 
         /// <summary>
         /// The distinct values, sorted.
@@ -91,6 +91,7 @@ namespace BaseLibS.Num
         }
 
         public static float[] ToFloats(this IList<double> x) => x.Select(v => (float)v).ToArray();
+
         public static T[] FillArray<T>(T value, int n) => Enumerable.Repeat(value, n).ToArray();
 
         /// <summary>
@@ -126,8 +127,6 @@ namespace BaseLibS.Num
         /// </summary>
         public static T[] SubArray<T>(IList<T> array, int start, int end) => array.Skip(start).Take(end - start).ToArray();
 
-
-
         public static float[,] ToFloats(Matrix.MatrixIndexer x)
         {
             float[,] result = new float[x.RowCount, x.ColumnCount];
@@ -136,5 +135,10 @@ namespace BaseLibS.Num
                     result[i, j] = (float)x.Get(i, j);
             return result;
         }
+
+        /// <summary>
+        /// The distinct values in the order they first occur.
+        /// </summary>
+        public static T[] UniqueValuesPreserveOrder<T>(this IList<T> array) => array.Distinct().ToArray();
     }
 }
