@@ -126,6 +126,7 @@ namespace PerseusCmdLib.Tests
             ActivityNode impute = workflow.OfType<ActivityNode>().Single(n => n.Name == "Row average imputation");
             impute.parameters = new Parameters(new SingleChoiceWithSubParams("Select", 1)
             {
+                Values = new[] { "none", "width" },
                 SubParams = new[] { new Parameters(), new Parameters(new DoubleParam("Width", 0.25), new BoolParam("On", true)) }
             }, new MultiChoiceMultiBinParam("Bins", new[] { new[] { 0, 2 }, new int[0] }));
             XmlSerializer serializer = new XmlSerializer(typeof(WorkflowData));
@@ -142,6 +143,7 @@ namespace PerseusCmdLib.Tests
                 copy.ComputationUnits().Select(u => u.outputs.Length + ":" + u.activity.Name));
             Parameters p = copy.OfType<ActivityNode>().Single(n => n.Name == "Row average imputation").parameters;
             Parameters sub = p.GetParamWithSubParams<int>("Select").GetSubParameters();
+            Assert.Equal("width", p.GetParam("Select").StringValue);
             Assert.Equal(0.25, sub.GetParam<double>("Width").Value);
             Assert.True(sub.GetParam<bool>("On").Value);
             Assert.Equal(new[] { new[] { 0, 2 }, new int[0] }, p.GetParam<int[][]>("Bins").Value);

@@ -86,6 +86,12 @@ namespace BaseLibS.Param
 
         public IList<string> Values { get; set; } = new string[0];
 
+        public override IList<string> Items
+        {
+            get => Values;
+            set => Values = value;
+        }
+
         public override string StringValue => Value >= 0 && Value < Values.Count ? Values[Value] : "";
     }
 
@@ -102,6 +108,12 @@ namespace BaseLibS.Param
         private MultiChoiceParam() : this(null) { }
 
         public IList<string> Values { get; set; } = new string[0];
+
+        public override IList<string> Items
+        {
+            get => Values;
+            set => Values = value;
+        }
 
         /// <summary>
         /// Whether an item may be chosen more than once.
@@ -127,6 +139,12 @@ namespace BaseLibS.Param
         private MultiChoiceMultiBinParam() : this(null) { }
 
         public IList<string> Values { get; set; } = new string[0];
+
+        public override IList<string> Items
+        {
+            get => Values;
+            set => Values = value;
+        }
         public IList<string> Bins { get; set; } = new string[0];
     }
 
@@ -143,6 +161,12 @@ namespace BaseLibS.Param
         private SingleChoiceWithSubParams() : this(null) { }
 
         public IList<string> Values { get; set; } = new string[0];
+
+        public override IList<string> Items
+        {
+            get => Values;
+            set => Values = value;
+        }
         public IList<Parameters> SubParams { get; set; } = new Parameters[0];
 
         public override string StringValue => Value >= 0 && Value < Values.Count ? Values[Value] : "";

@@ -45,12 +45,26 @@ namespace BaseLibS.Param
 
         public virtual void SetSubParameterSet(int index, Parameters parameters) { }
 
+        /// <summary>
+        /// The item texts of a choice, written to workflow files with the value so that a plug-in
+        /// can read the text of the chosen item.
+        /// </summary>
+        public virtual IList<string> Items
+        {
+            get => new string[0];
+            set { }
+        }
+
         public void WriteXml(XmlWriter writer)
         {
             writer.WriteStartElement("Parameter");
             writer.WriteAttributeString("name", Name);
             writer.WriteAttributeString("kind", GetType().Name);
             writer.WriteAttributeString("value", ValueText);
+            foreach (string item in Items)
+            {
+                writer.WriteElementString("Item", item);
+            }
             for (int i = 0; i < SubParameterSets.Count; i++)
             {
                 if (SubParameterSets[i] == null) continue;
@@ -78,6 +92,7 @@ namespace BaseLibS.Param
             Parameter p = (Parameter)Activator.CreateInstance(type, true);
             p.Name = (string)element.Attribute("name");
             p.ValueText = (string)element.Attribute("value") ?? "";
+            p.Items = element.Elements("Item").Select(e => e.Value).ToArray();
             foreach (XElement choice in element.Elements("Choice"))
             {
                 p.SetSubParameterSet((int)choice.Attribute("index"),
