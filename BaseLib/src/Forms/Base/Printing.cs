@@ -1,0 +1,78 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Windows.Forms;
+using BaseLib.Forms.Scroll;
+
+namespace BaseLib.Forms.Base
+{
+    /// <summary>
+    /// Writes what a control shows to an image file that the user chooses in a save dialog. The
+    /// format follows the file extension (PNG, JPEG, BMP, GIF or TIFF).
+    /// </summary>
+    public static class Printing
+    {
+        private const string filter = "PNG image (*.png)|*.png|JPEG image (*.jpg)|*.jpg|Bitmap (*.bmp)|*.bmp|" +
+            "GIF image (*.gif)|*.gif|TIFF image (*.tif)|*.tif";
+
+        /// <summary>
+        /// Asks for a file and writes the top-left <paramref name="width"/> × <paramref name="height"/>
+        /// pixels of the control there. The control is an <see cref="ISimpleScrollableControl"/>,
+        /// whose client draws its whole content (not only the visible part), or any other
+        /// <see cref="Control"/>.
+        /// </summary>
+        public static void Print(object control, string title, int width, int height)
+        {
+            using (SaveFileDialog dialog = new SaveFileDialog { Filter = filter, FileName = title, Title = title })
+            {
+                if (dialog.ShowDialog() != DialogResult.OK) return;
+                WriteImage(control, dialog.FileName, width, height);
+            }
+        }
+
+        /// <summary>
+        /// <see cref="Print"/> at the total size of the content (of the control where it is not an
+        /// <see cref="IScrollableControl"/>).
+        /// </summary>
+        public static void PrintFullSize(Control control, string title)
+        {
+            if (control is IScrollableControl s) Print(control, title, s.Width1, s.Height1);
+            else Print(control, title, control.Width, control.Height);
+        }
+
+        internal static void WriteImage(object control, string file, int width, int height)
+        {
+            using (Bitmap bitmap = new Bitmap(Math.Max(1, width), Math.Max(1, height)))
+            {
+                if (control is ISimpleScrollableControl s && s.Client != null)
+                {
+                    using (Graphics g = Graphics.FromImage(bitmap))
+                    {
+                        g.Clear(Color.White);
+                        s.Client.OnPaint(g, 0, 0, bitmap.Width, bitmap.Height);
+                    }
+                }
+                else
+                {
+                    ((Control)control).DrawToBitmap(bitmap, new Rectangle(0, 0, bitmap.Width, bitmap.Height));
+                }
+                bitmap.Save(file, GetFormat(file));
+            }
+        }
+
+        private static ImageFormat GetFormat(string file)
+        {
+            switch (Path.GetExtension(file).ToLowerInvariant())
+            {
+                case ".jpg":
+                case ".jpeg": return ImageFormat.Jpeg;
+                case ".bmp": return ImageFormat.Bmp;
+                case ".gif": return ImageFormat.Gif;
+                case ".tif":
+                case ".tiff": return ImageFormat.Tiff;
+                default: return ImageFormat.Png;
+            }
+        }
+    }
+}
