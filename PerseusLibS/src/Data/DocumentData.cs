@@ -4,7 +4,7 @@ using PerseusApi.Document;
 namespace PerseusLibS.Data
 {
     [Serializable]
-    public class DocumentData : InternalData, IDocumentData
+    public class DocumentData : DataWithAnnotationRows, IDocumentData
     {
         public override DataType2 DataType2 => DataType2.Document;
     }

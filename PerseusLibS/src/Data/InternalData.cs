@@ -60,6 +60,20 @@ namespace PerseusLibS.Data
         public virtual Parameters GetMultiProcessingParameters(InternalData[] inputs, IMultiProcessing processing, ref string err) =>
             Unsupported(processing, ref err);
 
+        public virtual Parameters GetToMatrixParameters(IToMatrix processing, ref string err) => Unsupported(processing, ref err);
+
+        /// <summary>
+        /// Asked of the new, empty output: the parameters for making it from the matrix.
+        /// </summary>
+        public virtual Parameters GetFromMatrixParameters(PerseusApi.Matrix.IMatrixData mdata, IFromMatrix processing, ref string err) =>
+            Unsupported(processing, ref err);
+
+        /// <summary>
+        /// Asked of the first input, with the matrix as the second.
+        /// </summary>
+        public virtual Parameters GetMergeWithMatrixParameters(PerseusApi.Matrix.IMatrixData mdata, IMergeWithMatrix processing, ref string err) =>
+            Unsupported(processing, ref err);
+
         protected Exception Unsupported(IActivity activity) =>
             new NotSupportedException($"{activity.Name} cannot be run on {DataType2} data.");
 

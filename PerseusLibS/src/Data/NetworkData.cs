@@ -1,4 +1,9 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using BaseLibS.Param;
+using PerseusApi.Generic;
+using PerseusApi.Matrix;
 using PerseusApi.Network;
 
 namespace PerseusLibS.Data
@@ -9,6 +14,39 @@ namespace PerseusLibS.Data
     [Serializable]
     public class NetworkData : DataWithAnnotationColumns, INetworkData
     {
+        private readonly List<INetworkInfo> networks = new List<INetworkInfo>();
+
         public override DataType2 DataType2 => DataType2.Network;
+
+        public void AddNetworks(params INetworkInfo[] infos) => networks.AddRange(infos);
+
+        public IEnumerator<INetworkInfo> GetEnumerator() => networks.GetEnumerator();
+
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+
+        public override IAnalysisResult AnalysisAction(IAnalysis analysis, Parameters parameters, ProcessInfo processInfo) =>
+            ((INetworkAnalysis)analysis).AnalyzeData(this, parameters, processInfo);
+
+        public override Parameters GetAnalysisParameters(IAnalysis analysis, ref string err) =>
+            analysis is INetworkAnalysis a ? a.GetParameters(this, ref err) : Unsupported(analysis, ref err);
+
+        public override Parameters GetProcessingParameters(IProcessing processing, ref string err) =>
+            processing is INetworkProcessing p ? p.GetParameters(this, ref err) : Unsupported(processing, ref err);
+
+        public override Parameters GetExportParameters(IExport export, ref string err) =>
+            export is INetworkExport e ? e.GetParameters(this, ref err) : Unsupported(export, ref err);
+
+        public override Parameters GetToMatrixParameters(IToMatrix processing, ref string err) =>
+            processing is INetworkToMatrix p ? p.GetParameters(this, ref err) : Unsupported(processing, ref err);
+
+        public override Parameters GetFromMatrixParameters(IMatrixData mdata, IFromMatrix processing, ref string err) =>
+            processing is INetworkFromMatrix p ? p.GetParameters(mdata, ref err) : Unsupported(processing, ref err);
+
+        public override Parameters GetMergeWithMatrixParameters(IMatrixData mdata, IMergeWithMatrix processing, ref string err) =>
+            processing is INetworkMergeWithMatrix p ? p.GetParameters(this, mdata, ref err) : Unsupported(processing, ref err);
+
+        public override Parameters GetMultiProcessingParameters(InternalData[] inputs, IMultiProcessing processing, ref string err) =>
+            processing is INetworkMultiProcessing p ? p.GetParameters(Array.ConvertAll(inputs, x => (INetworkData)x), ref err) :
+                Unsupported(processing, ref err);
     }
 }

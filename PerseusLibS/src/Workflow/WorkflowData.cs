@@ -99,6 +99,7 @@ namespace PerseusLibS.Workflow
                     {
                         data.analysisNames.Add((string)analysis.Attribute("Name"));
                         data.analysisParameters.Add(Parameters.ReadXml(analysis));
+                        data.analysisTimeSpans.Add(TimeSpan.Zero);
                     }
                 }
                 byKey.Add((string)element.Attribute("key"), node);

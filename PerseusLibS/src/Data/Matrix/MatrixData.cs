@@ -166,5 +166,14 @@ namespace PerseusLibS.Data.Matrix
         public override Parameters GetMultiProcessingParameters(InternalData[] inputs, IMultiProcessing processing, ref string err) =>
             processing is IMatrixMultiProcessing p ? p.GetParameters(inputs.Cast<IMatrixData>().ToArray(), ref err) :
                 Unsupported(processing, ref err);
+
+        public override Parameters GetToMatrixParameters(IToMatrix processing, ref string err) =>
+            processing is IMatrixToMatrix p ? p.GetParameters(this, ref err) : Unsupported(processing, ref err);
+
+        public override Parameters GetFromMatrixParameters(IMatrixData mdata, IFromMatrix processing, ref string err) =>
+            processing is IMatrixFromMatrix p ? p.GetParameters(mdata, ref err) : Unsupported(processing, ref err);
+
+        public override Parameters GetMergeWithMatrixParameters(IMatrixData mdata, IMergeWithMatrix processing, ref string err) =>
+            processing is IMatrixMergeWithMatrix p ? p.GetParameters(this, mdata, ref err) : Unsupported(processing, ref err);
     }
 }

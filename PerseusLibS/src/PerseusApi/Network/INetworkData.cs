@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using BaseLibS.Param;
 using PerseusApi.Generic;
 using PerseusApi.Matrix;
@@ -8,8 +9,46 @@ namespace PerseusApi.Network
     /// <summary>
     /// A collection of networks, with one annotation row per network.
     /// </summary>
-    public interface INetworkData : IData2, IDataWithAnnotationColumns
+    public interface INetworkData : IData2, IDataWithAnnotationColumns, IEnumerable<INetworkInfo>
     {
+        /// <summary>
+        /// Adds networks, each with one row in the annotation columns.
+        /// </summary>
+        void AddNetworks(params INetworkInfo[] networks);
+    }
+
+    /// <summary>
+    /// One network: its name and its node and edge tables.
+    /// </summary>
+    public interface INetworkInfo
+    {
+        string Name { get; }
+        IDataWithAnnotationColumns NodeTable { get; }
+        IDataWithAnnotationColumns EdgeTable { get; }
+    }
+
+    public interface INetworkUpload : IUpload, INetworkActivity
+    {
+        void LoadData(INetworkData ndata, Parameters param, ref IData[] supplData, ProcessInfo processInfo);
+    }
+
+    public interface INetworkToMatrix : IToMatrix, INetworkActivity
+    {
+        Parameters GetParameters(INetworkData ndata, ref string errString);
+        void ProcessData(INetworkData inData, IMatrixData outData, Parameters param, ref IData[] supplData,
+            ProcessInfo processInfo);
+    }
+
+    public interface INetworkAnalysis : IAnalysis, INetworkActivity
+    {
+        Parameters GetParameters(INetworkData ndata, ref string errString);
+        IAnalysisResult AnalyzeData(INetworkData ndata, Parameters param, ProcessInfo processInfo);
+    }
+
+    public interface INetworkExport : IExport, INetworkActivity
+    {
+        Parameters GetParameters(INetworkData ndata, ref string errString);
+        void Export(Parameters parameters, INetworkData ndata, ProcessInfo processInfo);
     }
 
     public interface INetworkActivity : IActivity
