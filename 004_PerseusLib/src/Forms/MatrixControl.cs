@@ -9,10 +9,8 @@ using BaseLibS.Util;
 using PerseusLibS.Data;
 using PerseusLibS.Data.Sequence;
 using PerseusLibS.Api.SequenceApi;
-using PerseusLibS.Table;
 using PerseusApi.Generic;
 using PerseusApi.Matrix;
-using PerseusLib.Data;
 using PerseusLibS.Api;
 using System.ComponentModel;
 

@@ -11,7 +11,6 @@ using BaseLib.Graphic;
 using BaseLib.Param;
 using BaseLibS.Api;
 using BaseLibS.Data;
-using BaseLibS.Exc;
 using BaseLibS.Graph;
 using BaseLibS.Param;
 using BaseLibS.Util;
@@ -19,7 +18,6 @@ using PerseusApi.Document;
 using PerseusApi.Generic;
 using PerseusApi.Matrix;
 using PerseusApi.Network;
-using PerseusLib.Data;
 using PerseusLib.DrawingEvent;
 using PerseusLib.Properties;
 using PerseusLibS;
@@ -829,6 +827,10 @@ namespace PerseusLib.Forms
             // starts. The finished result is then attached to that control and indexed by that
             // count, even if the user has switched tabs or another result was added meanwhile.
             var matrixControl = ActiveMainControl;
+            if (matrixControl == null)
+            {
+                return;
+            }
             var resultCount = matrixControl.ResultCount;
             var mdata = ActiveData;
             if (mdata == null || mdata.DataType2 != type)
@@ -1429,7 +1431,7 @@ namespace PerseusLib.Forms
             };
             tab7.Panels.Add(panel);
             var buttons = new List<ToolStripButton>();
-            var headings = PerseusConstants.GetAllHeadings(activities, Path.DirectorySeparatorChar + "perseus"+ Path.DirectorySeparatorChar + "headingOrderVisualization.txt");
+            var headings = PerseusConstants.GetAllHeadings(activities, Path.Combine("perseus", "headingOrderVisualization.txt"));
             void click(object sender) => Visualization(PerseusConstants.GetPluginByName<IVisualization>(GetName(sender)));
             foreach (var heading in headings)
             {

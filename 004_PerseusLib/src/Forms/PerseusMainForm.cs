@@ -19,7 +19,6 @@ using PerseusLib.Utils;
 using PerseusLibS;
 using PerseusLibS.Workflow;
 using Utils;
-using Utils.Util;
 
 namespace PerseusLib.Forms
 {

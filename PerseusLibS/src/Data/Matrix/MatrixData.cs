@@ -167,6 +167,10 @@ namespace PerseusLibS.Data.Matrix
             processing is IMatrixMultiProcessing p ? p.GetParameters(inputs.Cast<IMatrixData>().ToArray(), ref err) :
                 Unsupported(processing, ref err);
 
+        public bool HasQuality => !string.IsNullOrEmpty(QualityName);
+        public string QualityName { get; set; } = "";
+        public bool QualityBiggerIsBetter { get; set; }
+
         public override Parameters GetToMatrixParameters(IToMatrix processing, ref string err) =>
             processing is IMatrixToMatrix p ? p.GetParameters(this, ref err) : Unsupported(processing, ref err);
 

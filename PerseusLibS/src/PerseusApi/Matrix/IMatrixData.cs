@@ -30,6 +30,13 @@ namespace PerseusApi.Matrix
         /// Keeps the main columns <paramref name="indices"/>, in that order.
         /// </summary>
         void ExtractColumns(int[] indices);
+
+        /// <summary>
+        /// Whether <see cref="Quality"/> holds values: then it has a name and a direction.
+        /// </summary>
+        bool HasQuality { get; }
+        string QualityName { get; set; }
+        bool QualityBiggerIsBetter { get; set; }
     }
 
     public interface IMatrixActivity : IActivity

@@ -68,5 +68,11 @@ namespace PerseusApi.Utils
         /// </summary>
         public static double ParseDouble(string cell) =>
             double.TryParse(cell, NumberStyles.Float, CultureInfo.InvariantCulture, out double x) ? x : double.NaN;
+
+        /// <summary>
+        /// The numeric filter over the chosen columns: how many valid values a row needs in them.
+        /// </summary>
+        public static NumFilterParams GetNumFilterParams(string[] selectedNames) =>
+            new NumFilterParams("Min. valid values", selectedNames);
     }
 }

@@ -1,0 +1,130 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Windows.Forms;
+using BaseLibS.Util;
+
+namespace PerseusLib.Forms
+{
+    /// <summary>
+    /// Downloads an annotation file from an address into the annotation folder.
+    /// </summary>
+    public class DownloadAnnotationForm : Form
+    {
+        /// <summary>
+        /// Where annotation files are kept: conf/annotations in the program's folder.
+        /// </summary>
+        public static string AnnotationFolder => Path.Combine(FileUtils.executablePath, "conf", "annotations");
+
+        private readonly TextBox urlBox = new TextBox { Dock = DockStyle.Top };
+        private readonly Label status = new Label { Dock = DockStyle.Fill };
+
+        public DownloadAnnotationForm()
+        {
+            Text = "Annotation download";
+            ClientSize = new Size(460, 120);
+            StartPosition = FormStartPosition.CenterParent;
+            Button download = new Button { Text = "Download", Dock = DockStyle.Bottom };
+            download.Click += (sender, args) => Download();
+            Controls.Add(status);
+            Controls.Add(urlBox);
+            Controls.Add(new Label { Text = "Address of the annotation file:", Dock = DockStyle.Top });
+            Controls.Add(download);
+        }
+
+        private void Download()
+        {
+            try
+            {
+                Uri uri = new Uri(urlBox.Text.Trim());
+                Directory.CreateDirectory(AnnotationFolder);
+                string file = Path.Combine(AnnotationFolder, Path.GetFileName(uri.LocalPath));
+                using (WebClient client = new WebClient())
+                {
+                    client.DownloadFile(uri, file);
+                }
+                status.Text = "Saved to " + file;
+            }
+            catch (Exception e)
+            {
+                status.Text = "Download failed: " + e.Message;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Makes an annotation file from a tab-separated table: its identifier column and the chosen
+    /// annotation columns, written to the annotation folder.
+    /// </summary>
+    public class CreateAnnotationForm : Form
+    {
+        private readonly TextBox fileBox = new TextBox { Dock = DockStyle.Fill };
+        private readonly ComboBox idBox = new ComboBox { Dock = DockStyle.Top, DropDownStyle = ComboBoxStyle.DropDownList };
+        private readonly CheckedListBox columnsBox = new CheckedListBox { Dock = DockStyle.Fill, CheckOnClick = true };
+        private readonly Label status = new Label { Dock = DockStyle.Bottom, Height = 20 };
+
+        public CreateAnnotationForm()
+        {
+            Text = "Create annotation table";
+            ClientSize = new Size(460, 360);
+            StartPosition = FormStartPosition.CenterParent;
+            Panel filePanel = new Panel { Dock = DockStyle.Top, Height = 26 };
+            Button browse = new Button { Text = "Browse...", Dock = DockStyle.Right };
+            browse.Click += (sender, args) =>
+            {
+                using (OpenFileDialog dialog = new OpenFileDialog { Filter = "Text files (*.txt;*.tsv)|*.txt;*.tsv|All files (*.*)|*.*" })
+                {
+                    if (dialog.ShowDialog() == DialogResult.OK) ReadHeader(dialog.FileName);
+                }
+            };
+            filePanel.Controls.Add(fileBox);
+            filePanel.Controls.Add(browse);
+            Button create = new Button { Text = "Create", Dock = DockStyle.Bottom };
+            create.Click += (sender, args) => Create();
+            Controls.Add(columnsBox);
+            Controls.Add(new Label { Text = "Annotation columns:", Dock = DockStyle.Top });
+            Controls.Add(idBox);
+            Controls.Add(new Label { Text = "Identifier column:", Dock = DockStyle.Top });
+            Controls.Add(filePanel);
+            Controls.Add(status);
+            Controls.Add(create);
+        }
+
+        private void ReadHeader(string file)
+        {
+            fileBox.Text = file;
+            string[] names = (File.ReadLines(file).FirstOrDefault() ?? "").Split('\t');
+            idBox.Items.Clear();
+            idBox.Items.AddRange(names.Cast<object>().ToArray());
+            columnsBox.Items.Clear();
+            columnsBox.Items.AddRange(names.Cast<object>().ToArray());
+            if (names.Length > 0) idBox.SelectedIndex = 0;
+        }
+
+        private void Create()
+        {
+            try
+            {
+                int id = idBox.SelectedIndex;
+                int[] columns = columnsBox.CheckedIndices.Cast<int>().Where(c => c != id).ToArray();
+                if (id < 0 || columns.Length == 0)
+                {
+                    status.Text = "Choose the identifier column and at least one annotation column.";
+                    return;
+                }
+                Directory.CreateDirectory(DownloadAnnotationForm.AnnotationFolder);
+                string outFile = Path.Combine(DownloadAnnotationForm.AnnotationFolder, Path.GetFileNameWithoutExtension(fileBox.Text) + "_annot.txt");
+                string Cell(string[] row, int i) => i < row.Length ? row[i] : "";
+                File.WriteAllLines(outFile, File.ReadLines(fileBox.Text).Where(l => l.Length > 0 && !l.StartsWith("#"))
+                    .Select(l => l.Split('\t')).Select(row => string.Join("\t", new[] { Cell(row, id) }.Concat(columns.Select(c => Cell(row, c))))));
+                status.Text = "Written to " + outFile;
+            }
+            catch (Exception e)
+            {
+                status.Text = e.Message;
+            }
+        }
+    }
+}
