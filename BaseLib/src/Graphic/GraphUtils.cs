@@ -21,5 +21,15 @@ namespace BaseLib.Graphic
                     result.SetPixel(x, y, bitmap.GetPixel(x, y).ToColor2());
             return result;
         }
+
+        public static Bitmap ToBitmap(this Bitmap2 bitmap)
+        {
+            if (bitmap == null) return null;
+            Bitmap result = new Bitmap(bitmap.Width, bitmap.Height);
+            for (int x = 0; x < bitmap.Width; x++)
+                for (int y = 0; y < bitmap.Height; y++)
+                    result.SetPixel(x, y, bitmap.GetPixel(x, y).ToColor());
+            return result;
+        }
     }
 }

@@ -55,10 +55,30 @@ namespace BaseLib.Forms.Base
                 }
                 else
                 {
-                    ((Control)control).DrawToBitmap(bitmap, new Rectangle(0, 0, bitmap.Width, bitmap.Height));
+                    using (Graphics g = Graphics.FromImage(bitmap))
+                    {
+                        Draw((Control)control, (Control)control, g);
+                    }
                 }
                 bitmap.Save(file, GetFormat(file));
             }
+        }
+
+        /// <summary>
+        /// Draws a control and, over it, its visible children (each draws only itself), at their
+        /// places in the client area of <paramref name="root"/>.
+        /// </summary>
+        private static void Draw(Control c, Control root, Graphics g)
+        {
+            Point p = c == root ? Point.Empty : root.PointToClient(c.PointToScreen(Point.Empty));
+            using (Bitmap b = new Bitmap(Math.Max(1, c.Width), Math.Max(1, c.Height)))
+            {
+                c.DrawToBitmap(b, new Rectangle(0, 0, b.Width, b.Height));
+                g.DrawImage(b, p.X, p.Y);
+            }
+            for (int i = c.Controls.Count - 1; i >= 0; i--)
+                if (c.Controls[i].Visible)
+                    Draw(c.Controls[i], root, g);
         }
 
         private static ImageFormat GetFormat(string file)

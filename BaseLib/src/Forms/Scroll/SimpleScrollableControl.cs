@@ -68,9 +68,11 @@ namespace BaseLib.Forms.Scroll
             if (client == null) return;
             scrollState.UpdateIfChanged();
             Graphics g = e.Graphics;
+            g.SetClip(new Rectangle(0, 0, VisibleWidth, VisibleHeight));
             g.TranslateTransform(-VisibleX, -VisibleY);
             client.OnPaint(g, VisibleX, VisibleY, VisibleWidth, VisibleHeight);
             g.ResetTransform();
+            g.ResetClip();
         }
 
         private MouseEventArgs ToContent(MouseEventArgs e) => new MouseEventArgs(e.Button, e.Clicks, e.X + VisibleX, e.Y + VisibleY, e.Delta);
