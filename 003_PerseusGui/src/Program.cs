@@ -29,7 +29,8 @@ namespace PerseusGui {
             Application.SetCompatibleTextRenderingDefault(false);
             PerseusMainForm f = new PerseusMainForm(new PerseusWorkflowModel());
             if (args.Length > 0) {
-                f.Init2(args);
+                // The files are opened once the window shows, so that their dialogs appear over it.
+                f.Shown += (sender, e) => f.Init2(args);
             }
             // Cef.Shutdown has to run on the UI thread after all browsers close, so it is tied to
             // the main form closing.

@@ -557,6 +557,7 @@ namespace PerseusLib.Forms
                 MessageBox.Show(error);
                 return null;
             }
+            parameters = PerseusUploadMatrixParamWf.ForUpload(parameters);
             return QueryParameters(parameters, upload.Name, upload.Description, null, null, upload.Url, file) ? parameters : null;
         }
 

@@ -154,11 +154,12 @@ namespace PerseusLibS.Workflow
             edges.Where(e => e.from == node).OrderBy(e => e.index).Select(e => e.to).ToArray();
 
         /// <summary>
-        /// A name no other node has: the wanted one, or it with " (2)", " (3)", ... added.
+        /// A name no other data node has (data are looked up by name): the wanted one, or it with
+        /// " (2)", " (3)", ... added.
         /// </summary>
         private string UniqueName(string name)
         {
-            HashSet<string> used = new HashSet<string>(nodes.Select(n => n.Name));
+            HashSet<string> used = new HashSet<string>(nodes.OfType<DataNode>().Select(n => n.Name));
             string result = name;
             for (int i = 2; used.Contains(result); i++)
             {
@@ -636,6 +637,9 @@ namespace PerseusLibS.Workflow
         public void AddUpload(Action<string> status, Action<int> progress, InternalData data, IUpload upload, Parameters parameters,
             Action<IData2> addNewData, Action repaint, Action<string> showMessage)
         {
+            // The window's own column choice becomes the plain kind that workflow files know.
+            parameters = new Parameters(parameters.ToArray().Select(p => p is PerseusPasteMatrixParam m && p.GetType() != typeof(PerseusPasteMatrixParam)
+                ? new PerseusPasteMatrixParam(m.Name, "") { Value = m.Value } : p).ToArray());
             Start(new LoadNode { DataType = data.DataType2 }, upload, parameters, new DataNode[0], data.DataType2, upload.Name, true,
                 status, progress, addNewData, repaint, showMessage, pi =>
                 {
