@@ -175,6 +175,11 @@ namespace BaseLib.Param
 
         public override void Read() => textBox.Text = param.Value ?? "";
 
+        /// <summary>
+        /// Shows the file; the parameter takes it on OK.
+        /// </summary>
+        public override void Drop(string file) => textBox.Text = file;
+
         public override string Write()
         {
             param.Value = textBox.Text;

@@ -27,7 +27,6 @@ namespace BaseLib.Param
             StartPosition = FormStartPosition.CenterScreen;
             ShowInTaskbar = false;
             MinimizeBox = false;
-            AllowDrop = true;
             parameterPanel = new ParameterPanel(parameters) { Dock = DockStyle.Fill };
             Controls.Add(parameterPanel);
             int height = parameterPanel.PreferredHeight;
@@ -65,11 +64,25 @@ namespace BaseLib.Param
             AcceptButton = okButton;
             CancelButton = cancelButton;
             ClientSize = new Size(700, Math.Min(Math.Max(height + 12, 150), Screen.PrimaryScreen.WorkingArea.Height - 80));
-            DragEnter += (s, e) => e.Effect = e.Data.GetDataPresent(DataFormats.FileDrop) ? DragDropEffects.Copy : DragDropEffects.None;
-            DragDrop += (s, e) =>
+            TakeDrops(this);
+        }
+
+        /// <summary>
+        /// Files dropped anywhere on the dialog, except on a control that takes drops itself, go to
+        /// the parameters.
+        /// </summary>
+        private void TakeDrops(Control c)
+        {
+            if (!c.AllowDrop)
             {
-                if (e.Data.GetData(DataFormats.FileDrop) is string[] files && files.Length > 0) parameterPanel.Drop(files[0]);
-            };
+                c.AllowDrop = true;
+                c.DragEnter += (s, e) => e.Effect = e.Data.GetDataPresent(DataFormats.FileDrop) ? DragDropEffects.Copy : DragDropEffects.None;
+                c.DragDrop += (s, e) =>
+                {
+                    if (e.Data.GetData(DataFormats.FileDrop) is string[] files && files.Length > 0) parameterPanel.Drop(files[0]);
+                };
+            }
+            foreach (Control child in c.Controls) TakeDrops(child);
         }
 
         private static string GetHelpText(string helpOutput, IList<string> helpSupplTables)
