@@ -462,6 +462,7 @@ namespace PerseusLibS.Workflow
                     a.processInfo?.Abort();
                 }
                 nodes.Remove(node);
+                lock (order) order.Remove(node);
                 foreach (WorkflowEdge e in edges.Where(e => e.from == node || e.to == node).ToArray())
                 {
                     edges.Remove(e);
