@@ -34,6 +34,7 @@ namespace PerseusLib.Forms
 			if (data.DataType2 != DataType2.Node)
 			{
 				tabControl = new TabControl {Dock = DockStyle.Fill, Margin =new Padding(0)};
+				tabControl.SelectedIndexChanged += (sender, args) => TabSelected?.Invoke();
 				mainGrid.Controls.Add(tabControl);
 				var tabPage = new TabPage {Text="Data"};
 				tabControl.TabPages.Add(tabPage);
@@ -45,6 +46,11 @@ namespace PerseusLib.Forms
 			c.Margin = new Padding(0);
 			parent.Controls.Add(c);
 		}
+
+		/// <summary>
+		/// Raised when another of the data and result tabs is chosen.
+		/// </summary>
+		public event Action TabSelected;
 
 		public int ResultCount => results.Count;
 
@@ -82,9 +88,13 @@ namespace PerseusLib.Forms
 		}
 
 		/// <summary>
-		/// Tab indices include the "Data" tab at 0.
+		/// Tab indices include the "Data" tab at 0, so tab k holds result k - 1, which goes too.
 		/// </summary>
-		internal void RemoveTab(int index) => tabControl.TabPages.RemoveAt(index);
+		internal void RemoveTab(int index)
+		{
+			tabControl.TabPages.RemoveAt(index);
+			results.RemoveAt(index - 1);
+		}
 
 		public void SetStatusLabel(Action<string> status) => statusLabel = status;
 

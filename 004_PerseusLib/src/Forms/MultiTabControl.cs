@@ -114,6 +114,12 @@ namespace PerseusLib.Forms {
             activeRow = row;
             var tp = CreateTabPage(title, fillBrush);
             tp.Controls.Add(c);
+            // Choosing a result tab inside the active view is a selection change too.
+            c.TabSelected += () => {
+                if (ActiveChild == c) {
+                    FireSelectionChange();
+                }
+            };
             tc.TabPages.Add(tp);
             tc.SelectedTab = tp;
             // When the new page is the group's only one, the change is raised here directly. This

@@ -435,8 +435,9 @@ namespace PerseusLibS.Workflow
         }
 
         /// <summary>
-        /// Removes the selected nodes with their edges and data; a selected data node whose
-        /// shown component is an analysis loses only that analysis.
+        /// Removes the selected nodes and every node downstream of them (which would lose their
+        /// input), with their edges and data. A selected data node whose shown component is an
+        /// analysis loses only that analysis, with the nodes made from its result.
         /// </summary>
         public void RemoveSelectedNodes(Action<string> showMessage, Func<string, bool> confirm)
         {
@@ -446,48 +447,93 @@ namespace PerseusLibS.Workflow
                 showMessage("Please select the nodes to remove.");
                 return;
             }
-            if (!confirm(selected.Length == 1 ? $"Remove {selected[0].Name}?" : $"Remove {selected.Length} nodes?"))
+            bool ShowsAnalysis(WorkflowNode n) => n is DataNode d && d.selectedComponent >= 1 && d.selectedComponent <= d.analysisNames.Count;
+            DataNode[] analysisOwners = selected.Where(ShowsAnalysis).Cast<DataNode>().ToArray();
+            HashSet<WorkflowNode> removed = GetDownstream(selected.Where(n => !ShowsAnalysis(n))
+                .Concat(analysisOwners.SelectMany(d => d.AnalysisResults(d.selectedComponent - 1))));
+            analysisOwners = analysisOwners.Where(d => !removed.Contains(d)).ToArray();
+            string what = selected.Length > 1 ? selected.Length + " nodes" :
+                analysisOwners.Length == 1 ? $"{analysisOwners[0].analysisNames[analysisOwners[0].selectedComponent - 1]} of {selected[0].Name}" :
+                selected[0].Name;
+            int below = removed.Count(n => !selected.Contains(n));
+            if (!confirm(below == 0 ? $"Remove {what}?" : $"Remove {what} and the {below} nodes downstream?"))
             {
                 return;
             }
-            foreach (WorkflowNode node in selected)
+            foreach (DataNode d in analysisOwners)
             {
-                if (node is DataNode d && d.selectedComponent >= 1 && d.selectedComponent <= d.analysisNames.Count)
-                {
-                    RemoveAnalysis(d, d.selectedComponent - 1);
-                    continue;
-                }
-                if (node is ActivityNode a && a.running)
-                {
-                    a.processInfo?.Abort();
-                }
-                nodes.Remove(node);
-                lock (order) order.Remove(node);
-                foreach (WorkflowEdge e in edges.Where(e => e.from == node || e.to == node).ToArray())
-                {
-                    edges.Remove(e);
-                }
-                if (node is DataNode dataNode)
-                {
-                    lock (dataRepository)
-                    {
-                        if (dataRepository.TryGetValue((dataNode.id, dataNode.DataType), out IData2 data))
-                        {
-                            dataRepository.Remove((dataNode.id, dataNode.DataType));
-                            analysisRepository.Remove(data);
-                        }
-                    }
-                    DataRemoved?.Invoke(this, (dataNode.DataType, dataNode.id));
-                }
+                RemoveAnalysis(d, d.selectedComponent - 1);
+            }
+            foreach (WorkflowNode node in removed)
+            {
+                RemoveNode(node);
             }
             selectedNodes.Clear();
             Changed();
             FireSelectionChange(false, 0);
         }
 
+        /// <summary>
+        /// The nodes and all nodes reachable from them along the edges.
+        /// </summary>
+        public HashSet<WorkflowNode> GetDownstream(IEnumerable<WorkflowNode> start)
+        {
+            HashSet<WorkflowNode> result = new HashSet<WorkflowNode>();
+            Queue<WorkflowNode> queue = new Queue<WorkflowNode>(start);
+            while (queue.Count > 0)
+            {
+                WorkflowNode n = queue.Dequeue();
+                if (!result.Add(n)) continue;
+                foreach (WorkflowNode next in GetSuccessors(n))
+                {
+                    queue.Enqueue(next);
+                }
+            }
+            return result;
+        }
+
+        private void RemoveNode(WorkflowNode node)
+        {
+            if (node is ActivityNode a && a.running)
+            {
+                a.processInfo?.Abort();
+            }
+            nodes.Remove(node);
+            lock (order) order.Remove(node);
+            foreach (WorkflowEdge e in edges.Where(e => e.from == node || e.to == node).ToArray())
+            {
+                edges.Remove(e);
+            }
+            if (node is DataNode dataNode)
+            {
+                foreach (DataNode d in nodes.OfType<DataNode>())
+                {
+                    d.ForgetAnalysisResult(dataNode);
+                }
+                lock (dataRepository)
+                {
+                    if (dataRepository.TryGetValue((dataNode.id, dataNode.DataType), out IData2 data))
+                    {
+                        dataRepository.Remove((dataNode.id, dataNode.DataType));
+                        analysisRepository.Remove(data);
+                    }
+                }
+                DataRemoved?.Invoke(this, (dataNode.DataType, dataNode.id));
+            }
+        }
+
+        /// <summary>
+        /// Takes analysis <paramref name="index"/> off the node; the outputs of later analyses
+        /// move down by one, their edges too.
+        /// </summary>
         private void RemoveAnalysis(DataNode node, int index)
         {
             node.RemoveAnalysis(index);
+            foreach (WorkflowEdge e in edges.Where(e => e.from == node && e.to is DataNode && e.index > index).ToArray())
+            {
+                edges.Remove(e);
+                edges.Add(new WorkflowEdge(e.from, e.to, e.index - 1));
+            }
             lock (dataRepository)
             {
                 if (dataRepository.TryGetValue((node.id, node.DataType), out IData2 data) &&

@@ -86,6 +86,17 @@ namespace PerseusLibS.Workflow
         }
 
         /// <summary>
+        /// Forgets a removed node as an output of the analyses.
+        /// </summary>
+        internal void ForgetAnalysisResult(DataNode node)
+        {
+            foreach (List<DataNode> list in analysisOutputs.Values)
+            {
+                list.Remove(node);
+            }
+        }
+
+        /// <summary>
         /// Forgets the outputs of analysis <paramref name="index"/>; later analyses move down by one.
         /// </summary>
         internal void RemoveAnalysis(int index)
