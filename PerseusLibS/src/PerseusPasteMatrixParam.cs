@@ -26,6 +26,11 @@ namespace PerseusLibS
 
         private PerseusPasteMatrixParam() : this(null, "") { }
 
+        /// <summary>
+        /// The table text the columns are read from.
+        /// </summary>
+        public string Text => text;
+
         public string Filter { get; set; }
         public IList<Parameters[]> FilterParameterValues { get; set; }
 

@@ -1070,6 +1070,8 @@ namespace PerseusLib.Forms
                             "Failed to read session.");
                         return;
                     }
+                    // Closed first: saving before the load may write this very file.
+                    fs.Close();
                     FillSessionInfo(si);
                     return;
                 }
@@ -1083,6 +1085,7 @@ namespace PerseusLib.Forms
                     ShowMessage("Failed to read session!");
                     return;
                 }
+                fs.Close();
                 FillSessionInfo(si);
             }
         }
@@ -1112,10 +1115,7 @@ namespace PerseusLib.Forms
                 {
                     _MainForm.SaveSession();
                 }
-                if (d == DialogResult.No)
-                {
-                    resultsControl.Clear();
-                }
+                resultsControl.Clear();
             }
             DataInfo.serial = 0;
             WorkflowModel.Clear();
@@ -1144,10 +1144,7 @@ namespace PerseusLib.Forms
                 {
                     _MainForm.SaveSession();
                 }
-                if (c == DialogResult.No)
-                {
-                    resultsControl.Clear();
-                }
+                resultsControl.Clear();
             }
             WorkflowModel.InitData(si);
             foreach (var info in si.DataInfos)
@@ -1206,8 +1203,8 @@ namespace PerseusLib.Forms
             {
                 return;
             }
-            var matrixData =
-                WorkflowModel.Paste(SetStatusString, SetProgress, (PerseusPasteMatrixParamWf)parameters.GetParam("Load"), t);
+            var param = (PerseusPasteMatrixParamWf)parameters.GetParam("Load");
+            var matrixData = WorkflowModel.Paste(SetStatusString, SetProgress, param, param.Text);
             AddNewData(matrixData);
         }
 

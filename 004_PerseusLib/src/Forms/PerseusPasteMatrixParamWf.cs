@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using BaseLibS.Param;
 using BaseLibS.Util;
 using PerseusLibS;
@@ -18,10 +19,16 @@ namespace PerseusLib.Forms
 		{
 		}
 
+		public override bool IsDropTarget => true;
+
+		/// <summary>
+		/// A dropped file's content becomes the pasted table.
+		/// </summary>
 		public override void Drop(string filename)
 		{
+			text = File.ReadAllText(filename);
 			if (control != null)
-				control.UpdateFile(filename);
+				control.UpdateFile(text);
 		}
 
 		/// <summary>

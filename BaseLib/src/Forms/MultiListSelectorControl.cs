@@ -39,12 +39,16 @@ namespace BaseLib.Forms
         }
 
         /// <summary>
-        /// All items; setting them is <see cref="Init(IList{string})"/>.
+        /// All items; setting other items is <see cref="Init(IList{string})"/>, setting the same
+        /// ones keeps their groups.
         /// </summary>
         public string[] items
         {
             get => itemNames;
-            set => Init(value);
+            set
+            {
+                if (!itemNames.SequenceEqual(value)) Init(value);
+            }
         }
 
         internal string[] GroupNames => groupNames;

@@ -181,6 +181,7 @@ namespace PerseusLibS.Workflow
             }
             lock (order) order.Clear();
             Changed();
+            FireSelectionChange(false, 0);
         }
 
         /// <summary>
@@ -351,7 +352,8 @@ namespace PerseusLibS.Workflow
 
         /// <summary>
         /// A matrix read from pasted text with the column choice of the parameter, added as a data
-        /// node.
+        /// node. Rows with fewer valid values in the main or numerical columns than their filter
+        /// asks for are left out.
         /// </summary>
         public IData2 Paste(Action<string> status, Action<int> progress, PerseusPasteMatrixParam param, string text)
         {
@@ -359,6 +361,15 @@ namespace PerseusLibS.Workflow
             using (StreamReader reader = new StreamReader(PerseusConstants.ToStream(text)))
             {
                 PerseusUtils.ReadMatrix(mdata, reader, param.Value, PerseusConstants.GuessCsv(text) ? ',' : '\t');
+            }
+            NumFilterParams Filter(int group) => param.FilterParameterValues?.ElementAtOrDefault(group)?
+                .SelectMany(p => p.ToArray()).OfType<NumFilterParams>().FirstOrDefault();
+            NumFilterParams main = Filter(0), numerical = Filter(1);
+            int[] keep = Enumerable.Range(0, mdata.RowCount).Where(i => (main == null || main.Passes(mdata.Values.GetRow(i))) &&
+                (numerical == null || numerical.Passes(mdata.NumericColumns.Select(c => c[i]).ToArray()))).ToArray();
+            if (keep.Length < mdata.RowCount)
+            {
+                mdata.ExtractRows(keep);
             }
             AddNode(NewDataNode(mdata));
             Changed();
