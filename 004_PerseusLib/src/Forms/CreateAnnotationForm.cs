@@ -3,6 +3,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using PerseusApi.Utils;
 
 namespace PerseusLib.Forms
 {
@@ -57,26 +58,36 @@ namespace PerseusLib.Forms
 
         private void Create()
         {
+            int id = idBox.SelectedIndex;
+            int[] columns = columnsBox.CheckedIndices.Cast<int>().Where(c => c != id).ToArray();
+            if (id < 0 || columns.Length == 0)
+            {
+                status.Text = "Choose the identifier column and at least one annotation column.";
+                return;
+            }
             try
             {
-                int id = idBox.SelectedIndex;
-                int[] columns = columnsBox.CheckedIndices.Cast<int>().Where(c => c != id).ToArray();
-                if (id < 0 || columns.Length == 0)
-                {
-                    status.Text = "Choose the identifier column and at least one annotation column.";
-                    return;
-                }
-                Directory.CreateDirectory(DownloadAnnotationForm.AnnotationFolder);
-                string outFile = Path.Combine(DownloadAnnotationForm.AnnotationFolder, Path.GetFileNameWithoutExtension(fileBox.Text) + "_annot.txt");
-                string Cell(string[] row, int i) => i < row.Length ? row[i] : "";
-                File.WriteAllLines(outFile, File.ReadLines(fileBox.Text).Where(l => l.Length > 0 && !l.StartsWith("#"))
-                    .Select(l => l.Split('\t')).Select(row => string.Join("\t", new[] { Cell(row, id) }.Concat(columns.Select(c => Cell(row, c))))));
-                status.Text = "Written to " + outFile;
+                status.Text = "Written to " + WriteAnnotationFile(fileBox.Text, id, columns);
             }
             catch (Exception e)
             {
                 status.Text = e.Message;
             }
+        }
+
+        /// <summary>
+        /// Writes the identifier column and the annotation columns of the table (its header row
+        /// included, its comment lines left out) to "&lt;name&gt;_annot.txt" in the annotation folder,
+        /// and gives that file's path.
+        /// </summary>
+        internal static string WriteAnnotationFile(string table, int id, int[] columns)
+        {
+            Directory.CreateDirectory(PerseusUtils.AnnotationFolder);
+            string outFile = Path.Combine(PerseusUtils.AnnotationFolder, Path.GetFileNameWithoutExtension(table) + "_annot.txt");
+            string Cell(string[] row, int i) => i < row.Length ? row[i] : "";
+            File.WriteAllLines(outFile, File.ReadLines(table).Where(l => l.Length > 0 && !l.StartsWith("#")).ToArray()
+                .Select(l => l.Split('\t')).Select(row => string.Join("\t", new[] { Cell(row, id) }.Concat(columns.Select(c => Cell(row, c))))));
+            return outFile;
         }
     }
 }

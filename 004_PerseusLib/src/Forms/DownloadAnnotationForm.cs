@@ -3,20 +3,18 @@ using System.Drawing;
 using System.IO;
 using System.Net;
 using System.Windows.Forms;
-using BaseLibS.Util;
+using PerseusApi.Utils;
+using PerseusLib.Properties;
 
 namespace PerseusLib.Forms
 {
     /// <summary>
-    /// Downloads an annotation file from an address into the annotation folder.
+    /// Downloads an annotation file into the annotation folder (<see cref="PerseusUtils.AnnotationFolder"/>),
+    /// from the address of the setting <see cref="Settings.AnnotationUrl"/>. An address changed
+    /// here is kept in the setting once its download has worked.
     /// </summary>
     public class DownloadAnnotationForm : Form
     {
-        /// <summary>
-        /// Where annotation files are kept: conf/annotations in the program's folder.
-        /// </summary>
-        public static string AnnotationFolder => Path.Combine(FileUtils.executablePath, "conf", "annotations");
-
         private readonly TextBox urlBox = new TextBox { Dock = DockStyle.Top };
         private readonly Label status = new Label { Dock = DockStyle.Fill };
 
@@ -25,26 +23,34 @@ namespace PerseusLib.Forms
             Text = "Annotation download";
             ClientSize = new Size(460, 120);
             StartPosition = FormStartPosition.CenterParent;
+            urlBox.Text = Settings.Default.AnnotationUrl;
             Button download = new Button { Text = "Download", Dock = DockStyle.Bottom };
             download.Click += (sender, args) => Download();
             Controls.Add(status);
             Controls.Add(urlBox);
             Controls.Add(new Label { Text = "Address of the annotation file:", Dock = DockStyle.Top });
             Controls.Add(download);
+            AcceptButton = download;
         }
 
         private void Download()
         {
             try
             {
-                Uri uri = new Uri(urlBox.Text.Trim());
-                Directory.CreateDirectory(AnnotationFolder);
-                string file = Path.Combine(AnnotationFolder, Path.GetFileName(uri.LocalPath));
+                string url = urlBox.Text.Trim();
+                Uri uri = new Uri(url);
+                Directory.CreateDirectory(PerseusUtils.AnnotationFolder);
+                string file = Path.Combine(PerseusUtils.AnnotationFolder, Path.GetFileName(uri.LocalPath));
                 using (WebClient client = new WebClient())
                 {
                     client.DownloadFile(uri, file);
                 }
                 status.Text = "Saved to " + file;
+                if (url != Settings.Default.AnnotationUrl)
+                {
+                    Settings.Default.AnnotationUrl = url;
+                    Settings.Default.Save();
+                }
             }
             catch (Exception e)
             {

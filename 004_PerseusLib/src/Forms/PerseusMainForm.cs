@@ -354,7 +354,7 @@ namespace PerseusLib.Forms
 
         private void LinkToPluginStore_OnClick(object sender, EventArgs e)
         {
-            System.Diagnostics.Process.Start("http://docs.example/doku.php?id=perseus:user:plugins:store");
+            NetworkingUtils.TryOpenUrl("http://docs.example/doku.php?id=perseus:user:plugins:store");
         }
 
         private void OnKeyPress(object sender, KeyEventArgs e)

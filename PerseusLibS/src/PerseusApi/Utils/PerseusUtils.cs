@@ -74,5 +74,26 @@ namespace PerseusApi.Utils
         /// </summary>
         public static NumFilterParams GetNumFilterParams(string[] selectedNames) =>
             new NumFilterParams("Min. valid values", selectedNames);
+
+        /// <summary>
+        /// Where the annotation files are kept: conf/annotations in the program's folder.
+        /// </summary>
+        public static string AnnotationFolder => Path.Combine(BaseLibS.Util.FileUtils.executablePath, "conf", "annotations");
+
+        /// <summary>
+        /// The annotation files (tab-separated *.txt files of <see cref="AnnotationFolder"/>, in name
+        /// order): for each, the names of its annotation columns; in <paramref name="baseNames"/> the
+        /// name of its first column, the kind of identifier the rows are annotated by (e.g.
+        /// "UniProt"); in <paramref name="files"/> its path.
+        /// </summary>
+        public static string[][] GetAvailableAnnots(out string[] baseNames, out string[] files)
+        {
+            files = Directory.Exists(AnnotationFolder)
+                ? Directory.GetFiles(AnnotationFolder, "*.txt").OrderBy(f => f, StringComparer.Ordinal).ToArray()
+                : new string[0];
+            string[][] headers = files.Select(f => (File.ReadLines(f).FirstOrDefault() ?? "").Split('\t')).ToArray();
+            baseNames = headers.Select(h => h[0]).ToArray();
+            return headers.Select(h => h.Skip(1).ToArray()).ToArray();
+        }
     }
 }
