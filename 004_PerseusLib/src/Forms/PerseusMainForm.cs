@@ -680,6 +680,8 @@ namespace PerseusLib.Forms
             {
                 data = (WorkflowData)xmlFormatter1.Deserialize(reader);
             }
+            // The graph replaces the data too, so no tab of the old data may stay.
+            mainControl.resultsControl.Clear();
             mainControl.WorkflowModel.SetData(data);
             // Exact type comparison, so nodes of types derived from DataNode stay enabled.
             var dataNodes = mainControl.WorkflowModel.nodes.Where(node => node.GetType() == typeof(DataNode)).Cast<DataNode>();
