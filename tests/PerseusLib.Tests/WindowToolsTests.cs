@@ -178,6 +178,22 @@ namespace PerseusLib.Tests
         }
 
         [Fact]
+        public void StopActivityAbortsTheSelectedRunningStep()
+        {
+            using (Window w = new Window())
+            {
+                w.Load(WriteMatrix());
+                Invoke(w, "Processing", new Endless(), DataType2.Matrix);
+                ProcessingNode step = w.Model.nodes.OfType<ProcessingNode>().Single();
+                Click(w, step);
+                Run(() => ToolButton(w, "Stop activity").PerformClick(), Press("OK"));
+                w.WaitFor(() => !step.running);
+                Assert.Equal("Stopped.", step.error);
+                Assert.Single(w.Tabs);
+            }
+        }
+
+        [Fact]
         public void SaveAsImageWritesTheWholeGraph()
         {
             using (Window w = new Window())
@@ -342,6 +358,21 @@ namespace PerseusLib.Tests
             public string Name => "Row count";
             public Parameters GetParameters(IMatrixData mdata, ref string errString) => new Parameters();
             public IAnalysisResult AnalyzeData(IMatrixData mdata, Parameters param, ProcessInfo processInfo) => new Result(mdata.RowCount + " rows");
+        }
+
+        /// <summary>
+        /// A processing that runs until it is stopped.
+        /// </summary>
+        private class Endless : Activity, IMatrixProcessing
+        {
+            public string Name => "Endless";
+            public Parameters GetParameters(IMatrixData mdata, ref string errString) => new Parameters();
+
+            public void ProcessData(IMatrixData mdata, Parameters param, ref IMatrixData[] supplTables, ref IDocumentData[] documents,
+                ProcessInfo processInfo)
+            {
+                while (true) System.Threading.Thread.Sleep(10);
+            }
         }
 
         private class Result : IAnalysisResult

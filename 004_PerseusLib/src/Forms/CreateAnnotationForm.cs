@@ -43,6 +43,9 @@ namespace PerseusLib.Forms
             Controls.Add(filePanel);
             Controls.Add(status);
             Controls.Add(create);
+            Button close = new Button { Text = "Close", Dock = DockStyle.Bottom, DialogResult = DialogResult.Cancel };
+            Controls.Add(close);
+            CancelButton = close;
         }
 
         private void ReadHeader(string file)

@@ -30,7 +30,10 @@ namespace PerseusLib.Forms
             Controls.Add(urlBox);
             Controls.Add(new Label { Text = "Address of the annotation file:", Dock = DockStyle.Top });
             Controls.Add(download);
+            Button close = new Button { Text = "Close", Dock = DockStyle.Bottom, DialogResult = DialogResult.Cancel };
+            Controls.Add(close);
             AcceptButton = download;
+            CancelButton = close;
         }
 
         private void Download()

@@ -467,7 +467,7 @@ namespace PerseusLibS.Workflow
                 analysisOwners.Length == 1 ? $"{analysisOwners[0].analysisNames[analysisOwners[0].selectedComponent - 1]} of {selected[0].Name}" :
                 selected[0].Name;
             int below = removed.Count(n => !selected.Contains(n));
-            if (!confirm(below == 0 ? $"Remove {what}?" : $"Remove {what} and the {below} nodes downstream?"))
+            if (!confirm(below == 0 ? $"Remove {what}?" : $"Remove {what} and the {below} node{(below == 1 ? "" : "s")} downstream?"))
             {
                 return;
             }
