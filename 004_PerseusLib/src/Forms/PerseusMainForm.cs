@@ -354,7 +354,7 @@ namespace PerseusLib.Forms
 
         private void LinkToPluginStore_OnClick(object sender, EventArgs e)
         {
-            System.Diagnostics.Process.Start("http://docs.example/doku.php?id=perseus:user:plugins:store");
+            NetworkingUtils.TryOpenUrl("http://docs.example/doku.php?id=perseus:user:plugins:store");
         }
 
         private void OnKeyPress(object sender, KeyEventArgs e)
@@ -680,6 +680,8 @@ namespace PerseusLib.Forms
             {
                 data = (WorkflowData)xmlFormatter1.Deserialize(reader);
             }
+            // The graph replaces the data too, so no tab of the old data may stay.
+            mainControl.resultsControl.Clear();
             mainControl.WorkflowModel.SetData(data);
             // Exact type comparison, so nodes of types derived from DataNode stay enabled.
             var dataNodes = mainControl.WorkflowModel.nodes.Where(node => node.GetType() == typeof(DataNode)).Cast<DataNode>();
