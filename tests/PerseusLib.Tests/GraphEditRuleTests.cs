@@ -11,7 +11,7 @@ using Xunit;
 namespace PerseusLib.Tests
 {
     /// <summary>
-    /// The rules under the toolbar and the tools: removal takes what lies downstream, selection
+    /// The rules under the toolbar and the tools: removal takes the selected nodes, selection
     /// grows along the edges, and annotation tables are written as the annotation list reads them.
     /// </summary>
     public class GraphEditRuleTests
@@ -45,11 +45,10 @@ namespace PerseusLib.Tests
             string.Join(",", nodes.Select(n => n.Name).OrderBy(n => n));
 
         [Theory]
-        [InlineData("impute", 0, "hist data,load,norm,normed,raw,scatter data", "Histogram,Scatter")]
-        [InlineData("raw", 0, "load", null)]
+        [InlineData("raw", 0, "export,hist data,impute,imputed,load,norm,normed,scatter data", null)]
         [InlineData("raw", 2, "export,hist data,impute,imputed,load,norm,normed,raw", "Histogram")]
         [InlineData("raw", 1, "export,impute,imputed,load,norm,normed,raw,scatter data", "Scatter")]
-        public void RemovalTakesTheNodesDownstreamOrTheShownAnalysisWithItsData(string selected, int component, string remaining, string analyses)
+        public void RemovalTakesTheSelectedNodesOrTheShownAnalysisWithItsData(string selected, int component, string remaining, string analyses)
         {
             PerseusWorkflowModel model = Graph();
             WorkflowNode node = model.nodes.Single(n => n.Name == selected);

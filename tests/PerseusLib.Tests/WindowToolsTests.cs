@@ -157,7 +157,7 @@ namespace PerseusLib.Tests
         }
 
         [Fact]
-        public void ToolbarCompletesSelectionAndRemovesNodesDownstreamWithTheirTabs()
+        public void ToolbarCompletesSelectionAndRemovesNodesWithTheirTabs()
         {
             using (Window w = new Window())
             {
@@ -171,9 +171,10 @@ namespace PerseusLib.Tests
                 Assert.Equal(3, w.Model.selectedNodes.Count);
                 Click(w, raw);
                 Run(() => ToolButton(w, "Remove selected nodes").PerformClick(), Press("OK"));
-                Assert.IsType<LoadNode>(w.Model.nodes.Single());
-                Assert.Empty(w.Tabs);
-                Assert.Empty(w.Model.dataRepository);
+                Assert.DoesNotContain(raw, w.Model.nodes);
+                Assert.Equal(3, w.Model.nodes.Count());
+                Assert.Single(w.Tabs);
+                Assert.Single(w.Model.dataRepository);
             }
         }
 

@@ -460,14 +460,14 @@ namespace PerseusLibS.Workflow
             }
             bool ShowsAnalysis(WorkflowNode n) => n is DataNode d && d.selectedComponent >= 1 && d.selectedComponent <= d.analysisNames.Count;
             DataNode[] analysisOwners = selected.Where(ShowsAnalysis).Cast<DataNode>().ToArray();
-            HashSet<WorkflowNode> removed = GetDownstream(selected.Where(n => !ShowsAnalysis(n))
+            HashSet<WorkflowNode> removed = new HashSet<WorkflowNode>(selected.Where(n => !ShowsAnalysis(n))
                 .Concat(analysisOwners.SelectMany(d => d.AnalysisResults(d.selectedComponent - 1))));
             analysisOwners = analysisOwners.Where(d => !removed.Contains(d)).ToArray();
             string what = selected.Length > 1 ? selected.Length + " nodes" :
                 analysisOwners.Length == 1 ? $"{analysisOwners[0].analysisNames[analysisOwners[0].selectedComponent - 1]} of {selected[0].Name}" :
                 selected[0].Name;
             int below = removed.Count(n => !selected.Contains(n));
-            if (!confirm(below == 0 ? $"Remove {what}?" : $"Remove {what} and the {below} node{(below == 1 ? "" : "s")} downstream?"))
+            if (!confirm(below == 0 ? $"Remove {what}?" : $"Remove {what} and the {below} node{(below == 1 ? "" : "s")} made from it?"))
             {
                 return;
             }
@@ -482,25 +482,6 @@ namespace PerseusLibS.Workflow
             selectedNodes.Clear();
             Changed();
             FireSelectionChange(false, 0);
-        }
-
-        /// <summary>
-        /// The nodes and all nodes reachable from them along the edges.
-        /// </summary>
-        public HashSet<WorkflowNode> GetDownstream(IEnumerable<WorkflowNode> start)
-        {
-            HashSet<WorkflowNode> result = new HashSet<WorkflowNode>();
-            Queue<WorkflowNode> queue = new Queue<WorkflowNode>(start);
-            while (queue.Count > 0)
-            {
-                WorkflowNode n = queue.Dequeue();
-                if (!result.Add(n)) continue;
-                foreach (WorkflowNode next in GetSuccessors(n))
-                {
-                    queue.Enqueue(next);
-                }
-            }
-            return result;
         }
 
         private void RemoveNode(WorkflowNode node)
