@@ -7,10 +7,10 @@ namespace PerseusLibS.Data
 {
     /// <summary>
     /// Named main columns with category, numeric, string and multi-numeric annotation rows: the
-    /// common part of document and sequence data.
+    /// common part of matrix, document and sequence data.
     /// </summary>
     [Serializable]
-    public abstract class DataWithAnnotationRows : InternalData, IDataWithAnnotationRows
+    public abstract class DataWithAnnotationRows : DataWithAnnotationColumns, IDataWithAnnotationRows
     {
         public List<string> ColumnNames { get; set; } = new List<string>();
         public List<string> ColumnDescriptions { get; set; } = new List<string>();

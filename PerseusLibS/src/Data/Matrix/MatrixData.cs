@@ -13,7 +13,7 @@ namespace PerseusLibS.Data.Matrix
     /// and annotation rows.
     /// </summary>
     [Serializable]
-    public class MatrixData : DataWithAnnotationColumns, IMatrixData
+    public class MatrixData : DataWithAnnotationRows, IMatrixData
     {
         private MatrixIndexer quality = new DoubleMatrixIndexer();
         private BoolMatrixIndexer isImputed = new BoolMatrixIndexer();
@@ -53,62 +53,7 @@ namespace PerseusLibS.Data.Matrix
         }
 
         public override int RowCount => Values.RowCount;
-        public int ColumnCount => Values.ColumnCount;
-
-        public List<string> ColumnNames { get; set; } = new List<string>();
-        public List<string> ColumnDescriptions { get; set; } = new List<string>();
-        public List<string> CategoryRowNames { get; set; } = new List<string>();
-        public List<string> CategoryRowDescriptions { get; set; } = new List<string>();
-        public List<string[][]> CategoryRows { get; set; } = new List<string[][]>();
-        public List<string> NumericRowNames { get; set; } = new List<string>();
-        public List<string> NumericRowDescriptions { get; set; } = new List<string>();
-        public List<double[]> NumericRows { get; set; } = new List<double[]>();
-        public List<string> StringRowNames { get; set; } = new List<string>();
-        public List<string[]> StringRows { get; set; } = new List<string[]>();
-        public List<string> MultiNumericRowNames { get; set; } = new List<string>();
-        public List<double[][]> MultiNumericRows { get; set; } = new List<double[][]>();
-
-        public int CategoryRowCount => CategoryRows.Count;
-        public int NumericRowCount => NumericRows.Count;
-        public int StringRowCount => StringRows.Count;
-        public int MultiNumericRowCount => MultiNumericRows.Count;
-
-        public string[][] GetCategoryRowAt(int row) => CategoryRows[row];
-        public string[] GetCategoryRowEntryAt(int row, int col) => CategoryRows[row][col];
-
-        /// <summary>
-        /// The distinct terms of a category row, sorted.
-        /// </summary>
-        public string[] GetCategoryRowValuesAt(int row) =>
-            CategoryRows[row].SelectMany(x => x).Distinct().OrderBy(x => x, StringComparer.Ordinal).ToArray();
-
-        public void AddCategoryRow(string name, string description, string[][] vals)
-        {
-            CategoryRowNames.Add(name);
-            CategoryRowDescriptions.Add(description);
-            CategoryRows.Add(vals);
-        }
-
-        public void AddNumericRow(string name, string description, double[] vals)
-        {
-            NumericRowNames.Add(name);
-            NumericRowDescriptions.Add(description);
-            NumericRows.Add(vals);
-        }
-
-        public void ClearAnnotationRows()
-        {
-            CategoryRowNames = new List<string>();
-            CategoryRowDescriptions = new List<string>();
-            CategoryRows = new List<string[][]>();
-            NumericRowNames = new List<string>();
-            NumericRowDescriptions = new List<string>();
-            NumericRows = new List<double[]>();
-            StringRowNames = new List<string>();
-            StringRows = new List<string[]>();
-            MultiNumericRowNames = new List<string>();
-            MultiNumericRows = new List<double[][]>();
-        }
+        public override int ColumnCount => Values.ColumnCount;
 
         /// <summary>
         /// Empties everything, with new list objects, so that lists read before stay as they were.
