@@ -274,8 +274,8 @@ namespace PerseusCmdLib
                 {
                     throw new Exception(string.IsNullOrEmpty(processInfo.ErrString) ? analysis.Name + " gave no result." : processInfo.ErrString);
                 }
-                // Analyses of different nodes run in parallel; this check-then-add is only as safe
-                // under concurrency as the repository implementation makes it.
+                // Analyses of different nodes run in parallel, each on its own key of the concurrent
+                // repository.
                 if (analysisRepository.ContainsKey(data))
                 {
                     analysisRepository[data].Add(result);

@@ -109,6 +109,34 @@ namespace PerseusCmdLib.Tests
         }
 
         [Fact]
+        public async Task SideBySideBranchesKeepTheirResults()
+        {
+            File.WriteAllText(Path.Combine(folder, "m.txt"), "A\tB\tC\n1\tNaN\t3\n");
+            string nodes = "", edges = "";
+            for (int i = 0; i < 3; i++)
+            {
+                nodes += $@"<ProcessingNode key=""p{i}"" Name=""Row average imputation"" DataType=""Matrix""><Parameters>
+<Parameter name=""Columns"" kind=""MultiChoiceParam"" value=""0;1;2"" /><Parameter name=""Type"" kind=""SingleChoiceParam"" value=""0"" />
+</Parameters></ProcessingNode><DataNode key=""d{i}"" Name=""d{i}"" DataType=""Matrix"" />
+<ExportNode key=""e{i}"" Name=""Generic matrix export"" DataType=""Matrix""><Parameters>
+<Parameter name=""File"" kind=""FileParam"" value=""{folder}/out{i}.txt"" /></Parameters></ExportNode>";
+                edges += $@"<Edge from=""raw"" to=""p{i}"" index=""0"" /><Edge from=""p{i}"" to=""d{i}"" index=""0"" /><Edge from=""d{i}"" to=""e{i}"" index=""0"" />";
+            }
+            string file = Path.Combine(folder, "w.xml");
+            File.WriteAllText(file, $@"<WorkflowData width=""100"" height=""100""><Nodes>
+<LoadNode key=""load"" Name=""Generic matrix upload"" DataType=""Matrix""><Parameters>
+<Parameter name=""File"" kind=""FileParam"" value=""{folder}/m.txt"" /><Parameter name=""Columns"" kind=""PerseusPasteMatrixParam"" value=""A;B;C|0;1;2||||"" />
+</Parameters></LoadNode><DataNode key=""raw"" Name=""m"" DataType=""Matrix"" />{nodes}</Nodes>
+<Edges><Edge from=""load"" to=""raw"" index=""0"" />{edges}</Edges></WorkflowData>");
+            for (int run = 0; run < 100; run++)
+            {
+                DataRepository data = new DataRepository();
+                await Helper.RunWorkflow(Helper.ReadWorkflow(file), data, new AnalysisRepository(), new PerseusConstantsPluginManager());
+                Assert.Equal(4, data.Count);
+            }
+        }
+
+        [Fact]
         public void ComputationUnitsComeInDependencyOrder()
         {
             WorkflowData workflow = Helper.ReadWorkflow(WriteWorkflow(""));

@@ -116,7 +116,7 @@ namespace PluginBase.Tests
             Assert.Equal(new double[] {5, 0}, Num("Intersection size"));
             Assert.Equal(new double[] {2, 0}, Num("Enrichment factor"));
             Assert.Equal(new[] {0.0079365, 0.0079365}, Num("P value"));
-            Assert.Equal(new[] {0.015873, 0.0079365}, Num("Benj. Hoch. FDR"));
+            Assert.Equal(new[] {0.0079365, 0.0079365}, Num("Benj. Hoch. FDR"));
         }
 
         /// <summary>

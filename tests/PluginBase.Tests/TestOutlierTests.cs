@@ -47,20 +47,25 @@ namespace PluginBase.Tests
 
         private static string[] Category(IMatrixData m, string name, int row) => m.GetCategoryColumnEntryAt(m.CategoryColumnNames.IndexOf(name), row);
 
+        /// <summary>
+        /// A nonzero S0 judges the small difference not significant; the p-value column stays plain.
+        /// </summary>
         [Theory]
-        [InlineData(0, 0.07418)]
-        [InlineData(1, 0.03709)]
-        [InlineData(2, 0.96291)]
-        public void OneSampleTTestSides(int side, double p)
+        [InlineData(0, 0, 0.07418, false)]
+        [InlineData(1, 0, 0.03709, true)]
+        [InlineData(2, 0, 0.96291, false)]
+        [InlineData(1, 1, 0.03709, false)]
+        public void OneSampleTTestSides(int side, double s0, double p, bool significant)
         {
             IMatrixData m = Matrix(new[] { "A", "B", "C" }, new double[,] { { 1, 2, 3 } });
             OneSampleTestProcessing proc = new OneSampleTestProcessing();
             Parameters param = Params(proc, m);
             param.GetParamWithSubParams<int>("Test").GetSubParameters().GetParam<int>("Side").Value = side;
+            param.GetParamWithSubParams<int>("Test").GetSubParameters().GetParam<double>("S0").Value = s0;
             Assert.Null(Run(proc, m, param));
             Assert.Equal(-Math.Log10(p), Numeric(m, "-Log t-test p-value ", 0), 4);
             Assert.Equal(2, Numeric(m, "t-test Difference ", 0), 10);
-            Assert.Equal(p < 0.05, Category(m, "t-test Significant ", 0).Length == 1);
+            Assert.Equal(significant, Category(m, "t-test Significant ", 0).Length == 1);
         }
 
         [Fact]
@@ -109,6 +114,18 @@ namespace PluginBase.Tests
             Assert.Equal(0.8, Numeric(m, "Pearson Corr.Coef.", 0), 10);
             Assert.Equal(-Math.Log10(0.2), Numeric(m, "Pearson p-value (-log10)", 0), 6);
             Assert.Empty(Category(m, "Pearson Significant", 0));
+        }
+
+        [Fact]
+        public void RegressionGivesSlopeOfDataRowOnAnnotation()
+        {
+            IMatrixData m = Matrix(new[] { "A", "B", "C", "D" }, new double[,] { { 3, 5, 7, 9 } });
+            m.AddNumericRow("Dose", "", new double[] { 1, 2, 3, 4 });
+            CorrelationTests proc = new CorrelationTests();
+            Parameters param = Params(proc, m);
+            param.GetParamWithSubParams<int>("Type of association").Value = 1;
+            Assert.Null(Run(proc, m, param));
+            Assert.Equal(2, m.NumericColumns.Single()[0], 10);
         }
 
         [Fact]

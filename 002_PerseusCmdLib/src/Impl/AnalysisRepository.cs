@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using PerseusApi.Generic;
 using PerseusCmdLib.Api;
@@ -7,7 +8,7 @@ namespace PerseusCmdLib.Impl
     /// <summary>
     /// This class implements methods to read and write analysis results.
     /// </summary>
-    public class AnalysisRepository : Dictionary<IData2, List<IAnalysisResult>>, IAnalysisRepository
+    public class AnalysisRepository : ConcurrentDictionary<IData2, List<IAnalysisResult>>, IAnalysisRepository
     {
     }
 }

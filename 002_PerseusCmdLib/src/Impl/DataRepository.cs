@@ -1,5 +1,5 @@
 using System;
-using System.Collections.Generic;
+using System.Collections.Concurrent;
 using PerseusLibS.Api;
 using PerseusLibS.Data;
 using PerseusCmdLib.Api;
@@ -8,7 +8,7 @@ namespace PerseusCmdLib.Impl
     /// <summary>
     /// This class implements methods to create, store and retrieve data objects.
     /// </summary>
-    public class DataRepository : Dictionary<Tuple<int, DataType2>, IData2>, IDataRepository
+    public class DataRepository : ConcurrentDictionary<Tuple<int, DataType2>, IData2>, IDataRepository
     {
     }
 }

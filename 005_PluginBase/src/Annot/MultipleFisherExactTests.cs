@@ -378,12 +378,14 @@ namespace PluginBase.Annot {
             // The tests are ranked over all term pairs of this one column pair, so the correction
             // counts every pair tested here, not only those kept.
             var inds = ArrayUtils.Order(pvals);
-            for (var i = 0; i < resultSize; i++) {
+            var min = 1.0;
+            for (var i = resultSize - 1; i >= 0; i--) {
                 // Benjamini-Hochberg value: the p value at rank i+1 (1-based, ascending) times the
                 // number of tests, capped at 1. Example: 20 tests, third smallest p = 0.003 gives
-                // 0.003*20/3 = 0.02. No running minimum is applied, so values need not rise with
-                // rank.
-                bh[inds[i]] = Math.Min(pvals[inds[i]]*resultSize/(1.0 + i), 1);
+                // 0.003*20/3 = 0.02. The running minimum from the largest rank down makes values
+                // rise with rank, so equal p values get equal values.
+                min = Math.Min(min, pvals[inds[i]]*resultSize/(1.0 + i));
+                bh[inds[i]] = min;
             }
 
             var list = new List<int>();

@@ -218,10 +218,10 @@ namespace PluginBase.Test {
 				for (int i = 0; i < numRows; i++) {
 					var dataRowValues = GetDataValues(i, colInds1, mdata);
 					double[] x, y;
-					// In this method the data row is the first argument and the annotation the
-					// second, which is the reverse of the order ComputeCorrelations uses.
-					CorrelationFormula.CalcIntersect(dataRowValues, numRowValues, out x, out y);
-					coefs[k][i] = type.Calculate(dataRowValues, numRowValues, x, y, false);
+					// The annotation is the first argument and the data row the second, in the
+					// order ComputeCorrelations uses.
+					CorrelationFormula.CalcIntersect(numRowValues, dataRowValues, out x, out y);
+					coefs[k][i] = type.Calculate(numRowValues, dataRowValues, x, y, false);
 				}
 			}
 			for (int k = 0; k < numGr; k++) {

@@ -332,8 +332,8 @@ namespace PluginBase.Test {
                 double[] v1 = GetValues(i, colInd1, data);
                 test.Test(v1, value, out double tStat, out _, out double pValueTwoSided, out double pValueOneSidedRight, out double pValueOneSidedLeft, out diff[i], s0, out double pValueTwoSided2, out double pValueOneSidedRight2, out double pValueOneSidedLeft2);
                 pvalue[i] = side == TestSide.BOTH ? pValueTwoSided : (side == TestSide.RIGHT ? pValueOneSidedRight : pValueOneSidedLeft);
-                // pvalue2 holds the test's second p-value set, filled for every row, but only
-                // pvalue feeds the significance and the output.
+                // pvalue2 holds the S0-modified p-values: they give the significance and the
+                // q-values, while the output column reports the plain pvalue.
                 pvalue2[i] = side == TestSide.BOTH ? pValueTwoSided2 : (side == TestSide.RIGHT ? pValueOneSidedRight2 : pValueOneSidedLeft2);
             }
             double[] qvals = null;
@@ -343,10 +343,10 @@ namespace PluginBase.Test {
                     // Significance is computed on the raw p-values before any -log10 transform
                     // below. Moving this step after the transform would put the threshold on the
                     // wrong scale.
-                    sig = PerseusPluginUtils.CalcPvalueSignificance(pvalue, threshold);
+                    sig = PerseusPluginUtils.CalcPvalueSignificance(pvalue2, threshold);
                     break;
                 case TestTruncation.BH:
-                    sig = PerseusPluginUtils.CalcBenjaminiHochbergFdr(pvalue, threshold, out qvals);
+                    sig = PerseusPluginUtils.CalcBenjaminiHochbergFdr(pvalue2, threshold, out qvals);
                     break;
                 case TestTruncation.PERM:
                     throw new Exception("Permutation based FDR is not implemented.");
