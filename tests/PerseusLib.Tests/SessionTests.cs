@@ -196,6 +196,23 @@ namespace PerseusLib.Tests
             }
         }
 
+        [Fact]
+        public void ImportRedrawsTheGraph()
+        {
+            using (Window w = new Window())
+            {
+                string file = Path.Combine(folder, "m.txt");
+                File.WriteAllText(file, "A\tB\n1\t2\n");
+                w.Load(file);
+                w.Model.WorkflowExport(file + ".xml");
+                Application.DoEvents();
+                WorkflowNode[] drawn = null;
+                ((Control)w.Main.workflowPanelControl).Paint += (s, e) => drawn = w.Model.nodes.ToArray();
+                typeof(PerseusMainForm).GetMethod("WorkflowImport", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(w.Form, new object[] { file + ".xml" });
+                w.WaitFor(() => drawn != null && drawn.OfType<DataNode>().Single().IsDisabled);
+            }
+        }
+
         [Theory]
         // no Type row: the groups are guessed from the names
         [InlineData("Name\tX\tY\na\t1\t2\n", null, "Name;X;Y|1;2|||0|", "X Y T: Name", "1 2 a")]

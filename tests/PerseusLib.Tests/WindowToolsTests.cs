@@ -237,6 +237,10 @@ namespace PerseusLib.Tests
                 Assert.Equal("raw data", w.Model.dataRepository.Values.Single().AltName);
                 Assert.Equal(Color.Red.ToArgb(), tab.BackColor.ToArgb());
                 Assert.Equal(Color.Red.ToArgb(), raw.FillColor.ToColor().ToArgb());
+                w.Main.useAlternativeNamesButton.PerformClick();
+                Assert.Equal("m", tab.Text);
+                w.Main.useAlternativeNamesButton.PerformClick();
+                Assert.Equal("raw data", tab.Text);
             }
         }
 

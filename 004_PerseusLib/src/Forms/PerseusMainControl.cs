@@ -496,6 +496,12 @@ namespace PerseusLib.Forms
 
         private void UseAlternativeNamesButton_OnClick(object sender, EventArgs e)
         {
+            foreach (DataNode node in WorkflowModel.nodes.OfType<DataNode>())
+            {
+                TabPage tp = GetTabPage(node.DataType, node.id);
+                if (tp != null) tp.Text = node.GetDisplayName(UseAlternativeNames);
+            }
+            InvalidateWorkflowDisplay();
         }
 
         /// <summary>

@@ -692,6 +692,7 @@ namespace PerseusLib.Forms
             // Re-layout runs after the data is set and the data nodes are disabled, so the view
             // reflects both changes.
             mainControl.WorkflowModel.Relayout();
+            ((IScrollableControl)mainControl.workflowPanelControl).InvalidateOverview();
         }
 
         private void WorkflowExportMenuItem_OnClick(object sender, EventArgs e)
