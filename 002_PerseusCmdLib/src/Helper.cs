@@ -32,7 +32,9 @@ namespace PerseusCmdLib
             {
                 Serial = DataInfo.serial,
 
-                DataInfos = dataRepository.Select(kv =>
+                // By id, the order in which the data were made, as the concurrent repository
+                // keeps no order.
+                DataInfos = dataRepository.OrderBy(kv => kv.Key.Item1).Select(kv =>
                 {
                     var val = kv.Value;
                     List<IAnalysisResult> res;
