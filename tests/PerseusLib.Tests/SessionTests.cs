@@ -236,10 +236,11 @@ namespace PerseusLib.Tests
                     if (dropped != null) panel.Drop(file);
                     PerseusPasteMatrixControl control = Window.FindAll<PerseusPasteMatrixControl>(panel).Single();
                     Assert.Equal(columns, string.Join("|", control.Value));
+                    form.AcceptButton.PerformClick();
                 };
                 drop.Start();
                 Clipboard.SetText(clipboard);
-                w.WithOk(() => w.Main.Paste());
+                w.Main.Paste();
                 Assert.Equal("Pasted matrix", w.Model.nodes.OfType<DataNode>().Single().Name);
                 ITableModel t = Window.FindAll<TableView>(w.Tabs.Single()).Single().TableModel;
                 Assert.Equal(header, string.Join(" ", Enumerable.Range(0, t.ColumnCount).Select(t.GetColumnName)));
