@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BaseLib.Num;
-using BaseLib.Util;
 using BaseLibS.Num;
 using BaseLibS.Graph;
 using BaseLibS.Table;

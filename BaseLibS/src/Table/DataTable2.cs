@@ -7,31 +7,22 @@ namespace BaseLibS.Table
     /// An in-memory table of named, typed columns and rows of objects.
     /// </summary>
     [Serializable]
-    public class DataTable2
+    public class DataTable2 : TableModelImpl
     {
-        private readonly List<(string name, int width, ColumnType type, string description)> columns =
-            new List<(string, int, ColumnType, string)>();
         private readonly List<DataRow2> rows = new List<DataRow2>();
 
-        public DataTable2(string name, string description)
+        public DataTable2(string name, string description) : base(name, description)
         {
-            Name = name;
-            Description = description;
         }
 
-        public string Name { get; }
-        public string Description { get; }
-        public int RowCount => rows.Count;
+        public override int RowCount => rows.Count;
 
-        public void AddColumn(string name, int width, ColumnType type, string description) =>
-            columns.Add((name, width, type, description));
-
-        public int GetColumnIndex(string name) => columns.FindIndex(c => c.name == name);
+        public override object GetEntry(int row, int col) => rows[row].ItemArray[col];
 
         /// <summary>
         /// An empty row of this table's columns; it joins the table with <see cref="AddRow"/>.
         /// </summary>
-        public DataRow2 NewRow() => new DataRow2(this, new object[columns.Count]);
+        public DataRow2 NewRow() => new DataRow2(this, new object[ColumnCount]);
 
         public void AddRow(DataRow2 row) => rows.Add(row);
 
@@ -41,19 +32,29 @@ namespace BaseLibS.Table
     [Serializable]
     public class DataRow2
     {
-        private readonly DataTable2 table;
-        private readonly object[] items;
+        private readonly TableModelImpl table;
 
-        internal DataRow2(DataTable2 table, object[] items)
+        internal DataRow2(TableModelImpl table, object[] items)
         {
             this.table = table;
-            this.items = items;
+            ItemArray = items;
+        }
+
+        /// <summary>
+        /// The cells in column order.
+        /// </summary>
+        public object[] ItemArray { get; }
+
+        public object this[int column]
+        {
+            get => ItemArray[column];
+            set => ItemArray[column] = value;
         }
 
         public object this[string column]
         {
-            get => items[table.GetColumnIndex(column)];
-            set => items[table.GetColumnIndex(column)] = value;
+            get => ItemArray[table.GetColumnIndex(column)];
+            set => ItemArray[table.GetColumnIndex(column)] = value;
         }
     }
 }

@@ -46,7 +46,7 @@ namespace BaseLibS.Table
         public int GetColumnIndex(string name) => columns.FindIndex(c => c.name == name);
         public abstract object GetEntry(int row, int col);
 
-        public void AddColumn(string name, int width, ColumnType type, string description)
+        public void AddColumn(string name, int width, ColumnType type, string description = "")
         {
             columns.Add(new Column { name = name, width = width, type = type, description = description });
         }

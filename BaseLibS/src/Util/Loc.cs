@@ -24,5 +24,7 @@ namespace BaseLibS.Util
 
         public static string DoYouReallyWantToDiscardPerseusSessionLoadSession =>
             "Do you want to save the current session before loading another one?";
+
+        public static string PleaseSelectSomeRows => "Please select some rows.";
     }
 }
