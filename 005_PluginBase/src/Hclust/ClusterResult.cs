@@ -30,6 +30,11 @@ namespace PluginBase.Hclust
         }
 
         /// <summary>
+        /// The merges of the tree; null without a tree.
+        /// </summary>
+        internal HierarchicalClusterNode[] Nodes => nodes;
+
+        /// <summary>
         /// The view position of each item; null without a tree.
         /// </summary>
         public int[] ItemOrder { get; }

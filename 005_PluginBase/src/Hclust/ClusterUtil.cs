@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using BaseLibS.Num.Matrix;
 using PerseusApi.Matrix;
 
@@ -36,6 +38,24 @@ namespace PluginBase.Hclust
                 col[i] = (float)(ind < mdata.ColumnCount ? mdata.Values.Get(i, ind) : mdata.NumericColumns[ind - mdata.ColumnCount][i]);
             }
             return col;
+        }
+
+        /// <summary>
+        /// The main columns that the items of a column tree (positions in <paramref name="cols"/>)
+        /// stand for; numeric columns are left out.
+        /// </summary>
+        public static int[] ToMainColumns(int[] cols, IEnumerable<int> positions, int columnCount)
+        {
+            return positions.Select(p => cols[p]).Where(c => c < columnCount).ToArray();
+        }
+
+        /// <summary>
+        /// The main columns of a column tree in tree order, then the other main columns in their order.
+        /// </summary>
+        public static int[] GetColumnOrder(int[] cols, int[] itemOrderInv, int columnCount)
+        {
+            int[] tree = ToMainColumns(cols, itemOrderInv, columnCount);
+            return tree.Concat(Enumerable.Range(0, columnCount).Except(tree)).ToArray();
         }
     }
 }

@@ -125,7 +125,7 @@ namespace PluginBase.Hclust
             }
             if (ColumnClustering.ItemOrderInv != null)
             {
-                newMatrixData.ExtractColumns(ColumnClustering.ItemOrderInv);
+                newMatrixData.ExtractColumns(ClusterUtil.GetColumnOrder(clusterColInds, ColumnClustering.ItemOrderInv, newMatrixData.ColumnCount));
             }
             createNewMatrix(newMatrixData);
         }
@@ -139,14 +139,14 @@ namespace PluginBase.Hclust
                 return;
             }
             var clusterRow = new string[newMatrixData.ColumnCount][];
-            // Sized by the main column count only, so cluster indices must refer to main columns.
+            // Sized by the main column count only; tree positions are mapped to main columns.
             for (int i = 0; i < clusterRow.Length; i++)
             {
                 clusterRow[i] = new string[0];
             }
             foreach (var id in ColumnClustering.ClusterIds)
             {
-                var inds = ColumnClustering.DataIndicesFromCluster(id);
+                var inds = ClusterUtil.ToMainColumns(clusterColInds, ColumnClustering.DataIndicesFromCluster(id), clusterRow.Length);
                 foreach (var ind in inds)
                 {
                     clusterRow[ind] = new[] { "Cluster " + id };
@@ -161,7 +161,7 @@ namespace PluginBase.Hclust
             }
             if (ColumnClustering.ItemOrderInv != null)
             {
-                newMatrixData.ExtractColumns(ColumnClustering.ItemOrderInv);
+                newMatrixData.ExtractColumns(ClusterUtil.GetColumnOrder(clusterColInds, ColumnClustering.ItemOrderInv, newMatrixData.ColumnCount));
             }
             createNewMatrix(newMatrixData);
         }

@@ -126,7 +126,7 @@ namespace PluginBase.Hclust
             }
             if (ColumnClustering.ItemOrderInv != null)
             {
-                newMatrixData.ExtractColumns(ColumnClustering.ItemOrderInv);
+                newMatrixData.ExtractColumns(ClusterUtil.GetColumnOrder(clusterColInds, ColumnClustering.ItemOrderInv, newMatrixData.ColumnCount));
             }
             createNewMatrix(newMatrixData);
         }
@@ -146,7 +146,7 @@ namespace PluginBase.Hclust
             }
             foreach (var id in ColumnClustering.ClusterIds)
             {
-                var inds = ColumnClustering.DataIndicesFromCluster(id);
+                var inds = ClusterUtil.ToMainColumns(clusterColInds, ColumnClustering.DataIndicesFromCluster(id), clusterRow.Length);
                 foreach (var ind in inds)
                 {
                     // As with rows, the bare id is written with no prefix.
@@ -162,7 +162,7 @@ namespace PluginBase.Hclust
             }
             if (ColumnClustering.ItemOrderInv != null)
             {
-                newMatrixData.ExtractColumns(ColumnClustering.ItemOrderInv);
+                newMatrixData.ExtractColumns(ClusterUtil.GetColumnOrder(clusterColInds, ColumnClustering.ItemOrderInv, newMatrixData.ColumnCount));
             }
             createNewMatrix(newMatrixData);
         }

@@ -25,7 +25,7 @@ namespace PluginBase.Histo {
 		private int[][,] fillings;
 		private int[][] selectedFillings;
 		private int maxCount;
-		private int columnCount;
+		private int columnCount = 1;
 
 		public HistogramControl HistogramControl { private get; set; }
 		public int PlotWidth { get; set; } = 300;
@@ -36,7 +36,10 @@ namespace PluginBase.Histo {
 			set => columnCount = Math.Max(1, value);
 		}
 
-		public int RowCount => (result.HistCount + ColumnCount - 1) / ColumnCount;
+		/// <summary>
+		/// The rows of the grid; none before <see cref="Init"/>.
+		/// </summary>
+		public int RowCount => result == null ? 0 : (result.HistCount + ColumnCount - 1) / ColumnCount;
 
 		public int[] Selection {
 			set {
