@@ -26,10 +26,10 @@ namespace PluginBase.Hclust
             heatMap = new ClusterHeatMap(result) { ShowStatus = s => UpdateStatusLabel?.Invoke(s) };
             heatMapControl = new SimpleScrollableControl { Dock = DockStyle.Fill, Client = heatMap };
             thresholdBox = new ToolStripTextBox { Text = GetDefaultThreshold().ToString("G4", CultureInfo.InvariantCulture) };
-            cutRowsButton = new ToolStripButton("Cut row tree") { Enabled = result.RowClustering.ItemOrder != null };
-            cutColumnsButton = new ToolStripButton("Cut column tree") { Enabled = result.ColumnClustering.ItemOrder != null };
-            exportRowsButton = new ToolStripButton("Export row clusters");
-            exportColumnsButton = new ToolStripButton("Export column clusters");
+            cutRowsButton = new ToolStripButton("Cut rows") { Enabled = result.RowClustering.ItemOrder != null };
+            cutColumnsButton = new ToolStripButton("Cut columns") { Enabled = result.ColumnClustering.ItemOrder != null };
+            exportRowsButton = new ToolStripButton("Export rows");
+            exportColumnsButton = new ToolStripButton("Export columns");
             cutRowsButton.Click += (sender, e) => Cut(result.RowClustering, true);
             cutColumnsButton.Click += (sender, e) => Cut(result.ColumnClustering, false);
             exportRowsButton.Click += (sender, e) => result.ExportRowClusters(newMatrix);

@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
 using BaseLib.Forms.Base;
+using BaseLibS.Graph;
 using BaseLibS.Table;
 
 namespace BaseLib.Forms.Table
@@ -306,7 +307,11 @@ namespace BaseLib.Forms.Table
                         int w = columnX[c + 1] - columnX[c];
                         object value = model.GetEntry(order[r], c);
                         cellFormat.Alignment = IsNumber(value) ? StringAlignment.Far : StringAlignment.Near;
-                        g.DrawString(FormatValue(value), Font, sel ? selectedTextBrush : textBrush, new RectangleF(x + 2, y, w - 4, rowHeight), cellFormat);
+                        if (value is Color2 color)
+                        {
+                            using (Brush b = new SolidBrush(Color.FromArgb(color.ToArgb()))) g.FillRectangle(b, x + 2, y + 2, w - 5, rowHeight - 5);
+                        }
+                        else g.DrawString(FormatValue(value), Font, sel ? selectedTextBrush : textBrush, new RectangleF(x + 2, y, w - 4, rowHeight), cellFormat);
                         g.DrawLine(gridPen, x + w - 1, y, x + w - 1, y + rowHeight - 1);
                     }
                     g.DrawLine(gridPen, RowHeaderWidth, y + rowHeight - 1, view.Width, y + rowHeight - 1);
