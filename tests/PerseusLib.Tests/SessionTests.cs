@@ -218,11 +218,12 @@ namespace PerseusLib.Tests
                     drop.Stop();
                     if (dropped != null) panel.Drop(file);
                     PerseusPasteMatrixControl control = Window.FindAll<PerseusPasteMatrixControl>(panel).Single();
+                    form.AcceptButton.PerformClick();
                     Assert.Equal(columns, string.Join("|", control.Value));
                 };
                 drop.Start();
                 Clipboard.SetText(clipboard);
-                w.WithOk(() => w.Main.Paste());
+                w.Main.Paste();
                 Assert.Equal("Pasted matrix", w.Model.nodes.OfType<DataNode>().Single().Name);
                 ITableModel t = Window.FindAll<TableView>(w.Tabs.Single()).Single().TableModel;
                 Assert.Equal(header, string.Join(" ", Enumerable.Range(0, t.ColumnCount).Select(t.GetColumnName)));
