@@ -34,7 +34,7 @@ namespace PluginBase.Hclust
             cutColumnsButton.Click += (sender, e) => Cut(result.ColumnClustering, false);
             exportRowsButton.Click += (sender, e) => result.ExportRowClusters(newMatrix);
             exportColumnsButton.Click += (sender, e) => result.ExportColumnClusters(newMatrix);
-            ToolStrip toolStrip = new ToolStrip { Dock = DockStyle.Top, GripStyle = ToolStripGripStyle.Hidden };
+            ToolStrip toolStrip = new ToolStrip { Dock = DockStyle.Top, GripStyle = ToolStripGripStyle.Hidden, LayoutStyle = ToolStripLayoutStyle.Flow };
             toolStrip.Items.AddRange(new ToolStripItem[]
             {
                 new ToolStripLabel("Threshold"), thresholdBox, cutRowsButton, cutColumnsButton, new ToolStripSeparator(),
