@@ -235,7 +235,6 @@ namespace PerseusLib.Tests
                     drop.Stop();
                     if (dropped != null) panel.Drop(file);
                     PerseusPasteMatrixControl control = Window.FindAll<PerseusPasteMatrixControl>(panel).Single();
-                    form.AcceptButton.PerformClick();
                     Assert.Equal(columns, string.Join("|", control.Value));
                     form.AcceptButton.PerformClick();
                 };
