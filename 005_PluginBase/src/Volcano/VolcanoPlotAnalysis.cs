@@ -203,7 +203,7 @@ namespace PluginBase.Volcano{
                 var vals2 = GetValues(row, colInds2, mdata);
                 test.Test(vals1, vals2, out _, out _, out _, out var statistic, out var pg, out var pl, out var pr, out var diff, s0, out var pv, out var pvl, out var pvr);
                 switch (side){
-                    // For Less the right-tail values are stored and for Greater the left-tail
+                    // For Less the left-tail values are stored and for Greater the right-tail
                     // values. The plain p-values for the plot use pg, pr and pl, while the FDR
                     // uses pv, pvr and pvl.
                     case TestSide.Both:
@@ -211,12 +211,12 @@ namespace PluginBase.Volcano{
                         s0Data.pvalsS0[row] = pv;
                         break;
                     case TestSide.Less:
-                        pvals[row] = pr;
-                        s0Data.pvalsS0[row] = pvr;
-                        break;
-                    default:
                         pvals[row] = pl;
                         s0Data.pvalsS0[row] = pvl;
+                        break;
+                    default:
+                        pvals[row] = pr;
+                        s0Data.pvalsS0[row] = pvr;
                         break;
                 }
                 s0Data.statS0[row] = statistic;
@@ -396,8 +396,8 @@ namespace PluginBase.Volcano{
                     double p;
                     switch (side){
                         case TestSide.Both:
-                            // The one-sided mapping here (Less uses pvl, otherwise pvr) is not the
-                            // one CalcPvals uses for the observed values (Less uses pvr).
+                            // The one-sided mapping here (Less uses pvl, otherwise pvr) is the one
+                            // CalcPvals uses for the observed values.
                             p = pv2;
                             break;
                         case TestSide.Less:

@@ -9,7 +9,7 @@ namespace BaseLibS.Calc
     /// + - * / ^ (power, right-associative), unary minus and parentheses.
     /// </summary>
     [Serializable]
-    public class Function
+    public partial class Function
     {
         private readonly Node root;
         private readonly int variableCount;

@@ -15,6 +15,19 @@ namespace Utils.Num.Corr
         public abstract string Name { get; }
 
         /// <summary>
+        /// The formulas offered for choice, their names in the same order, and the index of Pearson.
+        /// </summary>
+        public static readonly CorrelationFormula[] allTypes =
+        {
+            new PearsonCorrelation(), new PearsonPval(), new SpearmanCorrelation(), new SpearmanPval(),
+            new AbsencePresenceEnrichment(), new AbsencePresencePval(), new LinearRegressionFormula()
+        };
+
+        public static readonly string[] allNames = allTypes.Select(t => t.Name).ToArray();
+
+        public const int pearsonCorrInd = 0;
+
+        /// <summary>
         /// The measure for the full vectors <paramref name="x"/>, <paramref name="y"/> and their
         /// valid pairs <paramref name="xIsect"/>, <paramref name="yIsect"/>. None of the formulas
         /// here depends on <paramref name="flag"/>.
