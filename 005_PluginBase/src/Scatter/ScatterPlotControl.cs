@@ -276,7 +276,7 @@ namespace PluginBase.Scatter {
 			this.scatterPlotView.Name = "scatterPlotView";
 			this.scatterPlotView.ScatterPlotControl = null;
 			this.scatterPlotView.Selection = new int[0];
-			this.scatterPlotView.SelectionColor = ((BaseLibS.Graph.Color2)(resources.GetObject("scatterPlotView.SelectionColor")));
+			this.scatterPlotView.SelectionColor = BaseLibS.Graph.Color2.DarkOrange;
 			this.scatterPlotView.Size = new System.Drawing.Size(401, 463);
 			this.scatterPlotView.TabIndex = 0;
 			this.scatterPlotView.XLabel = "x";

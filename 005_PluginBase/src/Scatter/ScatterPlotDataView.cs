@@ -142,7 +142,7 @@ namespace PluginBase.Scatter {
         /// Multi-valued columns are returned unchanged whatever the axis mode. Ranked modes replace
         /// values with their ranks, and the descending mode reverses that order.
         /// </summary>
-        private static Util.ScatterPlotValues Rank(Util.ScatterPlotValues x, AxisMode rank) {
+        private static Utils.Util.ScatterPlotValues Rank(Utils.Util.ScatterPlotValues x, AxisMode rank) {
             if (x.IsMulti) return x;
             if (rank == AxisMode.Linear) return x;
             if (rank == AxisMode.Logarithmic) return x.Log();

@@ -8,7 +8,6 @@ using BaseLibS.Util;
 using PerseusApi.Generic;
 using PerseusApi.Matrix;
 using PerseusPluginLib.Utils;
-using PluginBase.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;

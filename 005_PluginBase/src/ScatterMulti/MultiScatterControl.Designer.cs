@@ -527,7 +527,7 @@ namespace PluginBase.ScatterMulti
             this.scatterPlot1.Margin = new System.Windows.Forms.Padding(0);
             this.scatterPlot1.Name = "scatterPlot1";
             this.scatterPlot1.Selection = new int[0];
-            this.scatterPlot1.SelectionColor = ((BaseLibS.Graph.Color2)(resources.GetObject("scatterPlot1.SelectionColor")));
+            this.scatterPlot1.SelectionColor = BaseLibS.Graph.Color2.DarkOrange;
             this.scatterPlot1.Size = new System.Drawing.Size(257, 197);
             this.scatterPlot1.TabIndex = 0;
             this.scatterPlot1.XLabel = "x";

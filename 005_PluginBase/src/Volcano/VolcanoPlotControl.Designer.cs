@@ -385,7 +385,7 @@ namespace PluginBase.Volcano {
             this.scatterPlot.Margin = new System.Windows.Forms.Padding(0);
             this.scatterPlot.Name = "scatterPlot";
             this.scatterPlot.Selection = new int[0];
-            this.scatterPlot.SelectionColor = ((BaseLibS.Graph.Color2)(a.GetObject("scatterPlot.SelectionColor")));
+            this.scatterPlot.SelectionColor = BaseLibS.Graph.Color2.DarkOrange;
             this.scatterPlot.Size = new System.Drawing.Size(397, 391);
             this.scatterPlot.TabIndex = 1;
             this.scatterPlot.XLabel = "x";

@@ -60,9 +60,9 @@ namespace PluginBase.Volcano {
             // handler.
             scatterPlot.mainView.SelectionChanged += PlotDataSelectionChanged;
             scatterPlot.XLabel = "Difference (" + firstGroup + " - " + secondGroup + ")";
-            scatterPlot.XValues = new Util.ScatterPlotValues(result.diffs);
+            scatterPlot.XValues = new Utils.Util.ScatterPlotValues(result.diffs);
             scatterPlot.YLabel = "-Log p";
-            scatterPlot.YValues = new Util.ScatterPlotValues(result.lgPvals);
+            scatterPlot.YValues = new Utils.Util.ScatterPlotValues(result.lgPvals);
             fdrTextBox.Text = "" + result.fdr;
             s0TextBox.Text = "" + result.s0;
             // Plot data is initialised before the property and polygon callbacks are attached, and

@@ -95,7 +95,7 @@ namespace PluginBase.Volcano {
         public string Heading => "Volcano plot";
 
         public object CreateUiElement(Action<string> updateStatusLabel, Action<IData> newMatrix) {
-            return null; // TEMP: the view comes with ScatterPlotView2
+            return new VolcanoPlotControl(this, newMatrix, group1, group2);
         }
 
         /// <summary>

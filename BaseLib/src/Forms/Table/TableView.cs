@@ -16,7 +16,7 @@ namespace BaseLib.Forms.Table
     /// sorts by it (ascending, descending, then back to model order); missing values (empty, NaN)
     /// stay at the end. Selection is kept and reported by model row, whatever the sorting.
     /// </summary>
-    public class TableView : UserControl
+    public partial class TableView : UserControl
     {
         private readonly ScrollState scrollState;
         private readonly ToolTip toolTip = new ToolTip();

@@ -1,0 +1,20 @@
+using BaseLibS.Graph;
+
+namespace PluginBase.Scatter
+{
+    /// <summary>
+    /// The host of a <see cref="ScatterPlotView"/>: its label options, and what to do when an axis
+    /// mode changes or a data layer is added or removed.
+    /// </summary>
+    public interface IScatterPlotParent
+    {
+        bool CutLabels { get; }
+        bool ShowSelectedLabels { get; }
+        float FontSize1 { get; }
+        FontStyle2 FontStyle1 { get; }
+        void ProvideXData();
+        void ProvideYData();
+        void AddDataLayerButton();
+        void RemoveDataLayerButton();
+    }
+}
