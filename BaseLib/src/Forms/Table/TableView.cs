@@ -306,7 +306,8 @@ namespace BaseLib.Forms.Table
                         int w = columnX[c + 1] - columnX[c];
                         object value = model.GetEntry(order[r], c);
                         cellFormat.Alignment = IsNumber(value) ? StringAlignment.Far : StringAlignment.Near;
-                        g.DrawString(FormatValue(value), Font, sel ? selectedTextBrush : textBrush, new RectangleF(x + 2, y, w - 4, rowHeight), cellFormat);
+                        if (!PaintCell(g, c, value, sel, x, y, w, rowHeight))
+                            g.DrawString(FormatValue(value), Font, sel ? selectedTextBrush : textBrush, new RectangleF(x + 2, y, w - 4, rowHeight), cellFormat);
                         g.DrawLine(gridPen, x + w - 1, y, x + w - 1, y + rowHeight - 1);
                     }
                     g.DrawLine(gridPen, RowHeaderWidth, y + rowHeight - 1, view.Width, y + rowHeight - 1);
