@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using BaseLib.Forms;
 using BaseLib.Forms.Base;
@@ -223,7 +224,7 @@ namespace PluginBase.ScatterMulti
 			// A point's label shows only when its cell holds exactly "+". Any other string hides
 			// the label, and a null cell throws here.
 			var showLabel = ((string)result.pointsTable.GetEntry(index, result.showLabelIndex)).Equals("+");
-			return new SymbolProperties(color, SymbolType.FilledCircle, 1, showLabel);
+			return new SymbolProperties(color, (int)result.pointsTable.GetEntry(index, result.sizeIndex), SymbolType.FilledCircle, showLabel);
 		}
 
 		private void PointsTableViewOnSelectionChanged(object sender, EventArgs e)
@@ -364,8 +365,8 @@ namespace PluginBase.ScatterMulti
 			              		ForeColor = Color2.Black,
 			              		Text = col ? result.GetColName(i) : result.GetRowName(i),
 			              		Positioning = col
-			              		              	? Axis.AxisPositioning.Bottom
-			              		              	: Axis.AxisPositioning.Left,
+			              		              	? BaseLibS.Graph.Axis.AxisPositioning.Bottom
+			              		              	: BaseLibS.Graph.Axis.AxisPositioning.Left,
 			              		Reverse = !col
 			              	};
 			return numAxis;

@@ -62,27 +62,5 @@ namespace BaseLib.Forms.Scroll
             g.ResetTransform();
             g.ResetClip();
         }
-
-        private MouseEventArgs ToContent(MouseEventArgs e) =>
-            new MouseEventArgs(e.Button, e.Clicks, e.X - RowHeaderWidth + scrollState.X, e.Y - ColumnHeaderHeight + scrollState.Y, e.Delta);
-
-        protected override void OnMouseDown(MouseEventArgs e)
-        {
-            base.OnMouseDown(e);
-            Focus();
-            client?.OnMouseDownMainView(ToContent(e));
-        }
-
-        protected override void OnMouseMove(MouseEventArgs e)
-        {
-            base.OnMouseMove(e);
-            client?.OnMouseMoveMainView(ToContent(e));
-        }
-
-        protected override void OnMouseUp(MouseEventArgs e)
-        {
-            base.OnMouseUp(e);
-            client?.OnMouseUpMainView(ToContent(e));
-        }
     }
 }

@@ -1,5 +1,4 @@
 using System.Drawing;
-using System.Windows.Forms;
 
 namespace BaseLib.Forms.Scroll
 {
@@ -28,9 +27,5 @@ namespace BaseLib.Forms.Scroll
         /// Draws the column footer of the given height under the content columns x to x + width.
         /// </summary>
         void OnPaintColumnFooterView(Graphics g, int x, int width, int height);
-
-        void OnMouseDownMainView(MouseEventArgs e);
-        void OnMouseMoveMainView(MouseEventArgs e);
-        void OnMouseUpMainView(MouseEventArgs e);
     }
 }

@@ -1,4 +1,6 @@
-namespace BaseLibS.Graph.Axis
+using BaseLibS.Graph.Axis;
+
+namespace BaseLibS.Graph
 {
     /// <summary>
     /// A numeric axis: the whole range of the data (TotalMin to TotalMax), the part shown
