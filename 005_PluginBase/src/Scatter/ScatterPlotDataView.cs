@@ -284,9 +284,7 @@ namespace PluginBase.Scatter {
                         // matches at least one point.
                         if (counts[j] < 1) continue;
                         var r = t.NewRow();
-                        // Row category annotations can outnumber the category column names; any
-                        // extra ones are labelled "Name".
-                        r["Type"] = i < Result.mdata.CategoryColumnNames.Count ? Result.mdata.CategoryColumnNames[i] : "Name";
+                        r["Type"] = Result.mdata.CategoryRowNames[i];
                         r["Name"] = names[j];
                         r["Size"] = counts[j];
                         t.AddRow(r);
@@ -327,7 +325,7 @@ namespace PluginBase.Scatter {
                 var r = rows[0];
                 var categoryName = (string)t.GetEntry(r, t.GetColumnIndex("Type"));
                 var value = (string)t.GetEntry(r, t.GetColumnIndex("Name"));
-                return PerseusPluginUtils.GetIndicesOf(Result.mdata, categoryName, value);
+                return GetIndicesOf(categoryName, new[] { value });
             }
             var allValueSets = new Dictionary<string, HashSet<string>>();
             foreach (var r in rows) {
@@ -338,12 +336,22 @@ namespace PluginBase.Scatter {
             }
             var indexHashSet = new HashSet<int>();
             foreach (var categoryName in allValueSets.Keys) {
-                var i = PerseusPluginUtils.GetIndicesOf(Result.mdata, categoryName, allValueSets[categoryName]);
+                var i = GetIndicesOf(categoryName, allValueSets[categoryName]);
                 foreach (var index in i) indexHashSet.Add(index);
             }
             int[] a = indexHashSet.ToArray();
             Array.Sort(a);
             return a;
+        }
+
+        /// <summary>
+        /// The points whose entry in the category holds one of the values: matrix rows by category
+        /// column, or in row mode matrix columns by category row.
+        /// </summary>
+        private int[] GetIndicesOf(string categoryName, ICollection<string> values) {
+            if (!Result.rows) return PerseusPluginUtils.GetIndicesOf(Result.mdata, categoryName, values);
+            var c = Result.mdata.GetCategoryRowAt(Result.mdata.CategoryRowNames.IndexOf(categoryName));
+            return Enumerable.Range(0, c.Length).Where(j => c[j].Any(values.Contains)).ToArray();
         }
 
         /// <summary>
@@ -379,10 +387,10 @@ namespace PluginBase.Scatter {
             // When several category columns are selected, later columns overwrite the group
             // numbers written by earlier ones for the same point.
             foreach (string key in map.Keys) {
-                int i = PerseusPluginUtils.GetIndexOf(data, key);
+                int i = Result.rows ? data.CategoryRowNames.IndexOf(key) : PerseusPluginUtils.GetIndexOf(data, key);
                 Dictionary<string, int> d = map[key];
-                for (int j = 0; j < data.RowCount; j++) {
-                    string[] categoryEntry = data.GetCategoryColumnEntryAt(i, j);
+                for (int j = 0; j < n; j++) {
+                    string[] categoryEntry = Result.rows ? data.GetCategoryRowEntryAt(i, j) : data.GetCategoryColumnEntryAt(i, j);
                     foreach (string s in categoryEntry) {
                         // Only the first matching value of a multi-valued category cell counts, so
                         // a point that belongs to two selected categories gets the group of
@@ -528,20 +536,22 @@ namespace PluginBase.Scatter {
             // The matrix is cloned so that adding the column or removing rows never changes the
             // data the plot is showing.
             var data = (IMatrixData)Result.mdata.Clone();
-            var c = new string[data.RowCount][];
+            var c = new string[Result.pointsTable.RowCount][];
             for (var i = 0; i < c.Length; i++) c[i] = new string[0];
             // Selected rows are marked "+" and every other row gets an empty category array rather
             // than null.
             for (var i = 0; i < c.Length; i++) if (ScatterPlot.IsSelected(i)) c[i] = new[] { "+" };
-            data.AddCategoryColumn("Selection", "This column indicates which data points were selcted in the scatter plot.", c);
+            if (Result.rows) data.AddCategoryRow("Selection", "This column indicates which data points were selcted in the scatter plot.", c);
+            else data.AddCategoryColumn("Selection", "This column indicates which data points were selcted in the scatter plot.", c);
             scatterPlotControl.createNewMatrix(data);
         }
 
         private void ExportSelectionReduceButton_OnClick(object sender, EventArgs e) {
             var data = (IMatrixData)Result.mdata.Clone();
             var a = new List<int>();
-            for (var i = 0; i < data.RowCount; i++) if (ScatterPlot.IsSelected(i)) a.Add(i);
-            data.ExtractRows(a.ToArray());
+            for (var i = 0; i < Result.pointsTable.RowCount; i++) if (ScatterPlot.IsSelected(i)) a.Add(i);
+            if (Result.rows) data.ExtractColumns(a.ToArray());
+            else data.ExtractRows(a.ToArray());
             scatterPlotControl.createNewMatrix(data);
         }
 
@@ -559,13 +569,14 @@ namespace PluginBase.Scatter {
             if (values2.IsMulti) return;
             IList<double> d1 = values1.SingleValues;
             IList<double> d2 = values2.SingleValues;
-            for (var n = 0; n < data.RowCount; n++) {
+            for (var n = 0; n < d1.Count; n++) {
                 // Keeps only rows where both the X value and the Y value are finite, which are the
                 // points that can actually be plotted against each other.
                 if (double.IsNaN(d1[n]) || double.IsInfinity(d1[n]) || double.IsNaN(d2[n]) || double.IsInfinity(d2[n])) continue;
                 a.Add(n);
             }
-            data.ExtractRows(a.ToArray());
+            if (Result.rows) data.ExtractColumns(a.ToArray());
+            else data.ExtractRows(a.ToArray());
             scatterPlotControl.createNewMatrix(data);
         }
 
