@@ -251,12 +251,12 @@ namespace PluginBase.Scatter
         }
 
         /// <summary>
-        /// Round values between min and max, about five of them (steps of 1, 2 or 5 times a power
-        /// of ten).
+        /// Round values between min and max, about n of them (steps of 1, 2 or 5 times a power of
+        /// ten).
         /// </summary>
-        internal static IEnumerable<double> Ticks(double min, double max)
+        internal static IEnumerable<double> Ticks(double min, double max, int n = 5)
         {
-            double raw = (max - min) / 5;
+            double raw = (max - min) / n;
             double mag = Math.Pow(10, Math.Floor(Math.Log10(raw)));
             double step = raw / mag >= 5 ? 5 * mag : raw / mag >= 2 ? 2 * mag : mag;
             for (double t = Math.Ceiling(min / step) * step; t <= max; t += step) yield return Math.Abs(t) < step * 1e-9 ? 0 : t;

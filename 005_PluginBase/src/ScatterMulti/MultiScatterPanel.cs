@@ -13,8 +13,8 @@ namespace PluginBase.ScatterMulti
     /// <summary>
     /// Paints the grid of a <see cref="MultiScatterControl"/>: one plot of plotSize pixels per
     /// pair of grid row and column, their axes in the row header and the column footer, the
-    /// selected points, the equations and, when chosen, the correlation of each plot. Plots are
-    /// kept as images until they are invalidated.
+    /// selected points, the equations and, when chosen, the correlation of each plot. The points
+    /// of each plot are kept as an image until the plots are invalidated.
     /// </summary>
     public class MultiScatterPanel : ICompoundScrollableControlModel
     {
@@ -59,6 +59,7 @@ namespace PluginBase.ScatterMulti
                     Tuple<int, int> key = new Tuple<int, int>(i, j);
                     if (!images.ContainsKey(key)) images[key] = PaintPlot(i, j, size);
                     g.DrawImageUnscaled(images[key], j * size, i * size);
+                    PaintFrame(g, i, j, j * size, i * size, size);
                 }
             }
         }
@@ -95,19 +96,32 @@ namespace PluginBase.ScatterMulti
                             (int)Scale(ys[k], minY, maxY, size, true), cg, new Pen2(color), new Brush2(color));
                     }
                 }
-                drawFunctions?.Invoke(cg, size, size, (v, w) => (int)Scale(v, minX, maxX, w, false),
-                    (v, h) => (int)Scale(v, minY, maxY, h, true), (p, w) => minX + p * (maxX - minX) / (w - 1),
-                    (p, h) => maxY - p * (maxY - minY) / (h - 1));
-                bool plotSelected = c.IsSelected(i, j);
-                using (Pen frame = new Pen(plotSelected ? Color.Blue : Color.Gray, plotSelected ? 3 : 1))
-                    g.DrawRectangle(frame, 0, 0, size - 1, size - 1);
-                if (c.ShowCorrelation && Result.correlations != null)
-                {
-                    using (Font font = new Font(FontFamily.GenericSansSerif, 8))
-                        g.DrawString(Result.correlations[i, j].ToString("0.000", CultureInfo.InvariantCulture), font, Brushes.Black, 3, 3);
-                }
             }
             return b;
+        }
+
+        /// <summary>
+        /// The equations of plot (i, j) at (x, y), its frame, wide for a plot selected in the plots
+        /// table, and the chosen correlation.
+        /// </summary>
+        private void PaintFrame(Graphics g, int i, int j, int x, int y, int size)
+        {
+            MultiScatterControl c = MultiScatterControl;
+            double minX = c.GetPlotMin(Result.cols[j]), maxX = c.GetPlotMax(Result.cols[j]);
+            double minY = c.GetPlotMin(Result.rows[i]), maxY = c.GetPlotMax(Result.rows[i]);
+            var state = g.Save();
+            g.TranslateTransform(x, y);
+            g.IntersectClip(new Rectangle(0, 0, size, size));
+            drawFunctions?.Invoke(new CGraphics(g), size, size, (v, w) => (int)Scale(v, minX, maxX, w, false),
+                (v, h) => (int)Scale(v, minY, maxY, h, true), (p, w) => minX + p * (maxX - minX) / (w - 1),
+                (p, h) => maxY - p * (maxY - minY) / (h - 1));
+            g.Restore(state);
+            bool plotSelected = MultiScatterControl.IsSelected(i, j);
+            using (Pen frame = new Pen(plotSelected ? Color.Blue : Color.Gray, plotSelected ? 3 : 1))
+                g.DrawRectangle(frame, x, y, size - 1, size - 1);
+            if (!MultiScatterControl.ShowCorrelation || Result.correlations == null) return;
+            using (Font font = new Font(FontFamily.GenericSansSerif, 8))
+                g.DrawString(Result.correlations[i, j].ToString("0.000", CultureInfo.InvariantCulture), font, Brushes.Black, x + 3, y + 3);
         }
 
         public void OnPaintRowHeaderView(Graphics g, int y, int width, int height)
@@ -142,7 +156,7 @@ namespace PluginBase.ScatterMulti
                 else g.DrawLine(pen, r.Left, r.Top, r.Right, r.Top);
                 if (!double.IsNaN(axis.ZoomMin) && !double.IsNaN(axis.ZoomMax) && axis.ZoomMax > axis.ZoomMin)
                 {
-                    foreach (double v in ScatterPlotPlane.Ticks(axis.ZoomMin, axis.ZoomMax))
+                    foreach (double v in ScatterPlotPlane.Ticks(axis.ZoomMin, axis.ZoomMax, Math.Max(1, length / 40)))
                     {
                         int p = (int)Scale(v, axis.ZoomMin, axis.ZoomMax, length, axis.Reverse);
                         string s = v.ToString("G3", CultureInfo.InvariantCulture);

@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.Windows.Forms;
 using BaseLib.Forms.Base;
@@ -48,6 +49,8 @@ namespace BaseLib.Forms.Scroll
             Size view = scrollState.ContentViewSize;
             int x = scrollState.X;
             int y = scrollState.Y;
+            // Content smaller than the view keeps its footer right under it.
+            view = new Size(Math.Min(view.Width, client.TotalWidth - x), Math.Min(view.Height, client.TotalHeight - y));
             g.SetClip(new Rectangle(RowHeaderWidth, ColumnHeaderHeight, view.Width, view.Height));
             g.TranslateTransform(RowHeaderWidth - x, ColumnHeaderHeight - y);
             client.OnPaintMainView(g, x, y, view.Width, view.Height);
