@@ -27,7 +27,7 @@ namespace PluginBase.Tests
             return suppl;
         }
 
-        private static IMatrixData Matrix(double[,] values)
+        internal static IMatrixData Matrix(double[,] values)
         {
             IMatrixData mdata = PerseusFactory.CreateMatrixData();
             mdata.Values.Set(values);

@@ -6,7 +6,6 @@ using BaseLib.Forms;
 using BaseLibS.Api;
 using BaseLibS.Num;
 using NumPluginBase.Distance;
-using NumPluginBase.Sort;
 using PerseusApi.Document;
 using PerseusApi.Generic;
 using PerseusApi.Matrix;

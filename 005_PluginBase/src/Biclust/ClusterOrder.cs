@@ -8,7 +8,18 @@ namespace PluginBase.Biclust {
 			var order = GetComplement(clusters, n);
 			var clusterOrder = new int[n];
 			Array.Copy(order, clusterOrder, order.Length);
-			return null;
+			var pos = order.Length;
+			var placed = new HashSet<int>();
+			foreach (var cc in ccs) {
+				foreach (var c in cc) {
+					foreach (var i in clusters[c]) {
+						if (placed.Add(i)) {
+							clusterOrder[pos++] = i;
+						}
+					}
+				}
+			}
+			return clusterOrder;
 		}
 		/// <summary>
 		/// Indices from 0 to n-1 that lie in no cluster.

@@ -19,7 +19,6 @@ using Brush2 = BaseLibS.Graph.Brush2;
 using Font2 = BaseLibS.Graph.Font2;
 using Brushes2 = BaseLibS.Graph.Brushes2;
 using StringFormat2 = BaseLibS.Graph.StringFormat2;
-using BaseLibS.Graph.Base.Menus;
 using PluginBase.Profile;
 using SmoothingMode2 = BaseLibS.Graph.SmoothingMode2;
 using FontStyle2 = BaseLibS.Graph.FontStyle2;

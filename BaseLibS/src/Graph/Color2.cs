@@ -32,6 +32,8 @@ namespace BaseLibS.Graph
         public static Color2 Black => FromArgb(0, 0, 0);
         public static Color2 White => FromArgb(255, 255, 255);
         public static Color2 Gray => FromArgb(128, 128, 128);
+        public static Color2 DarkGray => FromArgb(169, 169, 169);
+        public static Color2 LightGray => FromArgb(211, 211, 211);
         public static Color2 Red => FromArgb(255, 0, 0);
         public static Color2 Orange => FromArgb(255, 165, 0);
         public static Color2 Blue => FromArgb(0, 0, 255);

@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace BaseLibS.Num
 {
-    public static class ArrayUtils
+    public static partial class ArrayUtils
     {
         /// <summary>
         /// 0, 1, ..., n-1.
@@ -16,7 +16,7 @@ namespace BaseLibS.Num
         /// </summary>
         public static int[] ConsecutiveInts(int from, int to) => Enumerable.Range(from, Math.Max(0, to - from)).ToArray();
 
-        public static T[] Concat<T>(IList<T> a, IList<T> b) => a.Concat(b).ToArray();
+        public static T[] Concat<T>(this IList<T> a, IList<T> b) => Enumerable.Concat(a, b).ToArray();
 
         public static double Mean(IList<double> x) => x.Count == 0 ? double.NaN : x.Sum() / x.Count;
 

@@ -4,6 +4,8 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Windows.Forms;
 using BaseLib.Forms.Scroll;
+using BaseLib.Graphic;
+using BaseLibS.Graph.Base;
 
 namespace BaseLib.Forms.Base
 {
@@ -18,7 +20,7 @@ namespace BaseLib.Forms.Base
 
         /// <summary>
         /// Asks for a file and writes the top-left <paramref name="width"/> × <paramref name="height"/>
-        /// pixels of the control there. The control is an <see cref="ISimpleScrollableControl"/>,
+        /// pixels of the control there. The control is a <see cref="BasicView"/>, an <see cref="ISimpleScrollableControl"/>,
         /// whose client draws its whole content (not only the visible part), or any other
         /// <see cref="Control"/>.
         /// </summary>
@@ -45,7 +47,15 @@ namespace BaseLib.Forms.Base
         {
             using (Bitmap bitmap = new Bitmap(Math.Max(1, width), Math.Max(1, height)))
             {
-                if (control is ISimpleScrollableControl s && s.Client != null)
+                if (control is BasicView view)
+                {
+                    using (Graphics g = Graphics.FromImage(bitmap))
+                    {
+                        g.Clear(Color.White);
+                        view.OnPaint(new CGraphics(g), bitmap.Width, bitmap.Height);
+                    }
+                }
+                else if (control is ISimpleScrollableControl s && s.Client != null)
                 {
                     using (Graphics g = Graphics.FromImage(bitmap))
                     {

@@ -1,0 +1,12 @@
+namespace BaseLibS.Graph
+{
+    public class Brush2
+    {
+        public Brush2(Color2 color)
+        {
+            Color = color;
+        }
+
+        public Color2 Color { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace BaseLibS.Graph
+{
+    public static class Brushes2
+    {
+        public static Brush2 White => new Brush2(Color2.White);
+    }
+}

@@ -1,0 +1,7 @@
+namespace BaseLibS.Graph
+{
+    public enum DashStyle2
+    {
+        Solid
+    }
+}

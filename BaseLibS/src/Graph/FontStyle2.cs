@@ -1,0 +1,8 @@
+namespace BaseLibS.Graph
+{
+    public enum FontStyle2
+    {
+        Regular,
+        Bold
+    }
+}

@@ -1,0 +1,14 @@
+namespace BaseLibS.Graph
+{
+    public class Pen2
+    {
+        public Pen2(Color2 color, float width = 1)
+        {
+            Color = color;
+            Width = width;
+        }
+
+        public Color2 Color { get; }
+        public float Width { get; }
+    }
+}

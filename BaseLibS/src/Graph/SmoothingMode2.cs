@@ -1,0 +1,8 @@
+namespace BaseLibS.Graph
+{
+    public enum SmoothingMode2
+    {
+        Default,
+        AntiAlias
+    }
+}
