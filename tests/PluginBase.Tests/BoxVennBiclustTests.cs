@@ -175,7 +175,7 @@ namespace PluginBase.Tests
                 }
             }
             IMatrixData rows = (IMatrixData) exported;
-            Assert.Equal("c0 & c1", rows.Name);
+            Assert.Equal("c0 and c1", rows.Name);
             Assert.Equal(new[] {1, 2, double.NaN}, rows.Values.GetRow(0));
         }
     }

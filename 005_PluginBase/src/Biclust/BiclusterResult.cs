@@ -44,8 +44,8 @@ namespace PluginBase.Biclust {
 		internal NotCoveredPenalty penalty;
 		internal double notCoveredFactor;
 		internal int[][] colGroups;
-		internal Action<string> status;
-		internal Action<int> progress;
+		[NonSerialized] internal Action<string> status;
+		[NonSerialized] internal Action<int> progress;
 		public BiclusterResult(int[][] rows, int[][] columns, IMatrixData mdata, bool interactive, int nclusters, BiclusterType type, double tstart, int nsweeps, double coolingFactor, int coolingSteps, NotCoveredPenalty penalty, double notCoveredFactor, int[][] colGroups, Action<string> status, Action<int> progress) {
 			this.mdata = mdata;
 			rowDistance = new EuclideanDistance();

@@ -43,7 +43,7 @@ namespace PluginBase.NumVenn {
                 if (single >= 0) {
                     AddEntry(colNames[single] + " only", exclusiveInds[single], exclusiveCounts[single]);
                 } else {
-                    AddEntry(string.Join(" & ", SetNames(mask)), combinationsInds[mask], combinationsInds[mask].Length);
+                    AddEntry(string.Join(" and ", SetNames(mask)), combinationsInds[mask], combinationsInds[mask].Length);
                 }
             }
             for (var s = 0; s < colNames.Length; s++) {

@@ -56,9 +56,20 @@ namespace BaseLib.Graphic
         {
             using (Font f = new Font(font.Name, font.Size, font.Style == FontStyle2.Bold ? FontStyle.Bold : FontStyle.Regular))
             using (Brush b = new SolidBrush(brush.Color.ToColor()))
-            using (StringFormat sf = new StringFormat(format.Vertical ? StringFormatFlags.DirectionVertical : 0))
             {
-                g.DrawString(s, f, b, point.X, point.Y, sf);
+                if (!format.Vertical)
+                {
+                    g.DrawString(s, f, b, point.X, point.Y);
+                    return;
+                }
+                // Vertical text runs downwards with the tops of the letters to the right, within
+                // one line height to the right of the point (turned, since Mono's GDI+ draws no
+                // vertical string format).
+                GraphicsState state = g.Save();
+                g.TranslateTransform(point.X + f.GetHeight(g), point.Y);
+                g.RotateTransform(90);
+                g.DrawString(s, f, b, 0, 0);
+                g.Restore(state);
             }
         }
 
