@@ -37,7 +37,7 @@ namespace PluginBase.NumVenn {
             this.data = data;
             this.combinationsInds = combinationsInds;
             this.newMatrix = newMatrix;
-            // Entry k below 2^n is the region of mask k (entry 0, in no set, is not listed).
+            // Entry mask - 1 is the region of mask (mask 0, the rows in no set, is not listed).
             for (var mask = 1; mask < combinationsInds.Length; mask++) {
                 var single = Array.IndexOf(new[] {1, 2, 4}, mask);
                 if (single >= 0) {
