@@ -11,6 +11,7 @@ using BaseLib.Graphic;
 using BaseLib.Query;
 using BaseLibS.Calc;
 using BaseLibS.Graph;
+using BaseLibS.Graph.Axis;
 using BaseLibS.Num;
 using BaseLibS.Symbol;
 using BaseLibS.Table;
@@ -365,8 +366,8 @@ namespace PluginBase.ScatterMulti
 			              		ForeColor = Color2.Black,
 			              		Text = col ? result.GetColName(i) : result.GetRowName(i),
 			              		Positioning = col
-			              		              	? BaseLibS.Graph.Axis.AxisPositioning.Bottom
-			              		              	: BaseLibS.Graph.Axis.AxisPositioning.Left,
+			              		              	? AxisPositioning.Bottom
+			              		              	: AxisPositioning.Left,
 			              		Reverse = !col
 			              	};
 			return numAxis;

@@ -5,6 +5,7 @@ using System.Globalization;
 using BaseLib.Forms.Scroll;
 using BaseLib.Graphic;
 using BaseLibS.Graph;
+using BaseLibS.Graph.Axis;
 using BaseLibS.Symbol;
 using PluginBase.Scatter;
 
@@ -144,7 +145,7 @@ namespace PluginBase.ScatterMulti
         /// </summary>
         private void PaintAxis(Graphics g, NumericAxisView axis, Rectangle r)
         {
-            bool left = axis.Positioning == BaseLibS.Graph.Axis.AxisPositioning.Left;
+            bool left = axis.Positioning == AxisPositioning.Left;
             int length = left ? r.Height : r.Width;
             using (Brush back = new SolidBrush(axis.BackColor.ToColor()))
             using (Brush fore = new SolidBrush(axis.ForeColor.ToColor()))

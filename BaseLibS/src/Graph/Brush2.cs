@@ -1,8 +1,5 @@
-using System;
-
 namespace BaseLibS.Graph
 {
-    [Serializable]
     public class Brush2
     {
         public Brush2(Color2 color)

@@ -1,8 +1,5 @@
-using System;
-
 namespace BaseLibS.Graph
 {
-    [Serializable]
     public class Pen2
     {
         public Pen2(Color2 color, float width = 1)

@@ -4,5 +4,6 @@ namespace BaseLibS.Graph
     {
         public static Pen2 Black => new Pen2(Color2.Black);
         public static Pen2 White => new Pen2(Color2.White);
+        public static Pen2 LightGray => new Pen2(Color2.LightGray);
     }
 }

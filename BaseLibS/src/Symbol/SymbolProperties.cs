@@ -3,8 +3,8 @@ using BaseLibS.Graph;
 namespace BaseLibS.Symbol
 {
     /// <summary>
-    /// How one point is drawn: colour, size in pixels, index into <see cref="SymbolType.allSymbols"/>
-    /// and whether its label is shown.
+    /// How a data point is marked: colour, size in pixels and the index of its shape in
+    /// <see cref="SymbolType.allSymbols"/> (negative for none).
     /// </summary>
     public class SymbolProperties
     {

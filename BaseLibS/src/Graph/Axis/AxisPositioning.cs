@@ -1,7 +1,7 @@
 namespace BaseLibS.Graph.Axis
 {
     /// <summary>
-    /// The side of the plot an axis stands on.
+    /// The side of the plot the axis stands on.
     /// </summary>
     public enum AxisPositioning
     {
