@@ -88,12 +88,16 @@ namespace PluginBase.Tests
         }
 
         /// <summary>
-        /// A block of 6 rows and 4 columns at 4 in noise around 0 is found as the only bicluster.
+        /// A block of 6 rows and 4 columns at the level in noise around 0 is found as the only
+        /// bicluster, in each clustering mode; with the positive penalty a negative block costs
+        /// nothing uncovered and none of its cells is covered.
         /// </summary>
         [Theory]
-        [InlineData(0)]
-        [InlineData(1)]
-        public void BiclusteringFindsAPlantedBlock(int mode)
+        [InlineData(0, 0, 4, true)]
+        [InlineData(1, 0, 4, true)]
+        [InlineData(2, 0, 4, true)]
+        [InlineData(0, 1, -4, false)]
+        public void BiclusteringFindsAPlantedBlock(int mode, int penalty, double level, bool found)
         {
             Random r = new Random(3);
             double[,] values = new double[30, 10];
@@ -101,16 +105,24 @@ namespace PluginBase.Tests
             {
                 for (int j = 0; j < 10; j++)
                 {
-                    values[i, j] = (i >= 5 && i < 11 && j >= 3 && j < 7 ? 4 : 0) + r.NextDouble() - 0.5;
+                    values[i, j] = (i >= 5 && i < 11 && j >= 3 && j < 7 ? level : 0) + r.NextDouble() - 0.5;
                 }
             }
             BiclusterResult result = (BiclusterResult) Analyze(new Biclustering(), AnnotClusterTests.Matrix(values), p =>
             {
                 p.GetParam<int>("Number of clusters").Value = 1;
                 p.GetParamWithSubParams<int>("Clustering mode").Value = mode;
+                p.GetParamWithSubParams<int>("Not covered penalty").Value = penalty;
             }, out _);
-            Assert.Equal(new[] {5, 6, 7, 8, 9, 10}, result.rows[0]);
-            Assert.Equal(new[] {3, 4, 5, 6}, result.columns[0]);
+            if (found)
+            {
+                Assert.Equal(new[] {5, 6, 7, 8, 9, 10}, result.rows[0]);
+                Assert.Equal(new[] {3, 4, 5, 6}, result.columns[0]);
+            }
+            else
+            {
+                Assert.False(result.rows[0].Any(i => i >= 5 && i < 11) && result.columns[0].Any(j => j >= 3 && j < 7));
+            }
         }
 
         [Fact]
