@@ -17,7 +17,7 @@ namespace BaseLib.Forms.Table
     /// sorts by it (ascending, descending, then back to model order); missing values (empty, NaN)
     /// stay at the end. Selection is kept and reported by model row, whatever the sorting.
     /// </summary>
-    public class TableView : UserControl
+    public partial class TableView : UserControl
     {
         private readonly ScrollState scrollState;
         private readonly ToolTip toolTip = new ToolTip();
@@ -311,7 +311,8 @@ namespace BaseLib.Forms.Table
                         {
                             using (Brush b = new SolidBrush(Color.FromArgb(color.ToArgb()))) g.FillRectangle(b, x + 2, y + 2, w - 5, rowHeight - 5);
                         }
-                        else g.DrawString(FormatValue(value), Font, sel ? selectedTextBrush : textBrush, new RectangleF(x + 2, y, w - 4, rowHeight), cellFormat);
+                        else if (!PaintCell(g, c, value, sel, x, y, w))
+                            g.DrawString(FormatValue(value), Font, sel ? selectedTextBrush : textBrush, new RectangleF(x + 2, y, w - 4, rowHeight), cellFormat);
                         g.DrawLine(gridPen, x + w - 1, y, x + w - 1, y + rowHeight - 1);
                     }
                     g.DrawLine(gridPen, RowHeaderWidth, y + rowHeight - 1, view.Width, y + rowHeight - 1);
