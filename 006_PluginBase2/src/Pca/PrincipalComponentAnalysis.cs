@@ -302,13 +302,9 @@ namespace PluginBase2.Pca {
             // right after.
             ThreadDistributor td = new ThreadDistributor(nthreads, termCount, Action);
             td.Start();
-            // These are Benjamini-Hochberg adjusted values, p·n/rank, without the monotone step or
-            // a cap at 1. For example, with n = 10, rank 2 and p = 0.01, the result is 0.05.
-            double[] padj = new double[termCount];
-            int[] ord = ArrayUtils.Order(pvals);
-            for (int i = 0; i < termCount; i++) {
-                padj[ord[i]] = pvals[ord[i]] * termCount / (1 + i);
-            }
+            // These are Benjamini-Hochberg adjusted values: p·n/rank with the running minimum from
+            // the largest p down, capped at 1, so tied p-values get the same value.
+            PerseusPluginUtils.CalcBenjaminiHochbergFdr(pvals, threshold, out double[] padj);
 
             // Only the chosen statistic is compared with the threshold. All parallel arrays are
             // cut with the same keep indices so they stay aligned.

@@ -2,7 +2,7 @@ using System;
 
 namespace Utils.Num
 {
-    public static class NumUtil
+    public static partial class NumUtil
     {
         /// <summary>
         /// The orthogonal 2 x 2 matrix nearest to <paramref name="m"/> (in the Frobenius norm): the

@@ -6,7 +6,7 @@ namespace BaseLibS.Graph
     /// A platform-neutral ARGB colour with value equality.
     /// </summary>
     [Serializable]
-    public struct Color2 : IEquatable<Color2>
+    public partial struct Color2 : IEquatable<Color2>
     {
         private readonly uint argb;
 

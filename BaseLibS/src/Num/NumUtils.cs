@@ -2,7 +2,7 @@ using System;
 
 namespace BaseLibS.Num
 {
-    public static class NumUtils
+    public static partial class NumUtils
     {
         /// <summary>
         /// x rounded to the given number of significant digits; 0, NaN and infinities stay as they are.

@@ -187,7 +187,7 @@ namespace BaseLibS.Param
     [Serializable]
     public class BoolWithSubParams : ParameterWithSubParams<bool>
     {
-        public BoolWithSubParams(string name, bool value) : base(name)
+        public BoolWithSubParams(string name, bool value = false) : base(name)
         {
             Value = value;
         }

@@ -7,7 +7,7 @@ namespace BaseLibS.Table
     /// An in-memory table of named, typed columns and rows of objects.
     /// </summary>
     [Serializable]
-    public class DataTable2 : TableModelImpl
+    public partial class DataTable2 : TableModelImpl
     {
         private readonly List<DataRow2> rows = new List<DataRow2>();
 

@@ -7,7 +7,7 @@ namespace BaseLibS.Table
     /// The columns and annotation rows of a table; subclasses supply the rows.
     /// </summary>
     [Serializable]
-    public abstract class TableModelImpl : ITableModel
+    public abstract partial class TableModelImpl : ITableModel
     {
         [Serializable]
         private class Column

@@ -10,7 +10,7 @@ namespace BaseLibS.Table
     /// changed with <see cref="SetEntry"/>.
     /// </summary>
     [Serializable]
-    public class VirtualDataTable2 : TableModelImpl
+    public partial class VirtualDataTable2 : TableModelImpl
     {
         private readonly int rowCount;
         [NonSerialized] private int cachedRow = -1;

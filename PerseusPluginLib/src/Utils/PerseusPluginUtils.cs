@@ -17,10 +17,10 @@ namespace PerseusPluginLib.Utils
             inds.Select(mdata.GetCategoryColumnAt).ToList();
 
         /// <summary>
-        /// One row per group of row indices, holding the distinct terms of the group's rows.
+        /// One row per group of row indices, holding the distinct terms of the group's rows, sorted.
         /// </summary>
         public static string[][] CollapseCatCol(IList<string[]> catCol, int[][] groups) =>
-            groups.Select(g => g.SelectMany(i => catCol[i]).Distinct().ToArray()).ToArray();
+            groups.Select(g => g.SelectMany(i => catCol[i]).Distinct().OrderBy(t => t).ToArray()).ToArray();
 
         /// <summary>
         /// Per row {"+"} when its p-value is below <paramref name="threshold"/>, else no category.
