@@ -29,13 +29,13 @@ namespace PluginBase2.Pca {
         public PcaControl(PcaResult result, Action<IData> newMatrix) {
             this.result = result;
             this.newMatrix = newMatrix;
-            FlowLayoutPanel top = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 30 };
+            FlowLayoutPanel top = new FlowLayoutPanel { Dock = DockStyle.Top, AutoSize = true };
             top.Controls.Add(dimensions);
             string[] names = { "x", "y", "z" };
             string[] labels = result.order.Select(ComponentLabel).ToArray();
             for (int i = 0; i < 3; i++) {
                 top.Controls.Add(new Label { Text = names[i], AutoSize = true, Padding = new Padding(0, 6, 0, 0) });
-                axes[i].Width = 170;
+                axes[i].Width = 150;
                 axes[i].Items.AddRange(labels);
                 axes[i].SelectedIndex = labels.Length == 0 ? -1 : Math.Min(i, labels.Length - 1);
                 axes[i].SelectedIndexChanged += (s, e) => UpdatePlots();

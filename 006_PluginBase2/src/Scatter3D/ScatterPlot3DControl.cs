@@ -15,7 +15,7 @@ namespace PluginBase2.Scatter3D {
 
 		public ScatterPlot3DControl(IMatrixData mdata) {
 			this.mdata = mdata;
-			FlowLayoutPanel top = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 30 };
+			FlowLayoutPanel top = new FlowLayoutPanel { Dock = DockStyle.Top, AutoSize = true };
 			top.Controls.Add(kind);
 			string[] names = { "x", "y", "z" };
 			for (int i = 0; i < 3; i++) {

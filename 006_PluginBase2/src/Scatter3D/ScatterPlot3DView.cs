@@ -48,10 +48,9 @@ namespace PluginBase2.Scatter3D {
 			double[] valid = v?.Where(d => !double.IsNaN(d) && !double.IsInfinity(d)).ToArray() ?? new double[0];
 			min = valid.Length > 0 ? valid.Min() : 0;
 			max = valid.Length > 0 ? valid.Max() : 1;
-			if (max == min) {
-				min -= 0.5;
-				max += 0.5;
-			}
+			double pad = max == min ? 0.5 : (max - min) * 0.05;
+			min -= pad;
+			max += pad;
 		}
 
 		/// <summary>
@@ -75,9 +74,11 @@ namespace PluginBase2.Scatter3D {
 			for (int d = 0; d < 3; d++) {
 				Range(data[d], out lo[d], out hi[d]);
 			}
-			float cx = Width / 2f, cy = Height / 2f;
-			float scale = Dimensions < 3 ? Math.Min(Width, Height) / 2f - 50 : Math.Min(Width, Height) / 3.6f;
-			PointF ToScreen(double[] p) => new PointF(cx + (float) (scale * p[0]), cy - (float) (scale * p[1]));
+			bool flat = Dimensions < 3;
+			float cx = flat ? Width / 2f + 25 : Width / 2f, cy = flat ? Height / 2f - 15 : Height / 2f;
+			float scaleX = flat ? Width / 2f - 75 : Math.Min(Width, Height) / 3.6f;
+			float scaleY = flat ? Height / 2f - 45 : scaleX;
+			PointF ToScreen(double[] p) => new PointF(cx + (float) (scaleX * p[0]), cy - (float) (scaleY * p[1]));
 			double Scaled(int d, double v) => data[d] == null ? (Dimensions == 1 && d == 1 ? 0 : -1) : 2 * (v - lo[d]) / (hi[d] - lo[d]) - 1;
 			using (Font font = new Font(FontFamily.GenericSansSerif, 8))
 			using (Pen axisPen = new Pen(Color.Black))
@@ -148,12 +149,18 @@ namespace PluginBase2.Scatter3D {
 				PointF p0 = screen(from), p1 = screen(to);
 				g.DrawLine(axisPen, p0, p1);
 				float dx = d == 0 ? 0 : -45, dy = d == 0 ? 4 : -6;
-				g.DrawString(Format(lo[d]), font, Brushes.Black, p0.X + dx, p0.Y + dy);
+				g.DrawString(Format(lo[d]), font, Brushes.Black, p0.X + dx, p0.Y + (d == 1 && Dimensions == 3 ? -18 : d == 2 ? 4 : dy));
 				g.DrawString(Format(hi[d]), font, Brushes.Black, p1.X + dx, p1.Y + dy);
 				PointF mid = new PointF((p0.X + p1.X) / 2, (p0.Y + p1.Y) / 2);
 				SizeF size = g.MeasureString(labels[d], font);
-				g.DrawString(labels[d], font, Brushes.Black, d == 1 && Dimensions == 2 ? mid.X - size.Width - 4 : mid.X - size.Width / 2,
-					d == 0 && Dimensions < 3 ? mid.Y + 18 : mid.Y + 4);
+				if (d == 1 && Dimensions == 2) {
+					g.TranslateTransform(mid.X - 50, mid.Y + size.Width / 2);
+					g.RotateTransform(-90);
+					g.DrawString(labels[d], font, Brushes.Black, 0, 0);
+					g.ResetTransform();
+				} else {
+					g.DrawString(labels[d], font, Brushes.Black, mid.X - size.Width / 2, d == 0 && Dimensions < 3 ? mid.Y + 18 : mid.Y + 4);
+				}
 			}
 		}
 
