@@ -106,6 +106,7 @@ namespace PluginBase2.Tests
                 Application.DoEvents();
             }
             Assert.Equal(new[] { "Component 1", "Component 2" }, ((IMatrixData)exported).ColumnNames);
+            Assert.Equal(3, pca.projectionsView2D.XValues.Count);
             Assert.Equal(new double[] { 1, 4, 0 }, plot.view.X);
             Assert.Equal(new double[] { 3, 6, 1 }, plot.view.Z);
         }

@@ -3,11 +3,14 @@ using System.Linq;
 using System.Windows.Forms;
 using BaseLib.Forms.Table;
 using BaseLibS.Graph;
+using BaseLibS.Symbol;
 using BaseLibS.Table;
 using PerseusApi.Generic;
 using PerseusApi.Matrix;
 using PerseusApi.Utils;
+using PluginBase.Scatter;
 using PluginBase2.Scatter3D;
+using Utils.Util;
 
 namespace PluginBase2.Pca {
     /// <summary>
@@ -23,6 +26,8 @@ namespace PluginBase2.Pca {
         private readonly ComboBox[] axes = { NewChoice(), NewChoice(), NewChoice() };
         internal readonly ScatterPlot3DView projectionsView = new ScatterPlot3DView { Dock = DockStyle.Fill };
         internal readonly ScatterPlot3DView loadingsView = new ScatterPlot3DView { Dock = DockStyle.Fill };
+        internal readonly ScatterPlotView projectionsView2D = new ScatterPlotView { Dock = DockStyle.Fill };
+        internal readonly ScatterPlotView loadingsView2D = new ScatterPlotView { Dock = DockStyle.Fill };
         internal readonly Button exportButton = new Button { Text = "Export scores", AutoSize = true };
         internal readonly TabControl tabs = new TabControl { Dock = DockStyle.Fill };
 
@@ -43,8 +48,8 @@ namespace PluginBase2.Pca {
             }
             exportButton.Click += (s, e) => ExportScores();
             top.Controls.Add(exportButton);
-            AddTab("Projections", projectionsView);
-            AddTab("Loadings", loadingsView);
+            AddTab("Projections", projectionsView, projectionsView2D);
+            AddTab("Loadings", loadingsView, loadingsView2D);
             AddTab("Projections table", new TableView { TableModel = result.projectionsTable });
             AddTab("Loadings table", new TableView { TableModel = result.loadingsTable });
             AddTab("Enrichment", new TableView { TableModel = result.correlationTable });
@@ -60,10 +65,12 @@ namespace PluginBase2.Pca {
             return c;
         }
 
-        private void AddTab(string text, Control control) {
-            control.Dock = DockStyle.Fill;
+        private void AddTab(string text, params Control[] controls) {
             TabPage page = new TabPage(text);
-            page.Controls.Add(control);
+            foreach (Control control in controls) {
+                control.Dock = DockStyle.Fill;
+                page.Controls.Add(control);
+            }
             tabs.TabPages.Add(page);
         }
 
@@ -80,11 +87,11 @@ namespace PluginBase2.Pca {
             }
             int[] comps = axes.Take(dims).Select(a => result.order[a.SelectedIndex]).ToArray();
             string[] titles = axes.Take(dims).Select(a => (string) a.SelectedItem).ToArray();
-            SetPlot(projectionsView, result.projections, comps, titles, result.projectionsTable,
+            SetPlot(projectionsView, projectionsView2D, result.projections, comps, titles, result.projectionsTable,
                 result.projectionsColorIndex, dims == 3 ? result.projectionsSize3DIndex : result.projectionsSizeIndex,
                 dims == 3 ? result.projectionsType3DIndex : result.projectionsTypeIndex, result.projectionsShowLabelIndex,
                 i => result.mdata.ColumnNames[i]);
-            SetPlot(loadingsView, result.loadings, comps, titles, result.loadingsTable,
+            SetPlot(loadingsView, loadingsView2D, result.loadings, comps, titles, result.loadingsTable,
                 result.loadingsColorIndex, dims == 3 ? result.loadingsSize3DIndex : result.loadingsSizeIndex,
                 dims == 3 ? result.loadingsType3DIndex : result.loadingsTypeIndex, result.loadingsShowLabelIndex,
                 i => result.mdata.StringColumnCount > 0 ? result.mdata.StringColumns[0][i] : "" + (i + 1));
@@ -92,13 +99,27 @@ namespace PluginBase2.Pca {
 
         /// <summary>
         /// Point i is row i of values at the chosen components, drawn with the colour, size, symbol
-        /// and (when its "Show label" cell is not empty) the name from row i of the table.
+        /// and (when its "Show label" cell is not empty) the name from row i of the table: in two
+        /// dimensions by the scatter plot view, else by the 3-D view.
         /// </summary>
-        private static void SetPlot(ScatterPlot3DView view, double[,] values, int[] comps, string[] titles,
-            VirtualDataTable2 table, int color, int size, int type, int showLabel, Func<int, string> name) {
+        private static void SetPlot(ScatterPlot3DView view, ScatterPlotView view2D, double[,] values, int[] comps,
+            string[] titles, VirtualDataTable2 table, int color, int size, int type, int showLabel, Func<int, string> name) {
             double[] Column(int d) => d < comps.Length
                 ? Enumerable.Range(0, values.GetLength(0)).Select(i => values[i, comps[d]]).ToArray()
                 : null;
+            view.Visible = comps.Length != 2;
+            view2D.Visible = comps.Length == 2;
+            if (comps.Length == 2) {
+                view2D.XValues = new ScatterPlotValues(Column(0));
+                view2D.YValues = new ScatterPlotValues(Column(1));
+                view2D.XLabel = titles[0];
+                view2D.YLabel = titles[1];
+                view2D.Labels = Enumerable.Range(0, values.GetLength(0)).Select(name).ToArray();
+                view2D.GetPointProperties = i => new SymbolProperties((Color2) table.GetEntry(i, color),
+                    (int) table.GetEntry(i, size), (int) table.GetEntry(i, type), !string.IsNullOrEmpty((string) table.GetEntry(i, showLabel)));
+                view2D.InitScatterPlotData();
+                return;
+            }
             view.Dimensions = comps.Length;
             view.X = Column(0);
             view.Y = Column(1);

@@ -92,7 +92,7 @@ namespace PluginBase2.Scatter3D {
 				}
 				foreach (int i in valid.OrderByDescending(i => turned[i][2])) {
 					PointF p = ToScreen(turned[i]);
-					DrawPoint(g, p, GetSize(i), GetSymbol(i), GetColor(i).ToColor());
+					DrawPoint(g, p, GetSize(i), GetSymbol(i), GetColor(i));
 					string label = GetLabel(i);
 					if (!string.IsNullOrEmpty(label)) {
 						g.DrawString(label, font, Brushes.Black, p.X + GetSize(i) / 2f + 1, p.Y - 6);
@@ -101,26 +101,8 @@ namespace PluginBase2.Scatter3D {
 			}
 		}
 
-		/// <summary>
-		/// The symbol's outline with its colour, filled when its name says so, square or round.
-		/// </summary>
-		private static void DrawPoint(Graphics g, PointF p, int size, int symbol, Color color) {
-			string name = SymbolType.allSymbols[symbol % SymbolType.allSymbols.Length].Name.ToLowerInvariant();
-			RectangleF r = new RectangleF(p.X - size / 2f, p.Y - size / 2f, size, size);
-			using (Brush b = new SolidBrush(color))
-			using (Pen pen = new Pen(color)) {
-				if (name.Contains("square")) {
-					if (name.Contains("filled")) {
-						g.FillRectangle(b, r);
-					}
-					g.DrawRectangle(pen, r.X, r.Y, r.Width, r.Height);
-				} else {
-					if (name.Contains("filled")) {
-						g.FillEllipse(b, r);
-					}
-					g.DrawEllipse(pen, r);
-				}
-			}
+		private static void DrawPoint(Graphics g, PointF p, int size, int symbol, Color2 color) {
+			SymbolType.allSymbols[symbol].Draw(size, (int) p.X, (int) p.Y, new CGraphics(g), new Pen2(color), new Brush2(color));
 		}
 
 		/// <summary>
