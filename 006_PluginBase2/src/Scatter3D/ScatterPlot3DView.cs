@@ -9,8 +9,8 @@ using BaseLibS.Symbol;
 namespace PluginBase2.Scatter3D {
 	/// <summary>
 	/// Points at (x, y, z) turned by a rotation that the mouse drags and drawn in parallel
-	/// projection, the farthest first, inside the box of the data ranges. With Dimensions 2 or 1
-	/// the points lie flat (y or y and z unused) and the plot does not turn.
+	/// projection, the farthest first, inside the box of the data ranges. With Dimensions 1 the
+	/// points lie on the x axis and the plot does not turn.
 	/// </summary>
 	public class ScatterPlot3DView : UserControl {
 		public double[] X, Y, Z;
@@ -74,11 +74,9 @@ namespace PluginBase2.Scatter3D {
 			for (int d = 0; d < 3; d++) {
 				Range(data[d], out lo[d], out hi[d]);
 			}
-			bool flat = Dimensions < 3;
-			float cx = flat ? Width / 2f + 25 : Width / 2f, cy = flat ? Height / 2f - 15 : Height / 2f;
-			float scaleX = flat ? Width / 2f - 75 : Math.Min(Width, Height) / 3.6f;
-			float scaleY = flat ? Height / 2f - 45 : scaleX;
-			PointF ToScreen(double[] p) => new PointF(cx + (float) (scaleX * p[0]), cy - (float) (scaleY * p[1]));
+			float cx = Width / 2f, cy = Height / 2f;
+			float scale = Dimensions < 3 ? Width / 2f - 50 : Math.Min(Width, Height) / 3.6f;
+			PointF ToScreen(double[] p) => new PointF(cx + (float) (scale * p[0]), cy - (float) (scale * p[1]));
 			double Scaled(int d, double v) => data[d] == null ? (Dimensions == 1 && d == 1 ? 0 : -1) : 2 * (v - lo[d]) / (hi[d] - lo[d]) - 1;
 			using (Font font = new Font(FontFamily.GenericSansSerif, 8))
 			using (Pen axisPen = new Pen(Color.Black))
@@ -135,14 +133,7 @@ namespace PluginBase2.Scatter3D {
 				g.DrawString(Format(hi[d]), font, Brushes.Black, p1.X + dx, p1.Y + dy);
 				PointF mid = new PointF((p0.X + p1.X) / 2, (p0.Y + p1.Y) / 2);
 				SizeF size = g.MeasureString(labels[d], font);
-				if (d == 1 && Dimensions == 2) {
-					g.TranslateTransform(mid.X - 50, mid.Y + size.Width / 2);
-					g.RotateTransform(-90);
-					g.DrawString(labels[d], font, Brushes.Black, 0, 0);
-					g.ResetTransform();
-				} else {
-					g.DrawString(labels[d], font, Brushes.Black, mid.X - size.Width / 2, d == 0 && Dimensions < 3 ? mid.Y + 18 : mid.Y + 4);
-				}
+				g.DrawString(labels[d], font, Brushes.Black, mid.X - size.Width / 2, d == 0 && Dimensions < 3 ? mid.Y + 18 : mid.Y + 4);
 			}
 		}
 
