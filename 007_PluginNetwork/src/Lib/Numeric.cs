@@ -273,13 +273,13 @@ namespace PluginNetwork.Lib
 
             // A smaller stride on axis 0 means the elements of a column sit closer together, so
             // the matrix is passed as column-major. Its leading dimension is then the larger
-            // stride.
+            // stride, but at least the extent it steps over (an axis of extent 1 has any stride).
             bool columnMajor = A.Stride[0] < A.Stride[1];
             int M = A.Shape[0];
             int N = A.Shape[1];
             int lda = columnMajor
-                ? A.Stride[1]
-                : A.Stride[0];
+                ? Math.Max(A.Stride[1], M)
+                : Math.Max(A.Stride[0], N);
             int incx = X.Stride[0];
             int incy = Y.Stride[0];
 
@@ -349,8 +349,8 @@ namespace PluginNetwork.Lib
                 int xRows = x.Shape[0];
                 int yColumns = y.Shape[1];
                 int xColumns = x.Shape[1];
-                int xLeadingDimension = xColumnMajor ? x.Stride[1] : x.Stride[0];
-                int yLeadingDimension = yColumnMajor ? y.Stride[1] : y.Stride[0];
+                int xLeadingDimension = xColumnMajor ? Math.Max(x.Stride[1], xRows) : Math.Max(x.Stride[0], xColumns);
+                int yLeadingDimension = yColumnMajor ? Math.Max(y.Stride[1], xColumns) : Math.Max(y.Stride[0], yColumns);
                 int outLeadingDimension = yColumns;
 
                 // The output is freshly zeroed, so the beta of 1 below adds nothing. For example,
@@ -610,15 +610,16 @@ namespace PluginNetwork.Lib
             fixed (double* a = &A.Data[A.GetRawIndex(0, 0)],
             out_ = &ret[0])
             {
-                Numeric.cblas_dsyrk(order, CBLAS_UPLO.CblasLower,
+                Numeric.cblas_dsyrk(order, columnMajor ? CBLAS_UPLO.CblasUpper : CBLAS_UPLO.CblasLower,
                                 CBLAS_TRANSPOSE.CblasNoTrans,
                                 columns, rows, 1, a, lda, 0, out_, columns);
             }
             // dsyrk (from also transposed code) is symmetric in output
             for (int i = 0; i < columns; i++)
             {
-                // dsyrk fills only the lower triangle. This copies each value at [j,i] into [i,j]
-                // for j > i, so the result is the full symmetric matrix.
+                // dsyrk fills only the lower triangle in row-major terms (the upper one for a
+                // column-major input). This copies each value at [j,i] into [i,j] for j > i, so the
+                // result is the full symmetric matrix.
                 for (int j = i + 1; j < columns; j++)
                 {
                     ret[i * columns + j] = ret[j * columns + i];
