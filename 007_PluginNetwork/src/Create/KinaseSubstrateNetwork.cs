@@ -85,7 +85,8 @@ namespace PluginNetwork.Create
 
             // If no annotation source can be found, the error text is set and no networks are
             // produced.
-            if (!TryGenerateNameMappingIfNotSet(processInfo, allIds.ToList())) return;
+            Dictionary<string, string> nameMapping = _nameMapping;
+            if (!TryGenerateNameMappingIfNotSet(processInfo, allIds.ToList(), ref nameMapping)) return;
 
             string[][] kinases = kinIds.Select(ids => ids.Split(';').ToArray()).ToArray();
             // Each sample column gives a separate network. Only that column's non-NaN rows take
@@ -95,7 +96,7 @@ namespace PluginNetwork.Create
                 string[][] kins;
                 string[] subs;
                 double[] data;
-                FilterMatrixByValidValues(inData, i, kinases, firstSubIds, _nameMapping, out kins, out subs, out data);
+                FilterMatrixByValidValues(inData, i, kinases, firstSubIds, nameMapping, out kins, out subs, out data);
                 INetworkInfo network = CreateNetwork(inData.ColumnNames[i], kins, subs);
                 AddNodeDataColumn(network, subs, data);
                 AddEdgeDataColumn(network, data);
@@ -115,13 +116,13 @@ namespace PluginNetwork.Create
             network.EdgeTable.AddNumericColumn("Data", "", dataIdxs.Select(row => data[(int)row]).ToArray());
         }
 
-        private bool TryGenerateNameMappingIfNotSet(ProcessInfo processInfo, List<string> allIds)
+        private bool TryGenerateNameMappingIfNotSet(ProcessInfo processInfo, List<string> allIds, ref Dictionary<string, string> nameMapping)
         {
-            if (_nameMapping == null)
+            if (nameMapping == null)
             {
                 try
                 {
-                    _nameMapping = GenerateNameMapping(allIds);
+                    nameMapping = GenerateNameMapping(allIds);
                 }
                 catch (FileNotFoundException e)
                 {
@@ -173,11 +174,13 @@ namespace PluginNetwork.Create
             List<double> dat = new List<double>();
             foreach (var row in rows)
             {
-                // Ids with no mapping, or with an empty name, keep their raw id. Distinct merges
-                // ids that map to the same gene, so they produce a single edge.
-                string[] kinNames = kinIds[row.i].Select(kin => mapping.TryGetValue(kin, out string kinName) && kinName != "" ? kinName : kin).Distinct().ToArray();
+                // Ids with no mapping, or with an empty name, keep their raw id; an isoform id
+                // ("P12345-2") not in the mapping is looked up without its suffix, as generated
+                // mappings have it. Distinct merges ids that map to the same gene, so they produce
+                // a single edge.
+                string[] kinNames = kinIds[row.i].Select(kin => (mapping.TryGetValue(kin, out string kinName) || mapping.TryGetValue(kin.Split('-')[0], out kinName)) && kinName != "" ? kinName : kin).Distinct().ToArray();
                 string sub = subIds[row.i];
-                string subName = mapping.TryGetValue(sub, out string subName1) && subName1 != "" ? subName1 : sub;
+                string subName = (mapping.TryGetValue(sub, out string subName1) || mapping.TryGetValue(sub.Split('-')[0], out subName1)) && subName1 != "" ? subName1 : sub;
                 kins.Add(kinNames);
                 subs.Add(subName);
                 dat.Add(row.val);

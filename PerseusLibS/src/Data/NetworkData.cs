@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using BaseLibS.Param;
 using PerseusApi.Generic;
 using PerseusApi.Matrix;
@@ -18,7 +19,16 @@ namespace PerseusLibS.Data
 
         public override DataType2 DataType2 => DataType2.Network;
 
-        public void AddNetworks(params INetworkInfo[] infos) => networks.AddRange(infos);
+        /// <summary>
+        /// Each network also gets a row, its name, in the "Name" column.
+        /// </summary>
+        public void AddNetworks(params INetworkInfo[] infos)
+        {
+            networks.AddRange(infos);
+            if (!StringColumnNames.Contains("Name")) AddStringColumn("Name", "", new string[0]);
+            int col = StringColumnNames.IndexOf("Name");
+            StringColumns[col] = StringColumns[col].Concat(infos.Select(n => n.Name)).ToArray();
+        }
 
         public IEnumerator<INetworkInfo> GetEnumerator() => networks.GetEnumerator();
 

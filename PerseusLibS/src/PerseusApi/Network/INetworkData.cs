@@ -18,12 +18,15 @@ namespace PerseusApi.Network
     }
 
     /// <summary>
-    /// One network: its name and its node and edge tables.
+    /// One network: its name, its graph and its node and edge tables; NodeIndex gives each node's
+    /// row in the node table.
     /// </summary>
     public interface INetworkInfo
     {
         string Name { get; }
+        IGraph Graph { get; }
         IDataWithAnnotationColumns NodeTable { get; }
+        IDictionary<INode, int> NodeIndex { get; }
         IDataWithAnnotationColumns EdgeTable { get; }
     }
 

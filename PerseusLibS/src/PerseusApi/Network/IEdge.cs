@@ -1,0 +1,11 @@
+namespace PerseusApi.Network
+{
+    /// <summary>
+    /// A directed edge.
+    /// </summary>
+    public interface IEdge
+    {
+        INode Source { get; }
+        INode Target { get; }
+    }
+}
