@@ -8,7 +8,7 @@ namespace PerseusPluginLib.Utils
     /// <summary>
     /// Helpers shared by the matrix plug-ins.
     /// </summary>
-    public static class PerseusPluginUtils
+    public static partial class PerseusPluginUtils
     {
         /// <summary>
         /// The category columns at the given indices, read by index whatever the column names are.
