@@ -7,9 +7,10 @@ using BaseLibS.Param;
 namespace BaseLib.Param
 {
     /// <summary>
-    /// Shows a set of parameters, one row each: the name (with the parameter's help as tooltip)
-    /// and a control for the value. A parameter of type <see cref="ParamType.WinForms"/> brings its
-    /// own control; for the others the panel makes one (see <see cref="ParameterEditor"/>).
+    /// Shows a set of parameters, one row each: the name (after its group's heading, in the added
+    /// groups; with the parameter's help as tooltip) and a control for the value. A parameter of
+    /// type <see cref="ParamType.WinForms"/> brings its own control; for the others the panel
+    /// makes one (see <see cref="ParameterEditor"/>).
     /// </summary>
     public class ParameterPanel : Panel
     {
@@ -28,10 +29,12 @@ namespace BaseLib.Param
             Parameters = parameters;
             this.nameWidth = nameWidth > 0 ? nameWidth : 200;
             AutoScroll = scrolls;
-            foreach (Parameter p in parameters.ToArray())
+            string[] headings = parameters.GetAllGroupHeadings();
+            for (int g = 0; g < headings.Length; g++)
+            foreach (Parameter p in parameters.GetSubGroupAt(g).ToArray())
             {
                 ParameterEditor editor = ParameterEditor.Create(p);
-                Label label = new Label { Text = p.Name, AutoEllipsis = true, TextAlign = System.Drawing.ContentAlignment.MiddleLeft };
+                Label label = new Label { Text = g == 0 ? p.Name : headings[g] + ": " + p.Name, AutoEllipsis = true, TextAlign = System.Drawing.ContentAlignment.MiddleLeft };
                 if (!string.IsNullOrEmpty(p.Help)) toolTip.SetToolTip(label, p.Help);
                 editors.Add(editor);
                 labels.Add(label);

@@ -10,7 +10,7 @@ namespace BaseLibS.Param
     /// An ordered set of parameters, looked up by exact name.
     /// </summary>
     [Serializable]
-    public class Parameters
+    public partial class Parameters
     {
         private readonly List<Parameter> parameters;
 
@@ -52,17 +52,19 @@ namespace BaseLibS.Param
             {
                 p.WriteXml(writer);
             }
+            WriteGroups(writer);
             writer.WriteEndElement();
         }
 
         /// <summary>
-        /// Reads the Parameters element below <paramref name="parent"/>; none gives an empty set.
+        /// Reads the Parameters element below <paramref name="parent"/> (with its groups); none gives
+        /// an empty set.
         /// </summary>
         public static Parameters ReadXml(XElement parent)
         {
             XElement element = parent.Element("Parameters");
             return element == null ? new Parameters() :
-                new Parameters(element.Elements("Parameter").Select(Parameter.ReadXml).ToArray());
+                ReadGroups(element, new Parameters(element.Elements("Parameter").Select(Parameter.ReadXml).ToArray()));
         }
     }
 }
