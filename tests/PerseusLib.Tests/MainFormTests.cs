@@ -45,7 +45,7 @@ namespace PerseusLib.Tests
                 Assert.Equal(new[] { "File", "Tools", "Window", "Help" },
                     Window.FindAll<MenuStrip>(w.Form).Single().Items.Cast<ToolStripItem>().Select(i => i.Text));
                 CommandControl ribbon = Window.FindAll<CommandControl>(w.Form).Single();
-                Assert.Equal(new[] { "Load", "Processing", "Export" }, ribbon.Tabs.Single(t => t.Text == "Matrix").Panels.Select(p => p.Text));
+                Assert.Equal(new[] { "Load", "Processing", "Analysis", "Export" }, ribbon.Tabs.Single(t => t.Text == "Matrix").Panels.Select(p => p.Text));
                 Assert.NotNull(RibbonItem(w, "Matrix", "Load", null, "Generic matrix upload"));
                 Assert.NotNull(RibbonItem(w, "Matrix", "Processing", "Imputation", "Row average imputation"));
                 Assert.StartsWith("Version ", w.Main.versionLabel.Text);
