@@ -1,5 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
+using System.Xml;
+using System.Xml.Linq;
 using BaseLibS.Num.Matrix;
 using BaseLibS.Param;
 using PerseusApi.Generic;
@@ -73,6 +76,21 @@ namespace PluginNetwork.Tests
             Assert.Equal(new[] { "X" }, net.EdgeTable.StringColumns[0]);
             Assert.Equal(new[] { "G1" }, net.EdgeTable.StringColumns[1]);
             Assert.Equal(new[] { "A", "B" }, net.EdgeTable.CategoryColumns[0][0]);
+        }
+
+        /// <summary>
+        /// The cut-offs are in parameter groups, which a workflow file must keep.
+        /// </summary>
+        [Fact]
+        public void ClassCutOffsSurviveTheWorkflowXml()
+        {
+            Parameters param = Param(Matrix(new double[1, 2], "Bait=X,C"), 0, 0);
+            param.GetSubGroupAt(2).GetParam<double>("FDR").Value = 0.2;
+            StringBuilder xml = new StringBuilder();
+            using (XmlWriter writer = XmlWriter.Create(xml)) param.WriteXml(writer);
+            Parameters read = Parameters.ReadXml(new XElement("Node", XElement.Parse(xml.ToString())));
+            Assert.Equal((0.1, 0.01), AutomaticPullDownNetwork.GetTestParameters(read, "Class A"));
+            Assert.Equal((0.1, 0.2), AutomaticPullDownNetwork.GetTestParameters(read, "Class B"));
         }
 
         [Fact]
