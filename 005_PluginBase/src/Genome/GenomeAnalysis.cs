@@ -457,12 +457,11 @@ namespace PluginBase.Genome
 
         /// <summary>
         /// Integer names come first in numeric order, then the rest alphabetically. For example,
-        /// {"X","10","2"} becomes {"2","10","X"}. Integer names are rewritten from the parsed
-        /// value.
+        /// {"X","10","2"} becomes {"2","10","X"}.
         /// </summary>
         internal static string[] SortChromosomes(ICollection<string> chromo)
         {
-            List<int> foundChromosome = new List<int>();
+            List<string> foundChromosome = new List<string>();
             List<string> open = new List<string>();
             foreach (string s in chromo)
             {
@@ -470,19 +469,19 @@ namespace PluginBase.Genome
                 bool ok = Parser.TryInt(s, out x);
                 if (ok)
                 {
-                    foundChromosome.Add(x);
+                    foundChromosome.Add(s);
                 }
                 else
                 {
                     open.Add(s);
                 }
             }
-            foundChromosome.Sort();
+            foundChromosome.Sort((a, b) => int.Parse(a).CompareTo(int.Parse(b)));
             open.Sort();
             string[] res = new string[chromo.Count];
             for (int i = 0; i < foundChromosome.Count; i++)
             {
-                res[i] = "" + foundChromosome[i];
+                res[i] = foundChromosome[i];
             }
             for (int i = 0; i < open.Count; i++)
             {   

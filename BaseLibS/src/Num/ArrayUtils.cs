@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace BaseLibS.Num
 {
-    public static class ArrayUtils
+    public static partial class ArrayUtils
     {
         /// <summary>
         /// 0, 1, ..., n-1.

@@ -3,7 +3,7 @@ using System.Globalization;
 
 namespace BaseLibS.Util
 {
-    public static class Parser
+    public static partial class Parser
     {
         /// <summary>
         /// The date and time the same in every culture, e.g. "2024-01-02 14:03:07".

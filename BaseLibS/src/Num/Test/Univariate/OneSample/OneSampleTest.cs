@@ -20,6 +20,15 @@ namespace BaseLibS.Num.Test.Univariate.OneSample
             out double pRight, out double pLeft, out double diff, double s0, out double pTwoSided2, out double pRight2,
             out double pLeft2);
 
+        /// <summary>
+        /// The two-sided test without S0: stat, its p-value, the degrees of freedom (n - 1) and diff.
+        /// </summary>
+        public void Test(double[] data, double mean, out double stat, out double pTwoSided, out double df, out double diff)
+        {
+            Test(data, mean, out stat, out _, out pTwoSided, out _, out _, out diff, 0, out _, out _, out _);
+            df = data.Length - 1;
+        }
+
         protected static double Diff(double[] data, double mean) => data.Length == 0 ? double.NaN : data.Average() - mean;
     }
 }

@@ -1,0 +1,31 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace BaseLibS.Num
+{
+    public static partial class ArrayUtils
+    {
+        public static T[] ToArray<T>(ICollection<T> x) => x.ToArray();
+
+        public static long Sum(IList<int> x) => x.Sum(v => (long)v);
+
+        /// <summary>
+        /// The position of the first element equal to <paramref name="value"/>, or -1.
+        /// </summary>
+        public static int IndexOf<T>(IList<T> x, T value) => x.IndexOf(value);
+
+        /// <summary>
+        /// The last index whose value in the ascending <paramref name="x"/> is at most
+        /// <paramref name="value"/>, or -1 if all are larger.
+        /// </summary>
+        public static int FloorIndex(int[] x, int value)
+        {
+            int i = x.Length - 1;
+            while (i >= 0 && x[i] > value)
+            {
+                i--;
+            }
+            return i;
+        }
+    }
+}
