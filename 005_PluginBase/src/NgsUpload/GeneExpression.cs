@@ -63,6 +63,9 @@ namespace PluginBase.NgsUpload
             Chromosome chromosome = null;
             foreach (var alignment in bamHandle.GetAlignment(t => new Record2(t), false))
             {
+                // Unmapped reads (at the end of a sorted file) have no reference.
+                if (alignment.SeqL.RefId < 0)
+                    continue;
                 // Chromosome lookup and exon counter are reset only when the reference id changes,
                 // which relies on the records being grouped by reference.
                 if (prevChrLen != alignment.SeqL.RefId)
@@ -105,10 +108,8 @@ namespace PluginBase.NgsUpload
             mdata.ColumnNames = columns.ToList();
             var array2 = result.ExpressionTable;
             mdata.Values.Set(ArrayUtils.ToDoubles(array2));
-            // Quality and imputation arrays are one row and one column larger than the values
-            // array.
-            mdata.Quality.Set(new double[array2.GetLength(0) + 1, array2.GetLength(1) + 1]);
-            mdata.IsImputed.Set(new bool[array2.GetLength(0) + 1, array2.GetLength(1) + 1]);
+            mdata.Quality.Set(new double[array2.GetLength(0), array2.GetLength(1)]);
+            mdata.IsImputed.Set(new bool[array2.GetLength(0), array2.GetLength(1)]);
             mdata.SetAnnotationColumns(
                 new List<string>(),
                 new List<string[]>(), new List<string>(),

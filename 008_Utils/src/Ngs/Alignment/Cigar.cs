@@ -208,7 +208,6 @@ namespace Utils.Ngs.Alignment
 					case 0: //M
 					case 2: //D
 					case 3: //N
-					case 4: //S
 					case 7: //=
 					case 8: //X
 						sum += (int)(typeValue >> 4);

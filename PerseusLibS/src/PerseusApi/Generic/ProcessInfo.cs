@@ -7,7 +7,7 @@ namespace PerseusApi.Generic
     /// <summary>
     /// The run context of one plug-in call: callbacks, the thread budget and the error.
     /// </summary>
-    public class ProcessInfo
+    public partial class ProcessInfo
     {
         private readonly List<Thread> threads = new List<Thread>();
 

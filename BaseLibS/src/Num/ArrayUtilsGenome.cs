@@ -9,6 +9,19 @@ namespace BaseLibS.Num
 
         public static long Sum(IList<int> x) => x.Sum(v => (long)v);
 
+        public static double[,] ToDoubles(int[,] x)
+        {
+            double[,] result = new double[x.GetLength(0), x.GetLength(1)];
+            for (int i = 0; i < x.GetLength(0); i++)
+            {
+                for (int j = 0; j < x.GetLength(1); j++)
+                {
+                    result[i, j] = x[i, j];
+                }
+            }
+            return result;
+        }
+
         /// <summary>
         /// The position of the first element equal to <paramref name="value"/>, or -1.
         /// </summary>

@@ -1,0 +1,12 @@
+namespace Utils.Parsing.GenomeRange.Feature
+{
+	public class Strand
+	{
+		public bool IsPositive { get; }
+
+		public Strand(char c)
+		{
+			IsPositive = c == '+';
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace Utils.Parsing.GenomeRange.FeatureFormat
+{
+	public enum FeatureEnum
+	{
+		Other,
+		Exon,
+		Cds
+	}
+}
