@@ -16,7 +16,7 @@ namespace PluginBase.NgsUpload
     {
         public string Name => "NGS gene expression";
         public string Description => "Counts the reads of BAM files per gene of a GTF genome annotation.";
-        public bool HasButton => false;
+        public bool HasButton => true;
         public Bitmap2 DisplayImage => null;
         public bool IsActive => !global::Utils.BuildType.publicVersion;
         public float DisplayRank => 1;
