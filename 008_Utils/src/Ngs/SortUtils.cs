@@ -16,13 +16,11 @@ namespace Utils.Ngs
         /// </summary>
         private static int[] AlignmentQuickSort(byte[] buffer, List<int> aList, bool byCoordinate)
         {
-            return byCoordinate ? QuickSortByCoordinate(buffer, aList) : QuickSortByQname(buffer, aList);
+            return aList.Count == 0 ? new int[0] : byCoordinate ? QuickSortByCoordinate(buffer, aList) : QuickSortByQname(buffer, aList);
         }
 
         private static int[] QuickSortByCoordinate(byte[] buffer, List<int> aList)
         {
-            // An empty list gives ub = -1. That range is still popped once and then indexed at m =
-            // -1.
             var array = aList.ToArray();
 
             var lb = 0;
@@ -128,13 +126,14 @@ namespace Utils.Ngs
                 do
                 {
                     var m = (Low + High) >> 1;
+                    var pv = array[m];
                     var i = Low;
                     var j = High;
 
                     // The low byte of the Int32 at offset 12 is taken as the name length. Name
                     // bytes start at offset 36. For example, a length of 10 compares bytes 36 to
                     // 45.
-                    var lengthU = (int)(BitConverter.ToUInt32(buffer, array[m] + 12) & 0xff) + 36;
+                    var lengthU = (int)(BitConverter.ToUInt32(buffer, pv + 12) & 0xff) + 36;
 
                     do
                     {
@@ -144,17 +143,17 @@ namespace Utils.Ngs
                         // that is a prefix of the pivot is compared on the byte after that prefix.
                         while (k < lengthU)
                         {
-                            if (buffer[array[m] + k] != buffer[array[i] + k])
+                            if (buffer[pv + k] != buffer[array[i] + k])
                                 break;
                             k++;
                         }
-                        while (buffer[array[i] + k] < buffer[array[m] + k])
+                        while (buffer[array[i] + k] < buffer[pv + k])
                         {
                             ++i;
                             k = 36;
                             while (k < lengthU)
                             {
-                                if (buffer[array[m] + k] != buffer[array[i] + k])
+                                if (buffer[pv + k] != buffer[array[i] + k])
                                     break;
                                 k++;
                             }
@@ -163,17 +162,17 @@ namespace Utils.Ngs
                         k = 36;
                         while (k < lengthU)
                         {
-                            if (buffer[array[m] + k] != buffer[array[j] + k])
+                            if (buffer[pv + k] != buffer[array[j] + k])
                                 break;
                             k++;
                         }
-                        while (buffer[array[m] + k] < buffer[array[j] + k])
+                        while (buffer[pv + k] < buffer[array[j] + k])
                         {
                             --j;
                             k = 36;
                             while (k < lengthU)
                             {
-                                if (buffer[array[m] + k] != buffer[array[j] + k])
+                                if (buffer[pv + k] != buffer[array[j] + k])
                                     break;
                                 k++;
                             }
@@ -398,15 +397,12 @@ namespace Utils.Ngs
             }
             onlinePercentReportThread?.Abort();
 
-            // After the final node, the file slot at the head of the queue is renamed to files[0].
-            File.Move(files[outQueue.Dequeue()], files[0]);
         }
 
         #region merge
 
         /// <summary>
-        /// Reads the two 4-byte count headers. Only the final merge writes a count header, so
-        /// intermediate merge files carry no count of their own.
+        /// Reads the two 4-byte count headers and writes their sum before the merged records.
         /// </summary>
         public static void Merge(Stream stream1, Stream stream2, Stream outStream, bool sortByCoordinate, bool isFinal)
         {
@@ -416,10 +412,7 @@ namespace Utils.Ngs
             int count1 = BitConverter.ToInt32(intBuffer1, 0);
             int count2 = BitConverter.ToInt32(intBuffer2, 0);
 
-            if (isFinal)
-            {
-                outStream.Write(BitConverter.GetBytes(count1 + count2), 0, 4);
-            }
+            outStream.Write(BitConverter.GetBytes(count1 + count2), 0, 4);
 
             if (sortByCoordinate)
             {

@@ -71,7 +71,7 @@ namespace Utils.Ngs.Alignment
 		}
 
 		/// <summary>
-		/// Reads words forward or backward. Only M, N and D are kept: adjacent M runs are merged
+		/// Reads words forward or backward. Only M (= and X count as M), N and D are kept: adjacent M runs are merged
 		/// and D is added to the previous entry's length.
 		/// </summary>
 		public Cigar(byte[] b, bool direction)
@@ -105,9 +105,11 @@ namespace Utils.Ngs.Alignment
 			switch (type)
 			{
 				case 'M':
+				case '=':
+				case 'X':
 					if (types.Count == 0 || types.Last() != 'M')
 					{
-						types.Add(type);
+						types.Add('M');
 						values.Add(value);
 					}
 					else

@@ -108,6 +108,8 @@ namespace Utils.Ngs.Calling
 					continue;
 
 				positionBgzf.Seek(new Offset(chr.Offset));
+				if (transcriptsMap.TranscriptsClusters.Length != 0)
+					AnnotateCluster(transcripts, proteins, chrSeq, map, transcriptsMap, transcriptsMap.TranscriptsClusters[0]);
 
 				for (var j = 0; j < chr.Count; j++)
 				{
@@ -186,11 +188,7 @@ namespace Utils.Ngs.Calling
 					}
 				}
 
-				// This builds the cluster that was open at the end of the chromosome, but it is
-				// not written here.
-				if (i != transcriptsMap.TranscriptsClusters.Length)
-					AnnotateCluster(transcripts, proteins, chrSeq, map, transcriptsMap,
-						transcriptsMap.TranscriptsClusters[i]);
+				WriteCluster(variantsOut, proteinFastaOut, transcriptsOut, intergenicVariants, transcripts, proteins, ref rec);
 			}
 		}
 
@@ -555,7 +553,7 @@ namespace Utils.Ngs.Calling
 
 				cds[posInSeq % 3] = v.Alt[0];
 				var n = Aa.Codon2AaRevComp[new string(cds)];
-				if (posInSeq < 3)
+				if (p.CdsSequence.Length - posInSeq <= 3)
 					return new Variant1(VariantClass.TranslationStartSite, new Variant2(0, o.ToString(), n.ToString()));
 
 				// On the reverse strand the amino acid index is counted from the far end of the
@@ -933,10 +931,11 @@ namespace Utils.Ngs.Calling
 			// part, from previousGlobalPosition onward, is counted. If the read never passes the
 			// first mate, nothing more is added.
 			var v = gp - previousGlobalPosition;
-			if (gp <= previousGlobalPosition || lp < v)
+			if (gp <= previousGlobalPosition)
 				return;
 
-			lp -= v;
+			if ("M=X".IndexOf(c.Types[i - 1]) >= 0)
+				lp -= v;
 			AddRead0(p, minBaseQ, r, s, c.Types[i - 1], v, ref previousGlobalPosition, ref lp);
 			for (; i < c.Types.Length; i++)
 				AddRead0(p, minBaseQ, r, s, c.Types[i], c.Values[i], ref gp, ref lp);
@@ -949,6 +948,8 @@ namespace Utils.Ngs.Calling
 			switch (t)
 			{
 				case 'M':
+				case '=':
+				case 'X':
 					while (v != 0)
 					{
 						// A base counts only when its quality is strictly greater than minq.
@@ -975,10 +976,8 @@ namespace Utils.Ngs.Calling
 				case 'S':
 					lp += v;
 					break;
-				case '=': break;
 				case 'H': break;
 				case 'P': break;
-				case 'X': break;
 			}
 		}
 
@@ -987,6 +986,8 @@ namespace Utils.Ngs.Calling
 			switch (t)
 			{
 				case 'M':
+				case '=':
+				case 'X':
 					gp += v;
 					lp += v;
 					break;
@@ -998,10 +999,8 @@ namespace Utils.Ngs.Calling
 				case 'N':
 					gp += v;
 					break;
-				case '=': break;
 				case 'H': break;
 				case 'P': break;
-				case 'X': break;
 			}
 		}
 

@@ -340,13 +340,10 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
         public double[] GetEachCoverage(int fileCounter) {
             var coverages = new double[Names.Length];
             for (int i = 0; i < Names.Length; i++) {
-                var old = 0;
+                var old = -1;
                 for (int j = 0; j < Nodes.Length; j++) {
                     if (!Topology[j, i]) continue;
-                    // old == 0 also means "no previous node", so a variant whose first used node
-                    // is index 0 only starts subtracting from its second node. That node 0 counts
-                    // as the predecessor is never distinguished.
-                    if (old != 0)
+                    if (old != -1)
                         coverages[i] -= Orient ? Edges[Nodes[old].NodeToId2EdgeId[j]].Score[fileCounter] : Edges[Nodes[j].NodeToId2EdgeId[old]].Score[fileCounter];
                     old = j;
                     coverages[i] += Nodes[j].Score[fileCounter];
@@ -432,6 +429,12 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
         }
 
         private void Add(ulong[] nodeEdgeL, ulong[] nodeEdgeR, int index) {
+            // Walking from high to low coordinates, the right mate comes first.
+            if (!Orient) {
+                var t = nodeEdgeL;
+                nodeEdgeL = nodeEdgeR;
+                nodeEdgeR = t;
+            }
             int j = 0;
             // Looks for where the right mate's first entry reappears in the left mate's list, so
             // overlapping mates are merged and their shared part counted once.
@@ -445,8 +448,8 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
                 var nodeR = (int)(nodeEdgeR[0] >> 32);
                 // Mates more than 50 nodes apart are not bridged, which avoids the exponential
                 // path search.
-                if (nodeR - nodeL > 50) return;
-                var path = PathFinder(nodeL, nodeR);
+                if (Math.Abs(nodeR - nodeL) > 50) return;
+                var path = Orient ? PathFinder(nodeL, nodeR) : PathFinder(nodeR, nodeL);
                 if (path == null) return;
                 var node = path.Pop();
                 // The top of the stack is nodeL, already counted by Add(nodeEdgeL). The loop stops
@@ -495,11 +498,11 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
                     break;
                 case StrandSpecificityEnum.StrandedForward:
                     Add0(alignment.SeqL, false, ref tmpL);
-                    Add0(alignment.SeqR, true, ref tmpR);
+                    Add0(alignment.SeqR, false, ref tmpR);
                     break;
                 case StrandSpecificityEnum.StrandedReverse:
                     Add0(alignment.SeqL, true, ref tmpL);
-                    Add0(alignment.SeqR, false, ref tmpR);
+                    Add0(alignment.SeqR, true, ref tmpR);
                     break;
             }
             // If either mate maps nowhere on this graph, neither mate is counted.
@@ -509,13 +512,15 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
 
         private void Add0(Record2 seq, bool switchStrand, ref List<ulong> result) {
             // 0x10 is the SAM reverse-strand flag. The read is used only when its effective
-            // strand, after the optional switch, matches Orient.
-            if ((((seq.Flag & 0x10) != 0) == switchStrand) != Orient) return;
+            // strand, after the optional switch, matches Orient. A second mate (0x1 and 0x80) is
+            // turned to the fragment strand, as in the acceptance test.
+            var forward = (((seq.Flag & 0x10) != 0) == switchStrand) != (((seq.Flag & 0x1) != 0) && ((seq.Flag & 0x80) != 0));
+            if (forward != Orient) return;
             int i;
             Cigar tempCigar;
-            if (((seq.Flag & 0x10) != 0) == switchStrand) {
+            if (forward) {
                 for (i = 0; i != Nodes.Length; i++) {
-                    if (Nodes[i].End < seq.Pos) continue;
+                    if (Nodes[i].End <= seq.Pos) continue;
                     break;
                 }
                 if (i == Nodes.Length) return;
@@ -526,7 +531,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
                 Add0(i, tempCigar, ref result);
             } else {
                 for (i = Nodes.Length - 1; i != -1; i--) {
-                    if (seq.PosEnd >= Nodes[i].Start) break;
+                    if (seq.PosEnd > Nodes[i].Start) break;
                 }
                 if (i == -1) return;
                 tempCigar = new Cigar(seq.CigarB, false);
@@ -556,9 +561,9 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
                            &&
                            (Add0(alignment.SeqR, true, includeBoundaryRead) || Add0(alignment.SeqR, false, includeBoundaryRead));
                 case StrandSpecificityEnum.StrandedForward:
-                    return Add0(alignment.SeqL, false, includeBoundaryRead) && Add0(alignment.SeqR, true, includeBoundaryRead);
+                    return Add0(alignment.SeqL, false, includeBoundaryRead) && Add0(alignment.SeqR, false, includeBoundaryRead);
                 case StrandSpecificityEnum.StrandedReverse:
-                    return Add0(alignment.SeqL, true, includeBoundaryRead) && Add0(alignment.SeqR, false, includeBoundaryRead);
+                    return Add0(alignment.SeqL, true, includeBoundaryRead) && Add0(alignment.SeqR, true, includeBoundaryRead);
                 default:
                     throw new ArgumentOutOfRangeException(nameof(strandSpecificity), strandSpecificity, null);
             }
@@ -665,8 +670,8 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
                             c.Values[j] -= (int)Nodes[i].Length;
                             continue;
                         }
-                        // A read ending exactly at a segment boundary adds nothing for its final
-                        // node.
+                        // A read ending exactly at a segment boundary counts its final node.
+                        if (c.Types.Length == j) tmpResult.Add(((ulong)i << 32) | 0xFFFFffff);
                         return;
                     }
                     default: {

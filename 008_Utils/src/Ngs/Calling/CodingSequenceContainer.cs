@@ -1,0 +1,21 @@
+using Utils.Parsing.GenomeRange.FeatureFormat.GenomeBioMap;
+
+namespace Utils.Ngs.Calling
+{
+	/// <summary>
+	/// A transcript with its exons; ExonStart and ExonEnd span them (half-open).
+	/// </summary>
+	public class CodingSequenceContainer
+	{
+		public Transcript0 Transcript { get; }
+		public Exon[] Exons { get; }
+		public uint ExonStart => Exons[0].Start;
+		public uint ExonEnd => Exons[Exons.Length - 1].End;
+
+		public CodingSequenceContainer(Transcript0 t, char[] geneSequence, Exon[] exons, uint geneStart)
+		{
+			Transcript = t;
+			Exons = exons;
+		}
+	}
+}

@@ -1,0 +1,42 @@
+using System.Collections.Generic;
+using Utils.Parsing.GenomeRange.FeatureFormat.EnsembleAttributes;
+
+namespace Utils.Ngs.Calling
+{
+	/// <summary>
+	/// A transcript (with its protein, if coding) and the variants found in it: one line of the
+	/// transcripts file.
+	/// </summary>
+	public class Transcript0
+	{
+		public string TranscriptId { get; }
+		public string ProteintId { get; }
+		public string GeneId { get; }
+		public string GeneName { get; }
+		public string GeneSource { get; }
+		public bool Orient { get; }
+		public BioTypeEnum GeneBioType { get; }
+		public BioTypeEnum TranscriptBioType { get; }
+		public TagEnum[] Tags { get; }
+		public List<Variant4> Variants { get; } = new List<Variant4>();
+
+		public Transcript0(string transcriptId, string proteinId, string geneId, string geneName, string geneSource,
+			bool orient, BioTypeEnum geneBioType, BioTypeEnum transcriptBioType, TagEnum[] tags)
+		{
+			TranscriptId = transcriptId;
+			ProteintId = proteinId;
+			GeneId = geneId;
+			GeneName = geneName;
+			GeneSource = geneSource;
+			Orient = orient;
+			GeneBioType = geneBioType;
+			TranscriptBioType = transcriptBioType;
+			Tags = tags;
+		}
+
+		public override string ToString() =>
+			TranscriptId + "\t" + ProteintId + "\t" + GeneId + "\t" + GeneName + "\t" + GeneSource + "\t" +
+			(Orient ? "+" : "-") + "\t" + GeneBioType + "\t" + TranscriptBioType + "\t" + string.Join(";", Tags) + "\t" +
+			string.Join(";", Variants);
+	}
+}

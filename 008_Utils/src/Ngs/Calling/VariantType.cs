@@ -1,0 +1,9 @@
+namespace Utils.Ngs.Calling
+{
+	public enum VariantType
+	{
+		Snp,
+		Ins,
+		Del
+	}
+}
