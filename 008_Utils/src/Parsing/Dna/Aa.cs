@@ -24,7 +24,7 @@ namespace Utils.Parsing.Dna
 				char[] rc = new char[3];
 				for (int i = 0; i < 3; i++)
 				{
-					rc[2 - i] = "TGCA"[bases.IndexOf(kv.Key[i])];
+					rc[2 - i] = "AGTC"[bases.IndexOf(kv.Key[i])];
 				}
 				Codon2AaRevComp.Add(new string(rc), kv.Value);
 			}
