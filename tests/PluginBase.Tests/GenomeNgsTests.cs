@@ -1,8 +1,5 @@
 using System;
-using System.IO;
-using System.IO.Compression;
 using System.Linq;
-using System.Text;
 using BaseLibS.Param;
 using PerseusApi.Document;
 using PerseusApi.Generic;
@@ -10,7 +7,6 @@ using PerseusApi.Matrix;
 using PerseusApi.Utils;
 using PluginBase.Genome;
 using PluginBase.NgsUpload;
-using Utils.Parsing.Bgzf;
 using Xunit;
 
 namespace PluginBase.Tests
@@ -37,42 +33,6 @@ namespace PluginBase.Tests
             Assert.Equal(new[] {"01", "2", "10", "X"}, GenomeAnalysis.SortChromosomes(new[] {"X", "10", "01", "2"}));
         }
     
-        /// <summary>
-        /// A BAM with reference chr1 and one record a (position, flag, mapq, cigar) tuple, all of
-        /// them single reads without sequence; -1 as position is an unmapped read.
-        /// </summary>
-        internal static void WriteBam(string file, params (int pos, int flag, int mapq, string cigar)[] reads)
-        {
-            using (BinaryWriter w = new BinaryWriter(new BgzfStream(File.Create(file), CompressionMode.Compress)))
-            {
-                w.Write(Encoding.ASCII.GetBytes("BAM\u0001"));
-                w.Write(0);
-                w.Write(1);
-                w.Write(5);
-                w.Write(Encoding.ASCII.GetBytes("chr1\0"));
-                w.Write(1000);
-                for (int i = 0; i < reads.Length; i++)
-                {
-                    byte[] name = Encoding.ASCII.GetBytes("r" + i + "\0");
-                    byte[] cigar = global::Utils.Ngs.Alignment.Cigar.GetBytes(reads[i].cigar);
-                    w.Write(32 + name.Length + cigar.Length);
-                    w.Write(reads[i].pos < 0 ? -1 : 0);
-                    w.Write(reads[i].pos);
-                    w.Write((byte) name.Length);
-                    w.Write((byte) reads[i].mapq);
-                    w.Write((ushort) 4680);
-                    w.Write((ushort) (cigar.Length / 4));
-                    w.Write((ushort) reads[i].flag);
-                    w.Write(0);
-                    w.Write(-1);
-                    w.Write(-1);
-                    w.Write(0);
-                    w.Write(name);
-                    w.Write(cigar);
-                }
-            }
-        }
-
         private static IMatrixData Upload(string[] bams, string gtf)
         {
             GeneExpressionUpload upload = new GeneExpressionUpload();
@@ -88,22 +48,18 @@ namespace PluginBase.Tests
             return mdata;
         }
 
+        /// <summary>
+        /// data/samtools.bam (made by samtools from a SAM) has three reads in G1 with mapping
+        /// quality 60 and one with 5, two in G2, and an unmapped read at the end.
+        /// </summary>
         [Fact]
         public void GeneExpressionCountsReadsPerGene()
         {
-            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
-            string gtf = Path.Combine(dir, "a.gtf");
-            File.WriteAllText(gtf, "chr1\tx\texon\t101\t200\t.\t+\t.\tgene_id \"G1\"; transcript_id \"T1\"; " +
-                "gene_biotype \"protein_coding\"; transcript_biotype \"protein_coding\"; tag \"CCDS\";\n");
-            string bam = Path.Combine(dir, "s1.bam");
-            WriteBam(bam, (110, 0, 60, "50M"), (120, 16, 60, "50M"), (130, 0, 60, "50M"), (140, 0, 5, "50M"),
-                (-1, 4, 0, ""));
-            IMatrixData mdata = Upload(new[] {bam}, gtf);
-            Assert.Equal(new[] {"G1"}, mdata.StringColumns[0]);
-            Assert.Equal(3, mdata.Values[0, 0]);
-            Assert.Equal(1, mdata.Quality.RowCount);
+            IMatrixData mdata = Upload(new[] {"data/samtools.bam"}, "data/ann.gtf");
+            Assert.Equal(new[] {"G1", "G2"}, mdata.StringColumns[0]);
+            Assert.Equal(new double[] {3, 2}, new[] {mdata.Values[0, 0], mdata.Values[1, 0]});
+            Assert.Equal(2, mdata.Quality.RowCount);
             Assert.Equal(1, mdata.IsImputed.ColumnCount);
-            Directory.Delete(dir, true);
         }
 
         [Theory]
@@ -111,11 +67,8 @@ namespace PluginBase.Tests
         [InlineData(true, "Please specify genome annotation.")]
         public void GeneExpressionAsksForItsFiles(bool withBam, string message)
         {
-            string bam = Path.GetTempFileName();
-            WriteBam(bam);
-            Exception e = Assert.ThrowsAny<Exception>(() => Upload(withBam ? new[] {bam} : new string[0], ""));
+            Exception e = Assert.ThrowsAny<Exception>(() => Upload(withBam ? new[] {"data/samtools.bam"} : new string[0], ""));
             Assert.StartsWith(message, e.Message);
-            File.Delete(bam);
         }
     }
 }
