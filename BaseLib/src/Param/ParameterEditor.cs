@@ -52,7 +52,8 @@ namespace BaseLib.Param
                 switch (p)
                 {
                     case BoolParam b: editor = new BoolEditor(b); break;
-                    case FileParam f: editor = new FileEditor(f); break;
+                    case FileParam f: editor = new FileEditor(f, f.Filter, false); break;
+                    case MultiFileParam m: editor = new FileEditor(m, m.Filter, true); break;
                     case SingleChoiceParam s: editor = new SingleChoiceEditor(s); break;
                     case MultiChoiceParam m: editor = new MultiChoiceEditor(m); break;
                     case MultiChoiceMultiBinParam m: editor = new MultiBinEditor(m); break;
@@ -142,16 +143,15 @@ namespace BaseLib.Param
     }
 
     /// <summary>
-    /// A text box with a browse button; files dropped on the text box are taken.
+    /// A text box with a browse button; files dropped on the text box are taken. Several files
+    /// (multi) are shown joined by '|'.
     /// </summary>
     internal class FileEditor : ParameterEditor
     {
         private readonly TextBox textBox = new TextBox { AllowDrop = true, Anchor = AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top };
-        private readonly FileParam param;
 
-        public FileEditor(FileParam p) : base(p)
+        public FileEditor(Parameter p, string filter, bool multi) : base(p)
         {
-            param = p;
             Panel panel = new Panel { Height = Height };
             Button browse = new Button { Text = "Browse...", Width = 80, Height = 23, Dock = DockStyle.Right };
             textBox.Width = panel.Width - browse.Width - 6;
@@ -159,21 +159,21 @@ namespace BaseLib.Param
             panel.Controls.Add(browse);
             browse.Click += (s, e) =>
             {
-                using (OpenFileDialog dialog = new OpenFileDialog())
+                using (OpenFileDialog dialog = new OpenFileDialog { Multiselect = multi })
                 {
-                    if (!string.IsNullOrEmpty(param.Filter)) dialog.Filter = param.Filter;
-                    if (dialog.ShowDialog() == DialogResult.OK) textBox.Text = dialog.FileName;
+                    if (!string.IsNullOrEmpty(filter)) dialog.Filter = filter;
+                    if (dialog.ShowDialog() == DialogResult.OK) textBox.Text = string.Join("|", dialog.FileNames);
                 }
             };
             textBox.DragEnter += (s, e) => e.Effect = e.Data.GetDataPresent(DataFormats.FileDrop) ? DragDropEffects.Copy : DragDropEffects.None;
             textBox.DragDrop += (s, e) =>
             {
-                if (e.Data.GetData(DataFormats.FileDrop) is string[] files && files.Length > 0) textBox.Text = files[0];
+                if (e.Data.GetData(DataFormats.FileDrop) is string[] files && files.Length > 0) textBox.Text = multi ? string.Join("|", files) : files[0];
             };
             Control = panel;
         }
 
-        public override void Read() => textBox.Text = param.Value ?? "";
+        public override void Read() => textBox.Text = Parameter.ValueText;
 
         /// <summary>
         /// Shows the file; the parameter takes it on OK.
@@ -182,7 +182,7 @@ namespace BaseLib.Param
 
         public override string Write()
         {
-            param.Value = textBox.Text;
+            Parameter.ValueText = textBox.Text;
             return null;
         }
     }
