@@ -218,5 +218,21 @@ namespace Utils.Tests
             }
             Assert.Equal(new[] {"in.bam", "out"}, Directory.GetFiles(dir).Select(Path.GetFileName).OrderBy(f => f));
         }
+
+        [Fact]
+        public void SortOfABamWithoutRecordsWritesCountZero()
+        {
+            WriteBam(F("in.bam"), new[] {"chr1"});
+            using (BgzfStream input = new BgzfStream(File.OpenRead(F("in.bam")), CompressionMode.Decompress))
+            using (BgzfStreamSeq output = new BgzfStreamSeq(F("out"), FileMode.Create, FileAccess.Write, FileShare.None, 65536, 65536))
+            {
+                new Bam(input);
+                Sort.SortImpl(input, output, 80, 1, false, true, i => F("t" + i), null, null, null);
+            }
+            using (BinaryReader r = new BinaryReader(new BgzfStream(File.OpenRead(F("out")), CompressionMode.Decompress)))
+            {
+                Assert.Equal(0, r.ReadInt32());
+            }
+        }
     }
 }
