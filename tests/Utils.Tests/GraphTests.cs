@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Text;
 using Utils.Ngs.Alignment;
@@ -150,6 +151,17 @@ namespace Utils.Tests
                     map.Chromosomes["1"], 0, ref cluster, ref l, ref r, ref b, false)).ToArray();
             Assert.Equal(new[] {true, true, false, false, false}, accepted);
             Assert.Equal(new[] {2}, ga.Score);
+            MemoryStream ms = new MemoryStream();
+            using (BinaryWriter w = new BinaryWriter(new GZipStream(ms, CompressionMode.Compress, true)))
+            {
+                map.Write(w);
+            }
+            ms.Position = 0;
+            GenomeBioMap back = new GenomeBioMap(ms);
+            Assert.Equal(new[] {"PA1", "TA1", "GA"}, back.Proteins.Keys.Concat(back.Transcripts.Keys).Concat(back.Genes.Keys));
+            Assert.Equal(new uint[] {10, 150, 20, 140}, new[] {back.Genes["GA"].TranscriptStart, back.Genes["GA"].TranscriptEnd,
+                back.Genes["GA"].ProteinStart, back.Genes["GA"].ProteinEnd});
+            Assert.Equal(new[] {"GA"}, back.Chromosomes["1"].GeneIds);
         }
 
         [Fact]
