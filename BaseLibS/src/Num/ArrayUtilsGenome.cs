@@ -5,8 +5,6 @@ namespace BaseLibS.Num
 {
     public static partial class ArrayUtils
     {
-        public static T[] ToArray<T>(ICollection<T> x) => x.ToArray();
-
         public static long Sum(IList<int> x) => x.Sum(v => (long)v);
 
         public static double[,] ToDoubles(int[,] x)
