@@ -1,7 +1,9 @@
 using System;
 using System.Linq;
+using BaseLibS.Num.Test;
+using BaseLibS.Num.Test.Univariate.TwoSample;
 
-namespace BaseLibS.Num.Test.Univariate.TwoSample
+namespace Utils.Num.Test.Univariate.TwoSamples
 {
     /// <summary>
     /// Student's two-sample t-test with pooled variance: t = (mean(x) - mean(y)) / se with
