@@ -481,7 +481,7 @@ namespace PluginBase.Genome
             string[] res = new string[chromo.Count];
             for (int i = 0; i < foundChromosome.Count; i++)
             {
-                res[i] = foundChromosome[i];
+                res[i] = "" + foundChromosome[i];
             }
             for (int i = 0; i < open.Count; i++)
             {   
