@@ -33,7 +33,7 @@ namespace PluginBase.Tests
             Assert.Equal(new[] {"01", "2", "10", "X"}, GenomeAnalysis.SortChromosomes(new[] {"X", "10", "01", "2"}));
         }
     
-        private static IMatrixData Upload(string[] bams, string gtf)
+        private static IMatrixData Upload(string[] bams, string gtf, bool uncertain = false)
         {
             GeneExpressionUpload upload = new GeneExpressionUpload();
             string err = null;
@@ -41,6 +41,7 @@ namespace PluginBase.Tests
             param.GetParam<string[]>("BAM files").Value = bams;
             param.GetParam<string>("Genome annotation").Value = gtf;
             param.GetParam<int>("Mapping quality").Value = 20;
+            param.GetParam<bool>("Include uncertain reads").Value = uncertain;
             IMatrixData mdata = PerseusFactory.CreateMatrixData();
             IMatrixData[] suppl = new IMatrixData[0];
             IDocumentData[] docs = new IDocumentData[0];
@@ -55,11 +56,28 @@ namespace PluginBase.Tests
         [Fact]
         public void GeneExpressionCountsReadsPerGene()
         {
-            IMatrixData mdata = Upload(new[] {"data/samtools.bam"}, "data/ann.gtf");
+            IMatrixData mdata = Upload(new[] {System.IO.Path.GetFullPath("data/samtools.bam")}, "data/ann.gtf");
+            Assert.Equal(new[] {"samtools"}, mdata.ColumnNames);
             Assert.Equal(new[] {"G1", "G2"}, mdata.StringColumns[0]);
             Assert.Equal(new double[] {3, 2}, new[] {mdata.Values[0, 0], mdata.Values[1, 0]});
             Assert.Equal(2, mdata.Quality.RowCount);
             Assert.Equal(1, mdata.IsImputed.ColumnCount);
+        }
+
+        /// <summary>
+        /// data/splice.bam (made by samtools) on data/splice.gtf, G1 exons 101-200 and 301-400, G3
+        /// exon 1001-1200: 50M at 111 and at 351, 20M100N30M at 181 count; 20M50N30M at 181 (into
+        /// the intron), 50M at 1181 (past G3's end) and 20M100N30M at 1181 do not, but for the read
+        /// past the last segment when uncertain reads are included.
+        /// </summary>
+        [Theory]
+        [InlineData(false, 0)]
+        [InlineData(true, 1)]
+        public void GeneExpressionCountsOnlyReadsThatStayInTheGene(bool uncertain, double g3)
+        {
+            IMatrixData mdata = Upload(new[] {"data/splice.bam"}, "data/splice.gtf", uncertain);
+            Assert.Equal(new[] {"G1", "G3"}, mdata.StringColumns[0]);
+            Assert.Equal(new[] {3, g3}, new[] {mdata.Values[0, 0], mdata.Values[1, 0]});
         }
 
         [Theory]

@@ -44,6 +44,19 @@ namespace Utils.Tests
         }
 
         [Fact]
+        public void PlainGzipIsNotABgzfBlock()
+        {
+            using (GZipStream gz = new GZipStream(File.Create(F("plain.gz")), CompressionMode.Compress))
+            {
+                gz.Write(new byte[] {66, 65, 77, 1}, 0, 4);
+            }
+            using (BgzfStream input = new BgzfStream(File.OpenRead(F("plain.gz")), CompressionMode.Decompress))
+            {
+                Assert.Equal("Not a BGZF block at 0.", Assert.Throws<InvalidDataException>(() => new Bam(input)).Message);
+            }
+        }
+
+        [Fact]
         public void BamOfAnotherProgramLoads()
         {
             using (Bam bam = new Bam(new BgzfStream(File.OpenRead("data/samtools.bam"), CompressionMode.Decompress)))
@@ -199,7 +212,7 @@ namespace Utils.Tests
         [InlineData(false)]
         public void SortOrdersRecordsOverSeveralChunks(bool byCoordinate)
         {
-            WriteBam(F("in.bam"), new[] {"chr1", "chr2"}, Rec("r3", 1, 50, 0, 60, "1M", "A"), Rec("r1", 0, 300, 0, 60, "1M", "A"),
+            WriteBam(F("in.bam"), new[] {"chr1", "chr2"}, Rec("r5", -1, -1, 4, 0, "1M", "A"), Rec("r3", 1, 50, 0, 60, "1M", "A"), Rec("r1", 0, 300, 0, 60, "1M", "A"),
                 Rec("r4", 0, 20, 0, 60, "1M", "A"), Rec("r0", 1, 10, 0, 60, "1M", "A"), Rec("r2", 0, 100, 0, 60, "1M", "A"));
             using (BgzfStream input = new BgzfStream(File.OpenRead(F("in.bam")), CompressionMode.Decompress))
             {
@@ -209,12 +222,12 @@ namespace Utils.Tests
             }
             using (BgzfStream output = new BgzfStream(File.OpenRead(F("out")), CompressionMode.Decompress))
             {
-                Assert.Equal(5, new BinaryReader(output).ReadInt32());
+                Assert.Equal(6, new BinaryReader(output).ReadInt32());
                 string[] order = RecordUtils.GetBlock(output).Select(b => new Record2(b))
                     .Select(r => r.RefId + ":" + r.Pos).ToArray();
                 Assert.Equal(byCoordinate
-                    ? new[] {"0:20", "0:100", "0:300", "1:10", "1:50"}
-                    : new[] {"1:10", "0:300", "0:100", "1:50", "0:20"}, order);
+                    ? new[] {"0:20", "0:100", "0:300", "1:10", "1:50", "-1:-1"}
+                    : new[] {"1:10", "0:300", "0:100", "1:50", "0:20", "-1:-1"}, order);
             }
             Assert.Equal(new[] {"in.bam", "out"}, Directory.GetFiles(dir).Select(Path.GetFileName).OrderBy(f => f));
         }

@@ -100,9 +100,9 @@ namespace PluginBase.NgsUpload
             var columns = new string[bamFiles.Length];
             for (var i = 0; i < bamFiles.Length; i++)
             {
-                // Column name is the file name after the last backslash with its extension
-                // removed; a name without a dot makes Substring throw.
-                columns[i] = bamFiles[i].Substring(bamFiles[i].LastIndexOf('\\') + 1);
+                // Column name is the file name after the last directory separator (\ or /) with
+                // its extension removed; a name without a dot makes Substring throw.
+                columns[i] = bamFiles[i].Substring(bamFiles[i].LastIndexOfAny(new[] {'\\', '/'}) + 1);
                 columns[i] = columns[i].Substring(0, columns[i].LastIndexOf('.'));
             }
             mdata.ColumnNames = columns.ToList();

@@ -44,6 +44,7 @@ namespace Utils.Ngs
                     // Coordinate keys are read as little-endian Int32 values: the reference id at
                     // offset 4 and the position at offset 8 after the length prefix. The pivot
                     // value is captured once, because the pivot's slot may move during swaps.
+                    // Reference ids compare unsigned, so unmapped records (-1) come last.
                     var refId1 = BitConverter.ToInt32(buffer, array[m] + 4);
                     var pos1 = BitConverter.ToInt32(buffer, array[m] + 8);
 
@@ -55,14 +56,14 @@ namespace Utils.Ngs
                         var refId3 = BitConverter.ToInt32(buffer, array[j] + 4);
                         var pos3 = BitConverter.ToInt32(buffer, array[j] + 8);
 
-                        while (refId2 < refId1 || (refId2 == refId1 && pos2 < pos1))
+                        while ((uint) refId2 < (uint) refId1 || (refId2 == refId1 && pos2 < pos1))
                         {
                             ++i;
                             refId2 = BitConverter.ToInt32(buffer, array[i] + 4);
                             pos2 = BitConverter.ToInt32(buffer, array[i] + 8);
                         }
 
-                        while (refId1 < refId3 || (refId1 == refId3 && pos1 < pos3))
+                        while ((uint) refId1 < (uint) refId3 || (refId1 == refId3 && pos1 < pos3))
                         {
                             --j;
                             refId3 = BitConverter.ToInt32(buffer, array[j] + 4);
@@ -440,7 +441,7 @@ namespace Utils.Ngs
             {
                 // Ties take the record from stream2, so the comparison is not stable between the
                 // two inputs.
-                if (refId2 < refId3 || refId2 == refId3 && pos2 < pos3)
+                if ((uint) refId2 < (uint) refId3 || refId2 == refId3 && pos2 < pos3)
                 {
                     outStream.Write(buffer1, 0, completeBufferSize1);
                     count1--;

@@ -607,6 +607,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
                 if (!includeBoundaryRead && seq.Pos < Nodes[i].Start && FirstNodes.Any(t => i == t)) return false;
                 if (seq.Pos < Nodes[i].Start && FirstNodes.All(t => i != t)) return false;
                 tempCigar = new Cigar(seq.CigarB, true);
+                tempCigar.Values[0] += (int)(seq.Pos - Nodes[i].Start);
             } else {
                 for (i = Nodes.Length - 1; i != -1; i--) {
                     if (Nodes[i].Start >= seq.PosEnd) continue;
@@ -616,6 +617,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
                 if (!includeBoundaryRead && seq.PosEnd > Nodes[i].End && FirstNodes.Any(t => i == t)) return false;
                 if (seq.PosEnd > Nodes[i].End && FirstNodes.All(t => i != t)) return false;
                 tempCigar = new Cigar(seq.CigarB, false);
+                tempCigar.Values[0] += (int)(Nodes[i].End - seq.PosEnd);
             }
             return Add0(i, 0, tempCigar, includeBoundaryRead);
         }
