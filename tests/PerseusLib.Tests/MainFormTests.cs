@@ -56,6 +56,21 @@ namespace PerseusLib.Tests
         }
 
         [Fact]
+        public void MatrixRibbonShowsEveryCommandAndScrollsToExport()
+        {
+            using (Window w = new Window())
+            {
+                CommandTabControl matrix = Window.FindAll<CommandControl>(w.Form).Single().Tabs.Single(t => t.Text == "Matrix");
+                Assert.All(matrix.Panels.SelectMany(p => p.Buttons.Cast<ToolStripItem>().Concat(p.Menues)),
+                    i => Assert.Equal(ToolStripItemPlacement.Main, i.Placement));
+                CommandSectionControl export = matrix.Panels.Single(p => p.Text == "Export");
+                Assert.True(export.Right > matrix.ClientSize.Width);
+                matrix.ScrollControlIntoView(export);
+                Assert.InRange(export.Right, 0, matrix.ClientSize.Width);
+            }
+        }
+
+        [Fact]
         public void LoadAddsLoadAndDataNodesAndMatrixTab()
         {
             using (Window w = new Window())

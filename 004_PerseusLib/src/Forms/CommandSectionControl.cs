@@ -86,6 +86,7 @@ namespace PerseusLib.Forms
                     {
                         item.AutoSize = false;
                         item.Size = new Size(columnWidth - 2, rowHeight - 2);
+                        item.Margin = new Padding(0, 1, 0, 1);
                         item.TextAlign = ContentAlignment.MiddleLeft;
                     }
                     strip.Items.Add(item);
