@@ -19,8 +19,10 @@ namespace PerseusCmd
             // Starts empty so that nothing runs and no report is written when argument parsing
             // fails.
             IEnumerable<(string,IEnumerable<string>)> workflowLists = new (string,IEnumerable<string>)[0];
+            bool teamcity = false;
             ParserResultExtensions.WithParsed<CommandLineOptions>(Parser.Default.ParseArguments<CommandLineOptions>(args), options =>
             {
+                teamcity = options.Teamcity;
                 // Select is lazy, so each folder is listed only when the loop below reaches it.
                 workflowLists = options.Workflows.Select(folderOrFile =>
                 {
@@ -47,6 +49,7 @@ namespace PerseusCmd
                     var tasks = workflows.Select(RunWorkflow).ToArray();
                     Task.WaitAll(tasks.ToArray());
                     //write team city reports for folder
+                    if (teamcity)
                     using (var testSuite = writer.OpenTestSuite(folder))
                     {
                         foreach (var task in tasks)
@@ -83,8 +86,11 @@ namespace PerseusCmd
 
                 return (workflowFile,string.Empty, string.Empty);
             }
-            catch (AggregateException ag)
+            catch (Exception e)
             {
+                // A failed unit arrives as an AggregateException; any other error (a missing file,
+                // a failed save) is wrapped so that it is reported the same way.
+                AggregateException ag = e as AggregateException ?? new AggregateException(e);
                 StringBuilder error = new StringBuilder();
                 StringBuilder traces = new StringBuilder();
                 // Returning true marks every inner exception as handled, so none is rethrown; each

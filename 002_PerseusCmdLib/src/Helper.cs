@@ -394,6 +394,8 @@ namespace PerseusCmdLib
                 // Fill output nodes with actual data
                 foreach (var (data, node) in results.Zip(unit.Item3, (data, node) => (data, node))) // if more data than nodes, they just get dropped. No exception.
                 {
+                    // A supplementary table that the plug-in left unset has no data to store.
+                    if (data == null) continue;
                     ((IDictionary<Tuple<int, DataType2>, IData2>)dataRepository)[Tuple.Create(data.Id ,data.DataType2)] = data;
                     // The node's id is replaced with the data's id so later units and analyses
                     // find this result in the repository under that key.

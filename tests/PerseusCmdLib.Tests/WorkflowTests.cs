@@ -8,6 +8,7 @@ using System.Xml.Serialization;
 using BaseLibS.Param;
 using PerseusApi.Generic;
 using PerseusApi.Matrix;
+using PerseusApi.Network;
 using PerseusApi.Utils;
 using PerseusCmdLib.Api;
 using PerseusCmdLib.Impl;
@@ -137,6 +138,43 @@ namespace PerseusCmdLib.Tests
         }
 
         [Fact]
+        public void RunnerReportsMissingWorkflowAndRunsTheOthers()
+        {
+            string file = WriteWorkflow("A\tB\tC\tG\n1\tNaN\t3\tx\n");
+            string missing = Path.Combine(folder, "missing.xml");
+            TextWriter console = Console.Out;
+            StringWriter output = new StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                System.Reflection.Assembly.Load("PerseusCmd").EntryPoint.Invoke(null, new object[] { new[] { "--teamcity", missing, file } });
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.Contains($"testFailed name='{missing}' message='Could not find file", output.ToString());
+            Assert.True(File.Exists(file + ".sps"));
+        }
+
+        [Fact]
+        public async Task EmptySupplementaryTableIsSkipped()
+        {
+            File.WriteAllText(Path.Combine(folder, "m.txt"), "A\tB\n1\t2\n");
+            string file = Path.Combine(folder, "n.xml");
+            File.WriteAllText(file, $@"<WorkflowData width=""100"" height=""100""><Nodes>
+<LoadNode key=""load"" Name=""Generic matrix upload"" DataType=""Matrix""><Parameters>
+<Parameter name=""File"" kind=""FileParam"" value=""{folder}/m.txt"" /><Parameter name=""Columns"" kind=""PerseusPasteMatrixParam"" value=""A;B|0;1||||"" />
+</Parameters></LoadNode><DataNode key=""raw"" Name=""m"" DataType=""Matrix"" />
+<FromMatrixNode key=""net"" Name=""Empty table network"" DataType=""Network""><Parameters /></FromMatrixNode>
+<DataNode key=""n"" Name=""n"" DataType=""Network"" /><DataNode key=""t"" Name=""t"" DataType=""Matrix"" /></Nodes>
+<Edges><Edge from=""load"" to=""raw"" index=""0"" /><Edge from=""raw"" to=""net"" index=""0"" /><Edge from=""net"" to=""n"" index=""0"" /><Edge from=""net"" to=""t"" index=""1"" /></Edges></WorkflowData>");
+            DataRepository data = new DataRepository();
+            await Helper.RunWorkflow(Helper.ReadWorkflow(file), data, new AnalysisRepository(), new PluginManager());
+            Assert.Single(data.Values.OfType<INetworkData>());
+        }
+
+        [Fact]
         public void ComputationUnitsComeInDependencyOrder()
         {
             WorkflowData workflow = Helper.ReadWorkflow(WriteWorkflow(""));
@@ -194,7 +232,8 @@ namespace PerseusCmdLib.Tests
         private class PluginManager : IPluginManager
         {
             public T GetActivity<T>(string name) where T : IActivity =>
-                name == "Failing analysis" ? (T)(object)new FailingAnalysis() : new PerseusConstantsPluginManager().GetActivity<T>(name);
+                name == "Failing analysis" ? (T)(object)new FailingAnalysis() :
+                name == "Empty table network" ? (T)(object)new EmptyTableNetwork() : new PerseusConstantsPluginManager().GetActivity<T>(name);
         }
 
         /// <summary>
@@ -213,6 +252,29 @@ namespace PerseusCmdLib.Tests
             public int GetMaxThreads(Parameters parameters) => 1;
             public Parameters GetParameters(IMatrixData mdata, ref string errString) => new Parameters();
             public IAnalysisResult AnalyzeData(IMatrixData mdata, Parameters param, ProcessInfo processInfo) => null;
+        }
+
+        /// <summary>
+        /// A network from a matrix that leaves its one supplementary table unset.
+        /// </summary>
+        private class EmptyTableNetwork : INetworkFromMatrix
+        {
+            public string Name => "Empty table network";
+            public string Description => "";
+            public bool HasButton => false;
+            public BaseLibS.Graph.Bitmap2 DisplayImage => null;
+            public bool IsActive => true;
+            public float DisplayRank => 0;
+            public string Url => "";
+            public string Heading => "";
+            public string HelpOutput => "";
+            public string[] HelpSupplTables => new string[0];
+            public int NumSupplTables => 1;
+            public string[] HelpDocuments => new string[0];
+            public int NumDocuments => 0;
+            public int GetMaxThreads(Parameters parameters) => 1;
+            public Parameters GetParameters(IMatrixData mdata, ref string errString) => new Parameters();
+            public void ProcessData(IMatrixData inData, INetworkData outData, Parameters param, ref IData[] supplData, ProcessInfo processInfo) { }
         }
     }
 }
