@@ -430,7 +430,7 @@ namespace PerseusLib.Forms
         private void SetTabTitle(DataNode dataNode, PropertiesForm f)
         {
             var tp = GetTabPage(dataNode.DataType, dataNode.id);
-            var fillColor = f.FillColor;
+            var fillColor = dataNode.FillColor.ToColor();
             tp.Text = dataNode.GetDisplayName(UseAlternativeNames);
             tp.BackColor = fillColor;
             tp.ToolTipText = StringUtils.Concat("\n", StringUtils.Wrap(dataNode.description, 75));

@@ -61,7 +61,7 @@ namespace PerseusLib.Forms
             this.workspace = workspace;
 		    // SfX must be set before InitializeComponent2, which sizes the menu font as 8.1 * SfX.
 		    // With SfX still 0 the font size would be 0, and the Font constructor rejects that.
-		    SfX = FormUtils.GetDpiScale(CreateGraphics());
+		    using (System.Drawing.Graphics g = CreateGraphics()) SfX = FormUtils.GetDpiScale(g);
             InitializeComponent2();
             var commandControl1 = new CommandControl(SfX)
             {
