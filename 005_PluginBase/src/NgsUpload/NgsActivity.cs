@@ -27,15 +27,21 @@ namespace PluginBase.NgsUpload
             Bam[] bamHandles;
             NumThreads[] bamThreads;
             LoadBam(bamFiles, processInfo, out bamHandles, out bamThreads);
-            GenomeBioMap map;
-            LoadGenomeAnnotation(genomeAnnotation, processInfo, out map);
+            try
+            {
+                GenomeBioMap map;
+                LoadGenomeAnnotation(genomeAnnotation, processInfo, out map);
 
-            PluginBase.NgsUpload.GeneExpression.GeneExpressionImpl(mdata, bamFiles, bamHandles, bamThreads, map,
-                specificity, feature, processInfo, includeUncertainReads,
-                (byte) (-1 < mappingQuality && mappingQuality < 256
-                    ? mappingQuality
-                    : 13));
-            UnloadBam(bamHandles);
+                PluginBase.NgsUpload.GeneExpression.GeneExpressionImpl(mdata, bamFiles, bamHandles, bamThreads, map,
+                    specificity, feature, processInfo, includeUncertainReads,
+                    (byte) (-1 < mappingQuality && mappingQuality < 256
+                        ? mappingQuality
+                        : 13));
+            }
+            finally
+            {
+                UnloadBam(bamHandles);
+            }
         }
 
         /// <summary>
@@ -59,15 +65,18 @@ namespace PluginBase.NgsUpload
             var errors = new string[bamFiles.Length];
             var td = new ThreadDistributor(processInfo.Settings.Nthreads, bamFiles.Length, delegate(int i)
             {
+                FileStream fs = null;
                 try
                 {
                     // One thread slot per file for its later decompression.
                     bamThreads0[i] = new NumThreads(1);
-                    bamHandles0[i] = new Bam(new BgzfStream(new FileStream(bamFiles[i], FileMode.Open),
+                    bamHandles0[i] = new Bam(new BgzfStream(fs = new FileStream(bamFiles[i], FileMode.Open),
                         CompressionMode.Decompress));
                 }
                 catch (Exception e)
                 {
+                    // A file that opened but is no BAM is closed here, as no handle holds it.
+                    fs?.Dispose();
                     // Errors are collected per file so one failure does not stop the others from
                     // loading.
                     errors[i] = e.ToString();
