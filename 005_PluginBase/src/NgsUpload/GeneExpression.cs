@@ -101,9 +101,11 @@ namespace PluginBase.NgsUpload
             for (var i = 0; i < bamFiles.Length; i++)
             {
                 // Column name is the file name after the last directory separator (\ or /) with
-                // its extension removed; a name without a dot makes Substring throw.
+                // its extension (if any) removed.
                 columns[i] = bamFiles[i].Substring(bamFiles[i].LastIndexOfAny(new[] {'\\', '/'}) + 1);
-                columns[i] = columns[i].Substring(0, columns[i].LastIndexOf('.'));
+                int dot = columns[i].LastIndexOf('.');
+                if (dot >= 0)
+                    columns[i] = columns[i].Substring(0, dot);
             }
             mdata.ColumnNames = columns.ToList();
             var array2 = result.ExpressionTable;
