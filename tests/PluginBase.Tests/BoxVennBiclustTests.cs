@@ -55,6 +55,21 @@ namespace PluginBase.Tests
         }
 
         /// <summary>
+        /// Only the chosen columns, main or numeric, are boxed, in the order chosen.
+        /// </summary>
+        [Fact]
+        public void BoxValuesOfTheChosenColumns()
+        {
+            IMatrixData mdata = AnnotClusterTests.Matrix(new double[,] {{1, 9}, {2, 9}, {3, 9}});
+            mdata.AddNumericColumn("N", "", new double[] {4, 5, 6});
+            BoxPlotResult result = (BoxPlotResult) Analyze(new BoxPlotAnalysis(), mdata,
+                p => p.GetParam<int[]>("Columns").Value = new[] {2, 0}, out _);
+            Assert.Equal(new[] {new float[] {4, 4.5f, 5, 5.5f, 6}, new float[] {1, 1.5f, 2, 2.5f, 3}},
+                Field<float[][]>(result, "boxValues"));
+            Assert.Equal(new[] {"N", "c0"}, Field<IMatrixData>(result, "matrixData").ColumnNames);
+        }
+
+        /// <summary>
         /// Column groups come from a category row, ordered by the mean time of their columns or,
         /// with the original order, by their first column.
         /// </summary>

@@ -8,6 +8,7 @@ using BaseLibS.Param;
 using PerseusApi.Document;
 using PerseusApi.Generic;
 using PerseusApi.Matrix;
+using PerseusApi.Utils;
 using PluginBase.Profile;
 using PluginBase.Properties;
 using Utils;
@@ -53,10 +54,20 @@ namespace PluginBase.Box{
         }
 
         public IAnalysisResult AnalyzeData(IMatrixData mdata, Parameters param, ProcessInfo processInfo) {
-            // Box values come from the whole matrix; the column choice made in the parameters is
-            // not passed to this call.
-            var boxValues = ProfilePlot.CalcBoxValues(mdata);
-            return new BoxPlotResult(mdata, boxValues);
+            // Box values come from a matrix of the chosen columns, in the order chosen; indices
+            // from ColumnCount upward take numeric columns.
+            int[] colInds = param.GetParam<int[]>("Columns").Value;
+            IMatrixData data = PerseusFactory.CreateMatrixData();
+            data.Values.Init(mdata.RowCount, colInds.Length);
+            for (int j = 0; j < colInds.Length; j++) {
+                int c = colInds[j];
+                data.ColumnNames.Add(c < mdata.ColumnCount ? mdata.ColumnNames[c] : mdata.NumericColumnNames[c - mdata.ColumnCount]);
+                for (int i = 0; i < mdata.RowCount; i++) {
+                    data.Values.Set(i, j, c < mdata.ColumnCount ? mdata.Values.Get(i, c) : mdata.NumericColumns[c - mdata.ColumnCount][i]);
+                }
+            }
+            var boxValues = ProfilePlot.CalcBoxValues(data);
+            return new BoxPlotResult(data, boxValues);
         }
 
         public Parameters GetParameters(IMatrixData matrixData, ref string errorString) {
@@ -75,7 +86,7 @@ namespace PluginBase.Box{
     [Serializable]
     public class BoxPlotResult : IAnalysisResult {
         /// <summary>
-        /// The result keeps a reference to the input matrix, which the box-plot control reads when
+        /// The result keeps the matrix of the chosen columns, which the box-plot control reads when
         /// it is created.
         /// </summary>
         internal readonly IMatrixData matrixData;
