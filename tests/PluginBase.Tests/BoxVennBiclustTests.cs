@@ -70,6 +70,33 @@ namespace PluginBase.Tests
         }
 
         /// <summary>
+        /// A selection set on the view is painted over the cached image; once scrolled to columns 1
+        /// and 2, a click on the last visible column line selects the profile it passes through.
+        /// </summary>
+        [Fact]
+        public void BoxPlotViewPaintsAndClicksTheSelection()
+        {
+            BoxPlotResult result = (BoxPlotResult) Analyze(new BoxPlotAnalysis(),
+                AnnotClusterTests.Matrix(new double[,] {{0, 0, 0}, {10, 10, 10}}), p => { }, out _);
+            BoxPlotView view = Field<BoxPlotView>(result.CreateUiElement(s => { }, d => { }), "view");
+            bool Red()
+            {
+                using (Bitmap b = new Bitmap(view.Width, view.Height))
+                {
+                    view.PaintMainView(new BaseLib.Graphic.CGraphics(Graphics.FromImage(b)), 0, 0, b.Width, b.Height);
+                    return Enumerable.Range(0, b.Height).Any(y => b.GetPixel(b.Width / 6, y).R - b.GetPixel(b.Width / 6, y).G > 60);
+                }
+            }
+            Assert.False(Red());
+            view.Selection = new[] {0};
+            Assert.True(Red());
+            view.StartCol = 1;
+            int h = view.Height - view.ColumnHeaderHeight;
+            view.OnMouseClickMainView(new BaseLibS.Graph.BasicMouseEventArgs(150, (int) (h - (10 - view.Min) / (view.Max - view.Min) * h), 200, h));
+            Assert.Equal(new[] {1}, view.Selection);
+        }
+
+        /// <summary>
         /// Column groups come from a category row, ordered by the mean time of their columns or,
         /// with the original order, by their first column.
         /// </summary>

@@ -89,6 +89,8 @@ namespace PluginBase.Box {
                 foreach (int i in value) {
                     selection[i] = true;
                 }
+                mainViewBuffer?.Dispose();
+                mainViewBuffer = null;
             }
         }
         private BasicTableLayoutView tableLayoutView;
@@ -129,8 +131,9 @@ namespace PluginBase.Box {
         public void OnMouseClickMainView(BasicMouseEventArgs e) {
             int index = GetSingleColumnIndex(e.X, e.Width);
             if (index >= 0) {
-                SelectSingleColumn(index, e.Y);
-                return;
+                if (SelectSingleColumn(index, e.Y)) {
+                    return;
+                }
             }
             index = GetPairColumnIndex(e.X, e.Width);
             if (index >= 0) {
@@ -183,7 +186,7 @@ namespace PluginBase.Box {
             return false;
         }
 
-        private void SelectSingleColumn(int index, int y) {
+        private bool SelectSingleColumn(int index, int y) {
             IMatrixData mdata = BoxPlotControl.plotResult.matrixData;
             int minDif = int.MaxValue;
             int minInd = -1;
@@ -201,8 +204,9 @@ namespace PluginBase.Box {
             }
             if (minDif <= 2 && minInd >= 0) {
                 SelectIndex(minInd);
-                return;
+                return true;
             }
+            return false;
         }
 
         private void SelectIndex(int minInd) {
@@ -219,7 +223,7 @@ namespace PluginBase.Box {
             if (index < StartCol || index >= EndColExclusive) {
                 return -1;
             }
-            int expX = (int)((index + 0.5) * groupWidth);
+            int expX = (int)((index - StartCol + 0.5) * groupWidth);
             if (Math.Abs(expX - x) > 2) {
                 return -1;
             }
@@ -314,6 +318,7 @@ namespace PluginBase.Box {
             // Setting the mode back has no lasting effect, because this Graphics is created per
             // bitmap and is not kept.
             gdiGraphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.Default;
+            gdiGraphics.Dispose();
         }
 
         private void PaintProfile(IGraphics g, double p1, double p2, int x1, int x2, Pen2 p) {
@@ -525,6 +530,7 @@ namespace PluginBase.Box {
             columnViewBuffer = new Bitmap(width, ColumnHeaderHeight);
             Graphics gdiGraphics = Graphics.FromImage(columnViewBuffer);
             CreateColumnViewBitmap(new CGraphics(gdiGraphics), x, width);
+            gdiGraphics.Dispose();
         }
         public void CreateColumnViewBitmap(IGraphics g, int x, int width) {
             Brush2 background = new Brush2(Color2.White);
@@ -597,8 +603,8 @@ namespace PluginBase.Box {
             foreach (int i in sel) {
                 selection[i] = true;
             }
-            // The main bitmap is dropped so the selection overlay gets redrawn. It is set to null
-            // without being disposed.
+            // The main bitmap is dropped so the selection overlay gets redrawn.
+            mainViewBuffer?.Dispose();
             mainViewBuffer = null;
             Invalidate(true);
             FireSelectionChanged();
