@@ -85,6 +85,19 @@ namespace PluginBase.Tests
             Assert.Empty(e.GetCategoryRowAt(0)[1]);
         }
 
+        /// <summary>
+        /// The row export under a column tree over B and N (numeric), with A only displayed, keeps
+        /// A after the tree's B.
+        /// </summary>
+        [Fact]
+        public void RowExportKeepsTheColumnsOutsideTheColumnTree()
+        {
+            RowAndColumnClusterResult r = (RowAndColumnClusterResult)Analyze(new HierarchicalCluster(), J1Matrix(),
+                p => p.GetParam<int[][]>("Which columns to use").Value = new[] {new[] {1, 2}, new[] {0}}, out _);
+            r.RowClustering.DefineClusters(1);
+            Assert.Equal(new[] {"B", "A"}, Export(r.ExportRowClusters).ColumnNames);
+        }
+
         [Theory]
         [InlineData(-1, -1, "No data has been provided.")]
         [InlineData(0, -1, "The matrix contains rows without any valid values. Please remove these rows.")]
