@@ -55,6 +55,48 @@ namespace PluginBase.Tests
         }
 
         /// <summary>
+        /// Only the chosen columns, main or numeric, are boxed, in the order chosen.
+        /// </summary>
+        [Fact]
+        public void BoxValuesOfTheChosenColumns()
+        {
+            IMatrixData mdata = AnnotClusterTests.Matrix(new double[,] {{1, 9}, {2, 9}, {3, 9}});
+            mdata.AddNumericColumn("N", "", new double[] {4, 5, 6});
+            BoxPlotResult result = (BoxPlotResult) Analyze(new BoxPlotAnalysis(), mdata,
+                p => p.GetParam<int[]>("Columns").Value = new[] {2, 0}, out _);
+            Assert.Equal(new[] {new float[] {4, 4.5f, 5, 5.5f, 6}, new float[] {1, 1.5f, 2, 2.5f, 3}},
+                Field<float[][]>(result, "boxValues"));
+            Assert.Equal(new[] {"N", "c0"}, Field<IMatrixData>(result, "matrixData").ColumnNames);
+        }
+
+        /// <summary>
+        /// A selection set on the view is painted over the cached image; once scrolled to columns 1
+        /// and 2, a click on the last visible column line selects the profile it passes through.
+        /// </summary>
+        [Fact]
+        public void BoxPlotViewPaintsAndClicksTheSelection()
+        {
+            BoxPlotResult result = (BoxPlotResult) Analyze(new BoxPlotAnalysis(),
+                AnnotClusterTests.Matrix(new double[,] {{0, 0, 0}, {10, 10, 10}}), p => { }, out _);
+            BoxPlotView view = Field<BoxPlotView>(result.CreateUiElement(s => { }, d => { }), "view");
+            bool Red()
+            {
+                using (Bitmap b = new Bitmap(view.Width, view.Height))
+                {
+                    view.PaintMainView(new BaseLib.Graphic.CGraphics(Graphics.FromImage(b)), 0, 0, b.Width, b.Height);
+                    return Enumerable.Range(0, b.Height).Any(y => b.GetPixel(b.Width / 6, y).R - b.GetPixel(b.Width / 6, y).G > 60);
+                }
+            }
+            Assert.False(Red());
+            view.Selection = new[] {0};
+            Assert.True(Red());
+            view.StartCol = 1;
+            int h = view.Height - view.ColumnHeaderHeight;
+            view.OnMouseClickMainView(new BaseLibS.Graph.BasicMouseEventArgs(150, (int) (h - (10 - view.Min) / (view.Max - view.Min) * h), 200, h));
+            Assert.Equal(new[] {1}, view.Selection);
+        }
+
+        /// <summary>
         /// Column groups come from a category row, ordered by the mean time of their columns or,
         /// with the original order, by their first column.
         /// </summary>
