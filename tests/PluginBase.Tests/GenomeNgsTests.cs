@@ -85,10 +85,7 @@ namespace PluginBase.Tests
         [InlineData(true, "Please specify genome annotation.")]
         public void GeneExpressionAsksForItsFiles(bool withBam, string message)
         {
-            // A copy: the BAM opened before the annotation is found missing stays open.
-            string bam = System.IO.Path.GetTempFileName();
-            System.IO.File.Copy("data/samtools.bam", bam, true);
-            Exception e = Assert.ThrowsAny<Exception>(() => Upload(withBam ? new[] {bam} : new string[0], ""));
+            Exception e = Assert.ThrowsAny<Exception>(() => Upload(withBam ? new[] {"data/samtools.bam"} : new string[0], ""));
             Assert.StartsWith(message, e.Message);
         }
     }
