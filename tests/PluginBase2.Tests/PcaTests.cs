@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Windows.Forms;
 using BaseLibS.Param;
+using BaseLibS.Table;
 using PerseusApi.Generic;
 using PerseusApi.Matrix;
 using PerseusApi.Utils;
@@ -43,6 +44,24 @@ namespace PluginBase2.Tests
             Assert.Equal(new[] { 0.4472, 0.8944, 0 }, Enumerable.Range(0, 3).Select(i => Math.Round(r.loadings[i, c], 4)));
         }
 
+        /// <summary>
+        /// The first component's enrichment of a categorical column "Cat" (lo on the first three
+        /// rows, hi on the others) at p-value 0.05, sorted by name.
+        /// </summary>
+        private static DataRow2[] Enrichment(IMatrixData mdata, out PcaResult r)
+        {
+            mdata.AddCategoryColumn("Cat", "", Enumerable.Range(1, 6).Select(k => new[] { k <= 3 ? "lo" : "hi" }).ToArray());
+            r = (PcaResult)Pca(mdata, p =>
+            {
+                ParameterWithSubParams<bool> e = p.GetParamWithSubParams<bool>("Category enrichment in components");
+                e.Value = true;
+                e.GetSubParameters().GetParam<int>("Number of components").Value = 1;
+                e.GetSubParameters().GetParamWithSubParams<int>("Cutoff method").Value = 0;
+            }, out _);
+            return Enumerable.Range(0, r.correlationTable.RowCount).Select(r.correlationTable.GetRow)
+                .OrderBy(row => (string)row["Name"]).ToArray();
+        }
+
         [Fact]
         public void EnrichmentOfTiedTermsGetsOneFdr()
         {
@@ -53,20 +72,24 @@ namespace PluginBase2.Tests
                 mdata.Values.Set(k - 1, 1, 10 - k);
                 mdata.Values.Set(k - 1, 2, 10 + 2 * k);
             }
-            mdata.AddCategoryColumn("Cat", "", Enumerable.Range(1, 6).Select(k => new[] { k <= 3 ? "lo" : "hi" }).ToArray());
-            var r = (PcaResult)Pca(mdata, p =>
-            {
-                ParameterWithSubParams<bool> e = p.GetParamWithSubParams<bool>("Category enrichment in components");
-                e.Value = true;
-                e.GetSubParameters().GetParam<int>("Number of components").Value = 1;
-                e.GetSubParameters().GetParamWithSubParams<int>("Cutoff method").Value = 0;
-            }, out _);
-            var rows = Enumerable.Range(0, r.correlationTable.RowCount).Select(r.correlationTable.GetRow)
-                .OrderBy(row => (string)row["Name"]).ToArray();
+            DataRow2[] rows = Enrichment(mdata, out _);
             Assert.Equal(new[] { "hi", "lo" }, rows.Select(row => (string)row["Name"]));
             Assert.All(rows, row => Assert.Equal(0.049535, (double)row["P value"]));
             Assert.All(rows, row => Assert.Equal(0.049535, (double)row["Benj. Hoch. FDR"]));
             Assert.Equal(new[] { 0.31449, -0.31449 }, rows.Select(row => (double)row["Difference"]));
+        }
+
+        /// <summary>
+        /// The SVD gives this component with its largest projection negative, so its loadings are
+        /// flipped; the differences follow the loadings shown.
+        /// </summary>
+        [Fact]
+        public void EnrichmentDifferenceHasTheSignOfTheShownLoadings()
+        {
+            DataRow2[] rows = Enrichment(Matrix(new double[,] { { 2, 3, 2 }, { 3, 1, 6 }, { 5, 3, 1 }, { 0, 8, 6 }, { 1, 4, 2 }, { 2, 6, 1 } }), out PcaResult r);
+            int c = r.order[0];
+            Assert.Equal(0.6061, (r.loadings[3, c] + r.loadings[4, c] + r.loadings[5, c] - r.loadings[0, c] - r.loadings[1, c] - r.loadings[2, c]) / 3, 4);
+            Assert.Equal(new[] { 0.60609, -0.60609 }, rows.Select(row => (double)row["Difference"]));
         }
 
         [Fact]

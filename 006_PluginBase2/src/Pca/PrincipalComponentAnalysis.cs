@@ -128,10 +128,6 @@ namespace PluginBase2.Pca {
                 collapse = NumUtils.CalcCollapse(mdata.StringColumns[extra]);
             }
 
-            // This runs before the sign flip below. Only the mean difference changes sign then;
-            // p-values do not.
-            CorrelationResult correlationResult = CalcCorrelations(a, usedIndices, mdata, threshold, benjaminiHochberg, collapse, processInfo.NumThreads);
-
             // Each squared singular value is that component's variance, so after scaling w is in
             // percent. For example, w = {3, 1} gives 9 and 1, which become 90% and 10%.
             double sumW = 0;
@@ -159,6 +155,9 @@ namespace PluginBase2.Pca {
                 }
             }
 
+            // This runs after the sign flip, so the mean differences have the sign of the loadings
+            // shown.
+            CorrelationResult correlationResult = CalcCorrelations(a, usedIndices, mdata, threshold, benjaminiHochberg, collapse, processInfo.NumThreads);
             return new PcaResult(a, w, v, order, mdata, correlationResult, means);
         }
 
