@@ -56,8 +56,14 @@ namespace PluginNetwork.Tests
             Assert.Equal(expected, string.Join(" ", groups.Select(g => $"{g.bait}:{string.Join(",", g.Item3.caseColumns)}/{string.Join(",", g.Item3.controlColumns)}")));
         }
 
-        [Fact]
-        public void ClearlyChangedGeneIsTheBaitsInteractor()
+        /// <summary>
+        /// The chosen number of permutations is used: with none, no FDR can be estimated and the
+        /// bait stays alone.
+        /// </summary>
+        [Theory]
+        [InlineData(100, "X G1", "X-G1:A,B")]
+        [InlineData(0, "X", "")]
+        public void ClearlyChangedGeneIsTheBaitsInteractor(int permutations, string nodes, string edges)
         {
             double[,] values = new double[6, 10];
             for (int j = 0; j < 10; j++)
@@ -69,13 +75,15 @@ namespace PluginNetwork.Tests
             INetworkData ndata = PerseusFactory.CreateNetworkData();
             IData[] suppl = new IData[0];
             ProcessInfo info = new ProcessInfo(new Settings(), s => { }, i => { }, 1);
-            new AutomaticPullDownNetwork().ProcessData(mdata, ndata, Param(mdata, 0, 0), ref suppl, info);
+            Parameters param = Param(mdata, 0, 0);
+            param.GetParam<int>("Number of permutations").Value = permutations;
+            new AutomaticPullDownNetwork().ProcessData(mdata, ndata, param, ref suppl, info);
             INetworkInfo net = ndata.Single();
             Assert.Equal("X", net.Name);
-            Assert.Equal(new[] { "X", "G1" }, net.NodeTable.StringColumns[0]);
-            Assert.Equal(new[] { "X" }, net.EdgeTable.StringColumns[0]);
-            Assert.Equal(new[] { "G1" }, net.EdgeTable.StringColumns[1]);
-            Assert.Equal(new[] { "A", "B" }, net.EdgeTable.CategoryColumns[0][0]);
+            Assert.Equal(nodes, string.Join(" ", net.NodeTable.StringColumns[0]));
+            IDataWithAnnotationColumns e = net.EdgeTable;
+            Assert.Equal(edges, string.Join(" ", Enumerable.Range(0, e.RowCount)
+                .Select(i => $"{e.StringColumns[0][i]}-{e.StringColumns[1][i]}:{string.Join(",", e.CategoryColumns[0][i])}")));
         }
 
         /// <summary>

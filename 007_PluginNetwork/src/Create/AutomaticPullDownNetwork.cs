@@ -69,9 +69,7 @@ namespace PluginNetwork.Create {
             // Both configured test passes share this test and side, and only s0 and FDR differ
             // between them, so class A and class B come from the same statistic at two cut-offs.
             var test = (new TwoSampleTTest(), TestSide.Both);
-            // The permutation count here is fixed at 500 and does not read the "Number of
-            // permutations" parameter that GetParameters exposes.
-            const int permutations = 500;
+            int permutations = GetPermutationsParameter(param);
 
             foreach (var x in sampleGrouping) {
                 // The same grouping is tested twice, once per class threshold pair; with the
