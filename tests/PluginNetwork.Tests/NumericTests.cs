@@ -55,6 +55,9 @@ namespace PluginNetwork.Tests
             Eq(svd.D, 4, 3);
             Eq(Util.Map(svd.U, Math.Abs), 0, 1, 1, 0);
             Eq(Util.Map(svd.Vt, Math.Abs), 0, 1, 1, 0);
+            NdArrayDouble kept = M(new double[,] { { 1, 2 }, { 3, 4 } });
+            Eq(Numeric.Svd(kept).D, 5.464985704, 0.365966191);
+            Eq(kept, 1, 2, 3, 4);
         }
 
         /// <summary>

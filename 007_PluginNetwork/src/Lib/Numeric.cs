@@ -645,13 +645,13 @@ namespace PluginNetwork.Lib
 
         public static SVD Svd(NdArrayDouble a)
         {
-            // The raw Data buffer is handed to LAPACK from index 0, so the elements must be
-            // contiguous and in row-major order.
+            // A row-major copy of the elements is handed to LAPACK, which overwrites it, so a is
+            // kept.
             if (!a.IsDense)
             {
                 throw new ArgumentException("Only implemented for dense NdArray");
             }
-            Svd(a.Data, a.Shape[0], a.Shape[1],
+            Svd(a.ToArray(), a.Shape[0], a.Shape[1],
                 out double[] d, out double[] u, out double[] vt);
             return new SVD(new NdArrayDouble(d),
                 new NdArrayDouble(u,new[]{a.Shape[0], Math.Min(a.Shape[0],a.Shape[1])},
