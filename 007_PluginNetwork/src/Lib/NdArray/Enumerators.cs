@@ -15,7 +15,9 @@ namespace PluginNetwork.Lib.NdArray
         /// <summary>
         /// Array that holds index permutations
         /// </summary>
-        private readonly IEnumerator<int[]> _idxs;
+        private IEnumerator<int[]> _idxs;
+
+        private readonly int[] _shape;
 
         /// <summary>
         /// constructor for the index enumerator
@@ -23,6 +25,7 @@ namespace PluginNetwork.Lib.NdArray
         /// <param name="shape">shape to iterate over</param>
         public RowMajorIndexEnumerator(int[] shape)
         {
+            this._shape = shape;
             this._idxs = GetPerm(shape).GetEnumerator();
         }
 
@@ -37,7 +40,7 @@ namespace PluginNetwork.Lib.NdArray
 
         public void Reset()
         {
-            _idxs.Reset();
+            _idxs = GetPerm(_shape).GetEnumerator();
         }
 
         public int[] Current => _idxs.Current;
