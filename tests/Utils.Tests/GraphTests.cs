@@ -30,6 +30,7 @@ namespace Utils.Tests
         [InlineData("100-200 300-400", "100-250 300-400", true, AlternativeSpliceEventEnum.AltDonor, "1),2)")]
         [InlineData("100-200 300-350 500-600", "100-200 400-450 500-600", true, AlternativeSpliceEventEnum.MutuallyExclusiveExons, "1(2),3(4)")]
         [InlineData("100-150 300-400", "200-250 300-400", false, AlternativeSpliceEventEnum.FirstExonMutuallyExcluded, "1[2),3[4)")]
+        [InlineData("100-200 300-400 500-600", "100-300 400-600", true, AlternativeSpliceEventEnum.Other, "1)2(5)6(,3)4(")]
         public void SpliceEventsAreFoundAndCoded(string t0, string t1, bool onlyInternal, AlternativeSpliceEventEnum type, string code)
         {
             SortedDictionary<(int, SiteType), bool[]> sites = new SortedDictionary<(int, SiteType), bool[]>();

@@ -58,12 +58,9 @@ namespace Utils.Ngs.SiteGraph
 				while (to != Nodes.Length)
 				{
 					while (to < Nodes.Length - 1 && !sites[to - 1].Transcripts[index]) to++;
-					var posFrom = from == 0 ? int.MinValue : sites[from - 1].Position;
-					// Once to has gone past every site, it points at the leaf.
-					var posTo = to > sites.Length ? int.MaxValue : sites[to - 1].Position;
-					// The search is linear over all edges and matches by positions only, not by
-					// site type.
-					var e = Find(tmpEdges, posFrom, posTo);
+					// The search is linear over all edges and matches by the end nodes, so sites that
+					// share a position but differ in type keep their own edges.
+					var e = Find(tmpEdges, Nodes[from], Nodes[to]);
 					if (e == null)
 					{
 						e = new Edge(Nodes[from], Nodes[to], new BitArrayM(ntranscripts, false));
@@ -94,11 +91,11 @@ namespace Utils.Ngs.SiteGraph
 			Array.Sort(Edges);
 		}
 
-		private static Edge Find(IEnumerable<Edge> tmpe, int fromPosition, int toPosition)
+		private static Edge Find(IEnumerable<Edge> tmpe, Node from, Node to)
 		{
 			foreach (var e in tmpe)
 			{
-				if (e.From.Site.Position == fromPosition && e.To.Site.Position == toPosition)
+				if (e.From == from && e.To == to)
 					return e;
 			}
 
