@@ -208,17 +208,18 @@ namespace Utils.Tests
         }
 
         [Theory]
-        [InlineData(true)]
-        [InlineData(false)]
-        public void SortOrdersRecordsOverSeveralChunks(bool byCoordinate)
+        [InlineData(true, 80)]
+        [InlineData(false, 80)]
+        [InlineData(false, 1000)]
+        public void SortOrdersRecordsInOneOrSeveralChunks(bool byCoordinate, int memory)
         {
-            WriteBam(F("in.bam"), new[] {"chr1", "chr2"}, Rec("r5", -1, -1, 4, 0, "1M", "A"), Rec("r3", 1, 50, 0, 60, "1M", "A"), Rec("r1", 0, 300, 0, 60, "1M", "A"),
-                Rec("r4", 0, 20, 0, 60, "1M", "A"), Rec("r0", 1, 10, 0, 60, "1M", "A"), Rec("r2", 0, 100, 0, 60, "1M", "A"));
+            WriteBam(F("in.bam"), new[] {"chr1", "chr2"}, Rec("r5", -1, -1, 4, 0, "1M", "A"), Rec("r3", 1, 50, 0, 60, "1M", "A"), Rec("r0", 1, 10, 0, 60, "1M", "A"),
+                Rec("r4", 0, 20, 0, 60, "1M", "A"), Rec("r1", 0, 300, 0, 60, "1M", "A"), Rec("r2", 0, 100, 0, 60, "1M", "A"));
             using (BgzfStream input = new BgzfStream(File.OpenRead(F("in.bam")), CompressionMode.Decompress))
+            using (BgzfStreamSeq output = new BgzfStreamSeq(F("out"), FileMode.Create, FileAccess.Write, FileShare.None, 65536, 65536))
             {
                 new Bam(input);
-                Sort.SortImpl(input, new BgzfStreamSeq(F("out"), FileMode.Create, FileAccess.Write, FileShare.None, 65536, 65536),
-                    80, 1, !byCoordinate, byCoordinate, i => F("t" + i), null, null, null);
+                Sort.SortImpl(input, output, memory, 1, !byCoordinate, byCoordinate, i => F("t" + i), null, null, null);
             }
             using (BgzfStream output = new BgzfStream(File.OpenRead(F("out")), CompressionMode.Decompress))
             {

@@ -65,6 +65,7 @@ namespace Utils.Ngs
                         sIn.CopyTo(outBgzfStream);
                     }
                 }
+                File.Delete(fileNames[0]);
             }
 
             // The reporting thread never exits on its own; without this Abort it would keep
