@@ -134,7 +134,7 @@ namespace Utils.Tests
         public void ExtractReadsMatchOpsAndMateOverlaps()
         {
             Extract("a", new[] {"chr1"}, Rec("s", 0, 10, 0, 60, "2=1X", "ACG"),
-                Rec("p", 0, 100, 0x41, 60, "10M", "AAAAAAAAAA", 105), Rec("p", 0, 105, 0x81, 60, "3M10N2M", "CCCGT", 100));
+                Rec("p", 0, 100, 0x41, 60, "10M", "AAAAAAAAAA", 105), Rec("p", 0, 105, 0x81, 60, "2M1X10N2M", "CCCGT", 100));
             Assert.Equal(new[] {"chr1:10:A1", "chr1:11:C1", "chr1:12:G1"}, ReadPositions(F("a.pos")).Take(3));
             Assert.Equal(new[] {"chr1:108:A1", "chr1:109:A1", "chr1:118:G1", "chr1:119:T1"}, ReadPositions(F("a.pos")).Skip(11));
         }
