@@ -29,7 +29,8 @@ namespace Utils.Ngs.Calling
 		public static void Annotate(string paramFile)
 		{
 			var p = new AnnotateParams();
-			p.ReadXml(XmlReader.Create(paramFile, new XmlReaderSettings { IgnoreWhitespace = true }));
+			using (var r = XmlReader.Create(paramFile, new XmlReaderSettings { IgnoreWhitespace = true }))
+				p.ReadXml(r);
 			Annotate(p);
 		}
 
@@ -633,7 +634,8 @@ namespace Utils.Ngs.Calling
 		public static void Extract(string paramFile)
 		{
 			var p = new ExtractParams();
-			p.ReadXml(XmlReader.Create(paramFile, new XmlReaderSettings { IgnoreWhitespace = true }));
+			using (var r = XmlReader.Create(paramFile, new XmlReaderSettings { IgnoreWhitespace = true }))
+				p.ReadXml(r);
 			Extract(p);
 		}
 
@@ -1011,7 +1013,8 @@ namespace Utils.Ngs.Calling
 		public static void Merge(string paramFile)
 		{
 			var p = new MergeParams();
-			p.ReadXml(XmlReader.Create(paramFile, new XmlReaderSettings { IgnoreWhitespace = true }));
+			using (var r = XmlReader.Create(paramFile, new XmlReaderSettings { IgnoreWhitespace = true }))
+				p.ReadXml(r);
 			Merge(p);
 		}
 
