@@ -143,7 +143,7 @@ namespace Utils.Ngs.Calling
 						foreach (var v in vs)
 						{
 							v.Id.Append($"r{rec++}");
-							v.Variants.Add(new Variant5(VariantClass.Intergenic));
+							v.Variants.Add(new VariantAnnotation(VariantClass.Intergenic));
 							variantsOut.WriteLine(v.ToString());
 						}
 					}
@@ -163,10 +163,10 @@ namespace Utils.Ngs.Calling
 								if (a.VarClass == VariantClass.None)
 									continue;
 
-								v.Variants.Add(new Variant5(a.VarClass, new Variant0(t.Transcript.GeneId,
-									t.Transcript.TranscriptId, new Variant6(t.Transcript.ProteintId, a.Variant))));
+								v.Variants.Add(new VariantAnnotation(a.VarClass, new TranscriptHit(t.Transcript.GeneId,
+									t.Transcript.TranscriptId, new ProteinChange(t.Transcript.ProteintId, a.Variant))));
 
-								t.Transcript.Variants.Add(new Variant4(v.Id, v.VarType, a));
+								t.Transcript.Variants.Add(new TranscriptVariant(v.Id, v.VarType, a));
 							}
 						}
 
@@ -181,9 +181,9 @@ namespace Utils.Ngs.Calling
 								if (cc == VariantClass.None)
 									continue;
 
-								v.Variants.Add(new Variant5(cc, new Variant0(t.Transcript.GeneId, t.Transcript.TranscriptId, null)));
+								v.Variants.Add(new VariantAnnotation(cc, new TranscriptHit(t.Transcript.GeneId, t.Transcript.TranscriptId, null)));
 
-								t.Transcript.Variants.Add(new Variant4(v.Id, v.VarType, new Variant1(cc, null)));
+								t.Transcript.Variants.Add(new TranscriptVariant(v.Id, v.VarType, new TranscriptAnnotation(cc, null)));
 							}
 						}
 					}
@@ -258,7 +258,7 @@ namespace Utils.Ngs.Calling
 							var protein = annotation.Proteins[proteinId];
 
 							proteins.Add(new ProteinCodingSequenceContainer(
-									new Transcript0(transcriptId, proteinId, geneId, gene.Name, gene.GeneSource,
+									new TranscriptRecord(transcriptId, proteinId, geneId, gene.Name, gene.GeneSource,
 										gene.Orientation, gene.BioType, transcript.BioType, transcript.Tags),
 									transcriptSequence, transcript.Exons, protein.Start, protein.End, gene.TranscriptStart));
 						}
@@ -266,7 +266,7 @@ namespace Utils.Ngs.Calling
 					else
 					{
 						transcripts.Add(new CodingSequenceContainer(
-								new Transcript0(transcriptId, "", geneId, gene.Name, gene.GeneSource, gene.Orientation,
+								new TranscriptRecord(transcriptId, "", geneId, gene.Name, gene.GeneSource, gene.Orientation,
 									gene.BioType, transcript.BioType, transcript.Tags),
 								transcriptSequence, transcript.Exons, gene.TranscriptStart));
 					}
@@ -362,7 +362,7 @@ namespace Utils.Ngs.Calling
 						continue;
 
 					vs.Add(new Variant(new StringBuilder(), chrName, position, refBase.ToString(), nssbs.Key.ToString(),
-						VariantType.Snp, new List<Variant5>(), ds, nssbs.Value));
+						VariantType.Snp, new List<VariantAnnotation>(), ds, nssbs.Value));
 					isVariant = true;
 
 					// The break stops after the first qualifying sample, so an allele yields at
@@ -382,7 +382,7 @@ namespace Utils.Ngs.Calling
 						nds[k] = (ushort)(tds[k] - nssis.Value[k]);
 
 					vs.Add(new Variant(new StringBuilder(), chrName, position, refBase.ToString(), nssis.Key,
-						VariantType.Ins, new List<Variant5>(), nds, nssis.Value));
+						VariantType.Ins, new List<VariantAnnotation>(), nds, nssis.Value));
 					isVariant = true;
 					break;
 				}
@@ -406,7 +406,7 @@ namespace Utils.Ngs.Calling
 						seq[idx++] = b;
 
 					vs.Add(new Variant(new StringBuilder(), chrName, position, new string(seq), refBase.ToString(),
-						VariantType.Del, new List<Variant5>(), nds, nssds.Value));
+						VariantType.Del, new List<VariantAnnotation>(), nds, nssds.Value));
 					isVariant = true;
 					break;
 				}
@@ -447,7 +447,7 @@ namespace Utils.Ngs.Calling
 		/// that lie after CdsStart, so that genomic positions can be mapped into the spliced coding
 		/// sequence.
 		/// </summary>
-		private static Variant1 AnnotateProteinCodingMutation(Variant v, ProteinCodingSequenceContainer p)
+		private static TranscriptAnnotation AnnotateProteinCodingMutation(Variant v, ProteinCodingSequenceContainer p)
 		{
 			var exonCount = 0;
 			var intronSumLen = 0U;
@@ -474,29 +474,29 @@ namespace Utils.Ngs.Calling
 			}
 		}
 
-		private static Variant1 SnpAnnotation(Variant v, ProteinCodingSequenceContainer p, int exonCount, uint intronSumLen)
+		private static TranscriptAnnotation SnpAnnotation(Variant v, ProteinCodingSequenceContainer p, int exonCount, uint intronSumLen)
 		{
 			if (p.Transcript.Orient)
 			{
 				if (v.Pos < p.Exons[exonCount].Start)
 				{
 					if (p.Exons[exonCount].Start - v.Pos < 3)
-						return new Variant1(VariantClass.Flank3);
+						return new TranscriptAnnotation(VariantClass.Flank3);
 
 					if ((exonCount != 0) && (v.Pos - p.Exons[exonCount - 1].End < 3))
-						return new Variant1(VariantClass.Flank5);
+						return new TranscriptAnnotation(VariantClass.Flank5);
 
-					return new Variant1(VariantClass.Intron);
+					return new TranscriptAnnotation(VariantClass.Intron);
 				}
 
 				if (p.CdsStart > v.Pos)
-					return new Variant1(VariantClass.UTR5);
+					return new TranscriptAnnotation(VariantClass.UTR5);
 
 				if (v.Pos >= p.CdsEnd + 3)
-					return new Variant1(VariantClass.UTR3);
+					return new TranscriptAnnotation(VariantClass.UTR3);
 
 				if (v.Pos >= p.CdsEnd)
-					return new Variant1(VariantClass.TranslationStopSite);
+					return new TranscriptAnnotation(VariantClass.TranslationStopSite);
 
 				// This is the offset within the spliced coding sequence. The codon starts at
 				// posInSeq / 3 * 3, and the changed base is at posInSeq % 3. For example, posInSeq
@@ -512,36 +512,36 @@ namespace Utils.Ngs.Calling
 				// Any change in the first codon is reported as a start-site change at amino acid
 				// 0, whether or not the amino acid changes.
 				if (posInSeq < 3)
-					return new Variant1(VariantClass.TranslationStartSite, new Variant2(0, o.ToString(), n.ToString()));
+					return new TranscriptAnnotation(VariantClass.TranslationStartSite, new AaChange(0, o.ToString(), n.ToString()));
 
 				if (o != n)
 					return n == '*'
-						? new Variant1(VariantClass.NonSense, new Variant2(posInSeq / 3, o.ToString(), n.ToString()))
-						: new Variant1(VariantClass.NonSynonymous, new Variant2(posInSeq / 3, o.ToString(), n.ToString()));
+						? new TranscriptAnnotation(VariantClass.NonSense, new AaChange(posInSeq / 3, o.ToString(), n.ToString()))
+						: new TranscriptAnnotation(VariantClass.NonSynonymous, new AaChange(posInSeq / 3, o.ToString(), n.ToString()));
 
-				return new Variant1(VariantClass.Synonymous);
+				return new TranscriptAnnotation(VariantClass.Synonymous);
 			}
 			else
 			{
 				if (v.Pos < p.Exons[exonCount].Start)
 				{
 					if (p.Exons[exonCount].Start - v.Pos < 3)
-						return new Variant1(VariantClass.Flank5);
+						return new TranscriptAnnotation(VariantClass.Flank5);
 
 					if ((exonCount != 0) && (v.Pos - p.Exons[exonCount - 1].End < 3))
-						return new Variant1(VariantClass.Flank3);
+						return new TranscriptAnnotation(VariantClass.Flank3);
 
-					return new Variant1(VariantClass.Intron);
+					return new TranscriptAnnotation(VariantClass.Intron);
 				}
 
 				if (p.CdsStart - v.Pos > 3)
-					return new Variant1(VariantClass.UTR3);
+					return new TranscriptAnnotation(VariantClass.UTR3);
 
 				if (p.CdsStart > v.Pos)
-					return new Variant1(VariantClass.TranslationStopSite);
+					return new TranscriptAnnotation(VariantClass.TranslationStopSite);
 
 				if (v.Pos >= p.CdsEnd)
-					return new Variant1(VariantClass.UTR5);
+					return new TranscriptAnnotation(VariantClass.UTR5);
 
 
 				var posInSeq = (int)(v.Pos - p.CdsStart - intronSumLen);
@@ -555,23 +555,23 @@ namespace Utils.Ngs.Calling
 				cds[posInSeq % 3] = v.Alt[0];
 				var n = Aa.Codon2AaRevComp[new string(cds)];
 				if (p.CdsSequence.Length - posInSeq <= 3)
-					return new Variant1(VariantClass.TranslationStartSite, new Variant2(0, o.ToString(), n.ToString()));
+					return new TranscriptAnnotation(VariantClass.TranslationStartSite, new AaChange(0, o.ToString(), n.ToString()));
 
 				// On the reverse strand the amino acid index is counted from the far end of the
 				// coding sequence.
 				if (o != n)
 					return n == '*'
-						? new Variant1(VariantClass.NonSense,
-							new Variant2((p.CdsSequence.Length - posInSeq - 1) / 3, o.ToString(), n.ToString()))
-						: new Variant1(VariantClass.NonSynonymous,
-							new Variant2((p.CdsSequence.Length - posInSeq - 1) / 3, o.ToString(), n.ToString()));
+						? new TranscriptAnnotation(VariantClass.NonSense,
+							new AaChange((p.CdsSequence.Length - posInSeq - 1) / 3, o.ToString(), n.ToString()))
+						: new TranscriptAnnotation(VariantClass.NonSynonymous,
+							new AaChange((p.CdsSequence.Length - posInSeq - 1) / 3, o.ToString(), n.ToString()));
 
-				return new Variant1(VariantClass.Synonymous);
+				return new TranscriptAnnotation(VariantClass.Synonymous);
 
 			}
 		}
 
-		private static Variant1 DelAnnotation(Variant v, ProteinCodingSequenceContainer p, int exonCount,
+		private static TranscriptAnnotation DelAnnotation(Variant v, ProteinCodingSequenceContainer p, int exonCount,
 			uint intronSumLen)
 		{
 			if (p.Transcript.Orient)
@@ -580,36 +580,36 @@ namespace Utils.Ngs.Calling
 				if (r > 1)
 				{
 					if (r - v.Ref.Length < 2)
-						return new Variant1(VariantClass.Flank3);
+						return new TranscriptAnnotation(VariantClass.Flank3);
 
 					if ((exonCount != 0) && (v.Pos - p.Exons[exonCount - 1].End == 1))
-						return new Variant1(VariantClass.Flank5);
+						return new TranscriptAnnotation(VariantClass.Flank5);
 
-					return new Variant1(VariantClass.Intron);
+					return new TranscriptAnnotation(VariantClass.Intron);
 				}
 
 				if (p.Exons[exonCount].End - v.Pos - v.Ref.Length < -1)
-					return new Variant1(VariantClass.Flank5);
+					return new TranscriptAnnotation(VariantClass.Flank5);
 
 				if (p.CdsStart - v.Pos - v.Ref.Length >= 0)
-					return new Variant1(VariantClass.UTR5);
+					return new TranscriptAnnotation(VariantClass.UTR5);
 
 				if (v.Pos > p.CdsEnd + 3)
-					return new Variant1(VariantClass.UTR3);
+					return new TranscriptAnnotation(VariantClass.UTR3);
 
-				return new Variant1(VariantClass.Synonymous);
+				return new TranscriptAnnotation(VariantClass.Synonymous);
 
 			}
 			else
 			{
-				return new Variant1(VariantClass.Synonymous);
+				return new TranscriptAnnotation(VariantClass.Synonymous);
 			}
 		}
 
-		private static Variant1 InsAnnotation(Variant v, ProteinCodingSequenceContainer p, int exonCount,
+		private static TranscriptAnnotation InsAnnotation(Variant v, ProteinCodingSequenceContainer p, int exonCount,
 			uint intronSumLen)
 		{
-			return new Variant1(VariantClass.Synonymous);
+			return new TranscriptAnnotation(VariantClass.Synonymous);
 		}
 
 

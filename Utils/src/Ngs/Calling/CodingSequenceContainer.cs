@@ -7,12 +7,12 @@ namespace Utils.Ngs.Calling
 	/// </summary>
 	public class CodingSequenceContainer
 	{
-		public Transcript0 Transcript { get; }
+		public TranscriptRecord Transcript { get; }
 		public Exon[] Exons { get; }
 		public uint ExonStart => Exons[0].Start;
 		public uint ExonEnd => Exons[Exons.Length - 1].End;
 
-		public CodingSequenceContainer(Transcript0 t, char[] geneSequence, Exon[] exons, uint geneStart)
+		public CodingSequenceContainer(TranscriptRecord t, char[] geneSequence, Exon[] exons, uint geneStart)
 		{
 			Transcript = t;
 			Exons = exons;

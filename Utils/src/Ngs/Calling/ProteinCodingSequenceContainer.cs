@@ -15,7 +15,7 @@ namespace Utils.Ngs.Calling
 		public uint CdsEnd { get; }
 		public char[] CdsSequence { get; }
 
-		public ProteinCodingSequenceContainer(Transcript0 t, char[] geneSequence, Exon[] exons, uint cdsStart,
+		public ProteinCodingSequenceContainer(TranscriptRecord t, char[] geneSequence, Exon[] exons, uint cdsStart,
 			uint cdsEnd, uint geneStart) : base(t, geneSequence, exons, geneStart)
 		{
 			CdsStart = cdsStart;

@@ -16,12 +16,12 @@ namespace Utils.Ngs.Calling
 		public string Ref { get; }
 		public string Alt { get; }
 		public VariantType VarType { get; }
-		public List<Variant5> Variants { get; }
+		public List<VariantAnnotation> Variants { get; }
 		public ushort[] RefDepths { get; }
 		public ushort[] AltDepths { get; }
 
 		public Variant(StringBuilder id, string chr, int pos, string @ref, string alt, VariantType varType,
-			List<Variant5> annotations, ushort[] refDepths, ushort[] altDepths)
+			List<VariantAnnotation> annotations, ushort[] refDepths, ushort[] altDepths)
 		{
 			Id = id;
 			Chr = chr;

@@ -3,12 +3,12 @@ namespace Utils.Ngs.Calling
 	/// <summary>
 	/// The class of a variant in one transcript and its amino-acid change, if any.
 	/// </summary>
-	public class Variant1
+	public class TranscriptAnnotation
 	{
 		public VariantClass VarClass { get; }
-		public Variant2 Variant { get; }
+		public AaChange Variant { get; }
 
-		public Variant1(VariantClass varClass, Variant2 aaChange = null)
+		public TranscriptAnnotation(VariantClass varClass, AaChange aaChange = null)
 		{
 			VarClass = varClass;
 			Variant = aaChange;

@@ -3,12 +3,12 @@ namespace Utils.Ngs.Calling
 	/// <summary>
 	/// One annotation of a variant: its class and the transcript hit, if any.
 	/// </summary>
-	public class Variant5
+	public class VariantAnnotation
 	{
 		public VariantClass VarClass { get; }
-		public Variant0 Hit { get; }
+		public TranscriptHit Hit { get; }
 
-		public Variant5(VariantClass varClass, Variant0 hit = null)
+		public VariantAnnotation(VariantClass varClass, TranscriptHit hit = null)
 		{
 			VarClass = varClass;
 			Hit = hit;

@@ -3,12 +3,12 @@ namespace Utils.Ngs.Calling
 	/// <summary>
 	/// A protein and its amino-acid change (null if none).
 	/// </summary>
-	public class Variant6
+	public class ProteinChange
 	{
 		public string ProteinId { get; }
-		public Variant2 Change { get; }
+		public AaChange Change { get; }
 
-		public Variant6(string proteinId, Variant2 change)
+		public ProteinChange(string proteinId, AaChange change)
 		{
 			ProteinId = proteinId;
 			Change = change;

@@ -5,13 +5,13 @@ namespace Utils.Ngs.Calling
 	/// <summary>
 	/// A variant as listed under a transcript.
 	/// </summary>
-	public class Variant4
+	public class TranscriptVariant
 	{
 		public StringBuilder VariantId { get; }
 		public VariantType VarType { get; }
-		public Variant1 Annotation { get; }
+		public TranscriptAnnotation Annotation { get; }
 
-		public Variant4(StringBuilder variantId, VariantType varType, Variant1 annotation)
+		public TranscriptVariant(StringBuilder variantId, VariantType varType, TranscriptAnnotation annotation)
 		{
 			VariantId = variantId;
 			VarType = varType;

@@ -7,7 +7,7 @@ namespace Utils.Ngs.Calling
 	/// A transcript (with its protein, if coding) and the variants found in it: one line of the
 	/// transcripts file.
 	/// </summary>
-	public class Transcript0
+	public class TranscriptRecord
 	{
 		public string TranscriptId { get; }
 		public string ProteintId { get; }
@@ -18,9 +18,9 @@ namespace Utils.Ngs.Calling
 		public BioTypeEnum GeneBioType { get; }
 		public BioTypeEnum TranscriptBioType { get; }
 		public TagEnum[] Tags { get; }
-		public List<Variant4> Variants { get; } = new List<Variant4>();
+		public List<TranscriptVariant> Variants { get; } = new List<TranscriptVariant>();
 
-		public Transcript0(string transcriptId, string proteinId, string geneId, string geneName, string geneSource,
+		public TranscriptRecord(string transcriptId, string proteinId, string geneId, string geneName, string geneSource,
 			bool orient, BioTypeEnum geneBioType, BioTypeEnum transcriptBioType, TagEnum[] tags)
 		{
 			TranscriptId = transcriptId;

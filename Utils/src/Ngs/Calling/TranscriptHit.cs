@@ -3,13 +3,13 @@ namespace Utils.Ngs.Calling
 	/// <summary>
 	/// The transcript a variant hits, and the protein change if any.
 	/// </summary>
-	public class Variant0
+	public class TranscriptHit
 	{
 		public string GeneId { get; }
 		public string TranscriptId { get; }
-		public Variant6 Protein { get; }
+		public ProteinChange Protein { get; }
 
-		public Variant0(string geneId, string transcriptId, Variant6 protein)
+		public TranscriptHit(string geneId, string transcriptId, ProteinChange protein)
 		{
 			GeneId = geneId;
 			TranscriptId = transcriptId;
