@@ -143,7 +143,7 @@ namespace Utils.Ngs.Calling
 						foreach (var v in vs)
 						{
 							v.Id.Append($"r{rec++}");
-							v.Variants.Add(new VariantAnnotation(VariantClass.Intergenic));
+							v.Annotations.Add(new VariantAnnotation(VariantClass.Intergenic));
 							variantsOut.WriteLine(v.ToString());
 						}
 					}
@@ -163,8 +163,8 @@ namespace Utils.Ngs.Calling
 								if (a.VarClass == VariantClass.None)
 									continue;
 
-								v.Variants.Add(new VariantAnnotation(a.VarClass, new TranscriptHit(t.Transcript.GeneId,
-									t.Transcript.TranscriptId, new ProteinChange(t.Transcript.ProteintId, a.Variant))));
+								v.Annotations.Add(new VariantAnnotation(a.VarClass, new TranscriptHit(t.Transcript.GeneId,
+									t.Transcript.TranscriptId, new ProteinChange(t.Transcript.ProteinId, a.AaChange))));
 
 								t.Transcript.Variants.Add(new TranscriptVariant(v.Id, v.VarType, a));
 							}
@@ -181,7 +181,7 @@ namespace Utils.Ngs.Calling
 								if (cc == VariantClass.None)
 									continue;
 
-								v.Variants.Add(new VariantAnnotation(cc, new TranscriptHit(t.Transcript.GeneId, t.Transcript.TranscriptId, null)));
+								v.Annotations.Add(new VariantAnnotation(cc, new TranscriptHit(t.Transcript.GeneId, t.Transcript.TranscriptId, null)));
 
 								t.Transcript.Variants.Add(new TranscriptVariant(v.Id, v.VarType, new TranscriptAnnotation(cc, null)));
 							}

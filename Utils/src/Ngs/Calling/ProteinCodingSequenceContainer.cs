@@ -45,7 +45,7 @@ namespace Utils.Ngs.Calling
 					: new string(CdsSequence, CdsSequence.Length - 3 * (i + 1), 3);
 				protein[i] = (Transcript.Orient ? Aa.Codon2Aa : Aa.Codon2AaRevComp).TryGetValue(codon, out char a) ? a : 'X';
 			}
-			Calling.Write(s, Transcript.ProteintId, string.Join(";", Transcript.Variants.Select(v => v.ToString())), protein);
+			Calling.Write(s, Transcript.ProteinId, string.Join(";", Transcript.Variants.Select(v => v.ToString())), protein);
 		}
 	}
 }

@@ -6,14 +6,14 @@ namespace Utils.Ngs.Calling
 	public class TranscriptAnnotation
 	{
 		public VariantClass VarClass { get; }
-		public AaChange Variant { get; }
+		public AaChange AaChange { get; }
 
 		public TranscriptAnnotation(VariantClass varClass, AaChange aaChange = null)
 		{
 			VarClass = varClass;
-			Variant = aaChange;
+			AaChange = aaChange;
 		}
 
-		public override string ToString() => VarClass + (Variant == null ? "" : ":" + Variant);
+		public override string ToString() => VarClass + (AaChange == null ? "" : ":" + AaChange);
 	}
 }

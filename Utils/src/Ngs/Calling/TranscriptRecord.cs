@@ -10,7 +10,7 @@ namespace Utils.Ngs.Calling
 	public class TranscriptRecord
 	{
 		public string TranscriptId { get; }
-		public string ProteintId { get; }
+		public string ProteinId { get; }
 		public string GeneId { get; }
 		public string GeneName { get; }
 		public string GeneSource { get; }
@@ -24,7 +24,7 @@ namespace Utils.Ngs.Calling
 			bool orient, BioTypeEnum geneBioType, BioTypeEnum transcriptBioType, TagEnum[] tags)
 		{
 			TranscriptId = transcriptId;
-			ProteintId = proteinId;
+			ProteinId = proteinId;
 			GeneId = geneId;
 			GeneName = geneName;
 			GeneSource = geneSource;
@@ -35,7 +35,7 @@ namespace Utils.Ngs.Calling
 		}
 
 		public override string ToString() =>
-			TranscriptId + "\t" + ProteintId + "\t" + GeneId + "\t" + GeneName + "\t" + GeneSource + "\t" +
+			TranscriptId + "\t" + ProteinId + "\t" + GeneId + "\t" + GeneName + "\t" + GeneSource + "\t" +
 			(Orient ? "+" : "-") + "\t" + GeneBioType + "\t" + TranscriptBioType + "\t" + string.Join(";", Tags) + "\t" +
 			string.Join(";", Variants);
 	}

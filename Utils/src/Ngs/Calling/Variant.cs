@@ -16,7 +16,7 @@ namespace Utils.Ngs.Calling
 		public string Ref { get; }
 		public string Alt { get; }
 		public VariantType VarType { get; }
-		public List<VariantAnnotation> Variants { get; }
+		public List<VariantAnnotation> Annotations { get; }
 		public ushort[] RefDepths { get; }
 		public ushort[] AltDepths { get; }
 
@@ -29,7 +29,7 @@ namespace Utils.Ngs.Calling
 			Ref = @ref;
 			Alt = alt;
 			VarType = varType;
-			Variants = annotations;
+			Annotations = annotations;
 			RefDepths = refDepths;
 			AltDepths = altDepths;
 		}
@@ -42,7 +42,7 @@ namespace Utils.Ngs.Calling
 		/// Tab-separated as in the header; annotations are separated by ';'.
 		/// </summary>
 		public override string ToString() =>
-			Id + "\t" + Chr + "\t" + Pos + "\t" + Ref + "\t" + Alt + "\t" + VarType + "\t" + string.Join(";", Variants) +
+			Id + "\t" + Chr + "\t" + Pos + "\t" + Ref + "\t" + Alt + "\t" + VarType + "\t" + string.Join(";", Annotations) +
 			string.Concat(RefDepths.Select((d, i) => "\t" + d + "\t" + AltDepths[i]));
 	}
 }
