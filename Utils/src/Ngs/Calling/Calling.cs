@@ -38,11 +38,11 @@ namespace Utils.Ngs.Calling
 		{
 			// The binary genome is cached in TmpFolder under the FASTA's name. An existing file is
 			// reused without being checked.
-			var gff = Path.GetFileNameWithoutExtension(parameters.GenomeFasta) + ".bin";
-			gff = Path.Combine(parameters.TmpFolder, gff);
-			if (!File.Exists(gff))
+			var genomeBin = Path.GetFileNameWithoutExtension(parameters.GenomeFasta) + ".bin";
+			genomeBin = Path.Combine(parameters.TmpFolder, genomeBin);
+			if (!File.Exists(genomeBin))
 				using (var f = new StreamReader(new FileStream(parameters.GenomeFasta, FileMode.Open, FileAccess.Read)))
-					using (var tw = new BinaryWriter(new FileStream(gff, FileMode.Create, FileAccess.Write)))
+					using (var tw = new BinaryWriter(new FileStream(genomeBin, FileMode.Create, FileAccess.Write)))
 						FastaBinary.FastaBinaryMaker(f, tw, Set.DnaN);
 
 			GenomeBioMap map;
@@ -68,10 +68,10 @@ namespace Utils.Ngs.Calling
 						{
 							using (var transcriptsSw = new StreamWriter(new FileStream(parameters.TranscriptsOut, FileMode.Create, FileAccess.Write)))
 							{
-								using (var gffBr = new BinaryReader(new FileStream(gff, FileMode.Open, FileAccess.Read)))
+								using (var genomeBr = new BinaryReader(new FileStream(genomeBin, FileMode.Open, FileAccess.Read)))
 								{
-									var gffFasta = new FastaBinary(gffBr);
-									Annotate(fns, bgzf, br, chrs, map, gffFasta, proteinsSw, transcriptsSw, variantSw, parameters.MinTotalDepth, parameters.MinAltDepth, parameters.MinAltFrequency);
+									var genome = new FastaBinary(genomeBr);
+									Annotate(fns, bgzf, br, chrs, map, genome, proteinsSw, transcriptsSw, variantSw, parameters.MinTotalDepth, parameters.MinAltDepth, parameters.MinAltFrequency);
 								}
 							}
 						}
