@@ -909,7 +909,7 @@ namespace Utils.Ngs.Calling
 			var gp = r.Pos;
 			var lp = 0;
 			for (var i = 0; i < c.Types.Length; i++)
-				AddRead0(p, minBaseQ, r, r.GetBitArray16(), c.Types[i], c.Values[i], ref gp, ref lp);
+				AddCigarOperation(p, minBaseQ, r, r.GetBitArray16(), c.Types[i], c.Values[i], ref gp, ref lp);
 			return gp;
 		}
 
@@ -927,7 +927,7 @@ namespace Utils.Ngs.Calling
 
 			int i;
 			for (i = 0; i < c.Types.Length && !(gp > previousGlobalPosition); i++)
-				AddRead0(c.Types[i], c.Values[i], ref gp, ref lp);
+				SkipCigarOperation(c.Types[i], c.Values[i], ref gp, ref lp);
 
 			// v is how far the last skipped operation went past the first mate's end. Only that
 			// part, from previousGlobalPosition onward, is counted. If the read never passes the
@@ -938,14 +938,14 @@ namespace Utils.Ngs.Calling
 
 			if ("M=X".IndexOf(c.Types[i - 1]) >= 0)
 				lp -= v;
-			AddRead0(p, minBaseQ, r, s, c.Types[i - 1], v, ref previousGlobalPosition, ref lp);
+			AddCigarOperation(p, minBaseQ, r, s, c.Types[i - 1], v, ref previousGlobalPosition, ref lp);
 			for (; i < c.Types.Length; i++)
-				AddRead0(p, minBaseQ, r, s, c.Types[i], c.Values[i], ref gp, ref lp);
+				AddCigarOperation(p, minBaseQ, r, s, c.Types[i], c.Values[i], ref gp, ref lp);
 		}
 
 		/// <param name="gp">global position</param>
 		/// <param name="lp">local position</param>
-		private static void AddRead0(IPositions p, byte minq, Record1 r, Parsing.Dna.BitArray16 s, char t, int v, ref int gp, ref int lp)
+		private static void AddCigarOperation(IPositions p, byte minq, Record1 r, Parsing.Dna.BitArray16 s, char t, int v, ref int gp, ref int lp)
 		{
 			switch (t)
 			{
@@ -983,7 +983,7 @@ namespace Utils.Ngs.Calling
 			}
 		}
 
-		private static void AddRead0(char t, int v, ref int gp, ref int lp)
+		private static void SkipCigarOperation(char t, int v, ref int gp, ref int lp)
 		{
 			switch (t)
 			{
