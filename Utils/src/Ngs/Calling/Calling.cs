@@ -117,7 +117,7 @@ namespace Utils.Ngs.Calling
 					var p = new PositionRecord(positionBr,
 						is2Bases: br => new SpileupPosition(br),
 						fnsc: fileNames.Length);
-					if (!IsCallable(p, vs, chrSeq, (int)p.Coordinate, chr.ChrName, minTotalDepth, minAltDepth, minAltFrequency))
+					if (!IsCallable(p, vs, chrSeq, p.Coordinate, chr.ChrName, minTotalDepth, minAltDepth, minAltFrequency))
 						continue;
 
 					// Every cluster that ends before this coordinate is written out, and the next
@@ -1171,8 +1171,7 @@ namespace Utils.Ngs.Calling
 
 			using (var bw = new StreamWriter(new FileStream(positionFile0 + ".ind", FileMode.Create, FileAccess.Write)))
 			{
-				var nvf0Wheader = new ChrInfos(wcis);
-				nvf0Wheader.Write(bw);
+				new ChrInfos(wcis).Write(bw);
 			}
 		}
 
