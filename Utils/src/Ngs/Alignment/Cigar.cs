@@ -74,12 +74,12 @@ namespace Utils.Ngs.Alignment
 		/// Reads words forward or backward. Only M (= and X count as M), N and D are kept: adjacent M runs are merged
 		/// and D is added to the previous entry's length.
 		/// </summary>
-		public Cigar(byte[] b, bool direction)
+		public Cigar(byte[] b, bool forward)
 		{
 			var tmpTypes = new List<char>();
 			var tmpValues = new List<int>();
 
-			if (direction)
+			if (forward)
 			{
 				for (var j = 0; j < b.Length; j += 4)
 				{

@@ -91,9 +91,9 @@ namespace Utils.Ngs.SiteGraph
 			Array.Sort(Edges);
 		}
 
-		private static Edge Find(IEnumerable<Edge> tmpe, Node from, Node to)
+		private static Edge Find(IEnumerable<Edge> edges, Node from, Node to)
 		{
-			foreach (var e in tmpe)
+			foreach (var e in edges)
 			{
 				if (e.From == from && e.To == to)
 					return e;
