@@ -6,7 +6,7 @@ namespace Utils.Ngs.Alignment
 	public class ScoringParameters
 	{
 		public int Match = 1;
-		public int Mmatch = 4;
+		public int Mismatch = 4;
 		public int InsOpnPen = 6;
 		public int InsExtPen = 1;
 		public int DelOpnPen = 6;
