@@ -70,7 +70,7 @@ namespace PerseusCmd
             }
         }
 
-        private static async Task<(string workingDirectory, string error, string stackTrace)> RunWorkflow(string workflowFile)
+        private static async Task<(string workflowFile, string error, string stackTrace)> RunWorkflow(string workflowFile)
         {
             try
             {
