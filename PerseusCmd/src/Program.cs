@@ -47,7 +47,7 @@ namespace PerseusCmd
                     // ToArray starts every workflow in the folder at once; enumerating the lazy
                     // Select again would run them a second time.
                     var tasks = workflows.Select(RunWorkflow).ToArray();
-                    Task.WaitAll(tasks.ToArray());
+                    Task.WaitAll(tasks);
                     //write team city reports for folder
                     if (teamcity)
                     using (var testSuite = writer.OpenTestSuite(folder))

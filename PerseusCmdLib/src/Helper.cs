@@ -223,7 +223,7 @@ namespace PerseusCmdLib
                 {
                     // Every input is cloned so the plugin can change them without touching
                     // repository data; they are cast by the node's data type below.
-                    object[] clonedInputs = inputs.Select(input => (object)input.Clone()).ToArray();
+                    object[] clonedInputs = inputs.Select(input => input.Clone()).ToArray();
 
                     switch (unit.Item2.DataType)
                     {
