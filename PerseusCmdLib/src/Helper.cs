@@ -158,10 +158,10 @@ namespace PerseusCmdLib
         }
         private static ProcessInfo ExecuteExportNode(ValueTuple<DataNode[], ExportNode, DataNode[]> unit, IDataRepository dataRepository, IPluginManager pluginManager)
         {
-            var (item1, item2, item3) = unit;
+            var (inputNodes, activityNode, outputNodes) = unit;
 
 
-            return ExecuteEverything<IExport>(new ValueTuple<DataNode[], ActivityNode, DataNode[]>(item1, item2, item3),
+            return ExecuteEverything<IExport>(new ValueTuple<DataNode[], ActivityNode, DataNode[]>(inputNodes, activityNode, outputNodes),
                 //do the job
                 (input, export, parameters, processinfo) =>
                 {
@@ -182,9 +182,9 @@ namespace PerseusCmdLib
 
         private static ProcessInfo ExecuteMergeWithMatrixNode(ValueTuple<DataNode[], MergeWithMatrixNode, DataNode[]> unit, IDataRepository dataRepository, IPluginManager pluginManager)
         {//network --matrix--> network
-            var (item1, item2, item3) = unit;
+            var (inputNodes, activityNode, outputNodes) = unit;
 
-            return ExecuteEverything<IMergeWithMatrix>(new ValueTuple<DataNode[], ActivityNode, DataNode[]>(item1, item2, item3),
+            return ExecuteEverything<IMergeWithMatrix>(new ValueTuple<DataNode[], ActivityNode, DataNode[]>(inputNodes, activityNode, outputNodes),
                 //do the job
                 (inputs, processing, parameters, processInfo) =>
                 {
@@ -215,9 +215,9 @@ namespace PerseusCmdLib
 
         private static ProcessInfo ExecuteMultiProcessingNode(ValueTuple<DataNode[], MultiProcessingNode, DataNode[]> unit, IDataRepository dataRepository, IPluginManager pluginManager)
         {
-            var (item1, item2, item3) = unit;
+            var (inputNodes, activityNode, outputNodes) = unit;
 
-            return ExecuteEverything<IMultiProcessing>(new ValueTuple<DataNode[], ActivityNode, DataNode[]>(item1, item2, item3),
+            return ExecuteEverything<IMultiProcessing>(new ValueTuple<DataNode[], ActivityNode, DataNode[]>(inputNodes, activityNode, outputNodes),
                 //do the job
                 (inputs, processing, parameters, processInfo) =>
                 {
@@ -293,9 +293,9 @@ namespace PerseusCmdLib
 
         private static ProcessInfo ExecuteFromMatrixNode(ValueTuple<DataNode[], FromMatrixNode, DataNode[]> unit, IDataRepository dataRepository, IPluginManager pluginManager)
         {//matrix --> network
-            var (item1, item2, item3) = unit;
+            var (inputNodes, activityNode, outputNodes) = unit;
 
-            return ExecuteEverything<IFromMatrix>(new ValueTuple<DataNode[], ActivityNode, DataNode[]>(item1, item2, item3),
+            return ExecuteEverything<IFromMatrix>(new ValueTuple<DataNode[], ActivityNode, DataNode[]>(inputNodes, activityNode, outputNodes),
                 //do the job
                 (inputs, processing, parameters, processInfo) =>
                 {
@@ -325,9 +325,9 @@ namespace PerseusCmdLib
 
         private static ProcessInfo ExecuteProcessingNode(ValueTuple<DataNode[], ProcessingNode, DataNode[]> unit, IDataRepository dataRepository, IPluginManager pluginManager)
         {
-            var (item1, item2, item3) = unit;
+            var (inputNodes, activityNode, outputNodes) = unit;
 
-            return ExecuteEverything<IProcessing>(new ValueTuple<DataNode[], ActivityNode, DataNode[]>(item1, item2, item3),
+            return ExecuteEverything<IProcessing>(new ValueTuple<DataNode[], ActivityNode, DataNode[]>(inputNodes, activityNode, outputNodes),
                 //do the job
                 (inputs, processing, parameters, processInfo) =>
                 {
