@@ -76,12 +76,12 @@ namespace PerseusCmdLib
                 // Units must arrive in dependency order: an input node must already have been
                 // produced by an earlier unit, otherwise the dictionary lookup throws
                 // KeyNotFoundException.
-                var continueWhenAll = unit.Item1.Select(input => processingTasks[input]).ToArray();
+                var inputTasks = unit.Item1.Select(input => processingTasks[input]).ToArray();
                 // Units with no inputs, such as loads, start at once; the others wait for every
                 // producer, and Unwrap makes the task track RunTask itself rather than the task
                 // that scheduled it.
-                var processingTask = continueWhenAll.Length == 0 ? RunTask(unit, dataRepository, pluginManager) :
-             Task.Factory.ContinueWhenAll(continueWhenAll, resolved => RunTask(unit, dataRepository, pluginManager)).Unwrap();
+                var processingTask = inputTasks.Length == 0 ? RunTask(unit, dataRepository, pluginManager) :
+             Task.Factory.ContinueWhenAll(inputTasks, resolved => RunTask(unit, dataRepository, pluginManager)).Unwrap();
                 // Every unit is awaited with the analyses, also one without output data nodes such as
                 // a final export.
                 analysisTasks.Add(processingTask);
