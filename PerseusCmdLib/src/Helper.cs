@@ -61,7 +61,7 @@ namespace PerseusCmdLib
                 formatter.Serialize(fs, sessionInfo);
             }
         }
-        public delegate PerseusLibS.Api.IData2[] ExecuteSomeThing<T>(IData2[] inputs, T activity, Parameters parameters, ProcessInfo processInfo);
+        public delegate PerseusLibS.Api.IData2[] ExecuteActivity<T>(IData2[] inputs, T activity, Parameters parameters, ProcessInfo processInfo);
         
         #endregion
 
@@ -161,7 +161,7 @@ namespace PerseusCmdLib
             var (inputNodes, activityNode, outputNodes) = unit;
 
 
-            return ExecuteEverything<IExport>(new ValueTuple<DataNode[], ActivityNode, DataNode[]>(inputNodes, activityNode, outputNodes),
+            return ExecuteActivityNode<IExport>(new ValueTuple<DataNode[], ActivityNode, DataNode[]>(inputNodes, activityNode, outputNodes),
                 //do the job
                 (input, export, parameters, processinfo) =>
                 {
@@ -184,7 +184,7 @@ namespace PerseusCmdLib
         {//network --matrix--> network
             var (inputNodes, activityNode, outputNodes) = unit;
 
-            return ExecuteEverything<IMergeWithMatrix>(new ValueTuple<DataNode[], ActivityNode, DataNode[]>(inputNodes, activityNode, outputNodes),
+            return ExecuteActivityNode<IMergeWithMatrix>(new ValueTuple<DataNode[], ActivityNode, DataNode[]>(inputNodes, activityNode, outputNodes),
                 //do the job
                 (inputs, processing, parameters, processInfo) =>
                 {
@@ -217,7 +217,7 @@ namespace PerseusCmdLib
         {
             var (inputNodes, activityNode, outputNodes) = unit;
 
-            return ExecuteEverything<IMultiProcessing>(new ValueTuple<DataNode[], ActivityNode, DataNode[]>(inputNodes, activityNode, outputNodes),
+            return ExecuteActivityNode<IMultiProcessing>(new ValueTuple<DataNode[], ActivityNode, DataNode[]>(inputNodes, activityNode, outputNodes),
                 //do the job
                 (inputs, processing, parameters, processInfo) =>
                 {
@@ -295,7 +295,7 @@ namespace PerseusCmdLib
         {//matrix --> network
             var (inputNodes, activityNode, outputNodes) = unit;
 
-            return ExecuteEverything<IFromMatrix>(new ValueTuple<DataNode[], ActivityNode, DataNode[]>(inputNodes, activityNode, outputNodes),
+            return ExecuteActivityNode<IFromMatrix>(new ValueTuple<DataNode[], ActivityNode, DataNode[]>(inputNodes, activityNode, outputNodes),
                 //do the job
                 (inputs, processing, parameters, processInfo) =>
                 {
@@ -327,7 +327,7 @@ namespace PerseusCmdLib
         {
             var (inputNodes, activityNode, outputNodes) = unit;
 
-            return ExecuteEverything<IProcessing>(new ValueTuple<DataNode[], ActivityNode, DataNode[]>(inputNodes, activityNode, outputNodes),
+            return ExecuteActivityNode<IProcessing>(new ValueTuple<DataNode[], ActivityNode, DataNode[]>(inputNodes, activityNode, outputNodes),
                 //do the job
                 (inputs, processing, parameters, processInfo) =>
                 {
@@ -348,9 +348,9 @@ namespace PerseusCmdLib
 
         private static ProcessInfo ExecuteLoadNode(ValueTuple<LoadNode, DataNode[]> unit, IDataRepository dataRepository, IPluginManager pluginManager)
         {
-            // A load has no inputs, so an empty input array is passed and ExecuteEverything reads
+            // A load has no inputs, so an empty input array is passed and ExecuteActivityNode reads
             // nothing from the repository.
-            return ExecuteEverything<IUpload>(new ValueTuple<DataNode[], ActivityNode, DataNode[]>(Enumerable.Empty<DataNode>().ToArray(), unit.Item1, unit.Item2),
+            return ExecuteActivityNode<IUpload>(new ValueTuple<DataNode[], ActivityNode, DataNode[]>(Enumerable.Empty<DataNode>().ToArray(), unit.Item1, unit.Item2),
 
                 //do the job
                 (inputs, upload, parameters, processinfo) =>
@@ -373,7 +373,7 @@ namespace PerseusCmdLib
             pluginManager);
         }
 
-        private static ProcessInfo ExecuteEverything<T>(ValueTuple<DataNode[], ActivityNode, DataNode[]> unit, ExecuteSomeThing<T> execute, IDataRepository dataRepository, IPluginManager pluginManager) where T : IActivity
+        private static ProcessInfo ExecuteActivityNode<T>(ValueTuple<DataNode[], ActivityNode, DataNode[]> unit, ExecuteActivity<T> execute, IDataRepository dataRepository, IPluginManager pluginManager) where T : IActivity
         {
             var activity = pluginManager.GetActivity<T>(unit.Item2.Name);
 
