@@ -61,7 +61,7 @@ namespace PerseusCmdLib
                 formatter.Serialize(fs, sessionInfo);
             }
         }
-        public delegate PerseusLibS.Api.IData2[] ExecuteSomeThing<T>(IData2[] inputs, T activity, Parameters parameters, ProcessInfo processInfo);
+        public delegate PerseusLibS.Api.IData2[] ExecuteActivity<T>(IData2[] inputs, T activity, Parameters parameters, ProcessInfo processInfo);
         
         #endregion
 
@@ -76,12 +76,12 @@ namespace PerseusCmdLib
                 // Units must arrive in dependency order: an input node must already have been
                 // produced by an earlier unit, otherwise the dictionary lookup throws
                 // KeyNotFoundException.
-                var continueWhenAll = unit.Item1.Select(input => processingTasks[input]).ToArray();
+                var inputTasks = unit.Item1.Select(input => processingTasks[input]).ToArray();
                 // Units with no inputs, such as loads, start at once; the others wait for every
                 // producer, and Unwrap makes the task track RunTask itself rather than the task
                 // that scheduled it.
-                var processingTask = continueWhenAll.Length == 0 ? RunTask(unit, dataRepository, pluginManager) :
-             Task.Factory.ContinueWhenAll(continueWhenAll, resolved => RunTask(unit, dataRepository, pluginManager)).Unwrap();
+                var processingTask = inputTasks.Length == 0 ? RunTask(unit, dataRepository, pluginManager) :
+             Task.Factory.ContinueWhenAll(inputTasks, resolved => RunTask(unit, dataRepository, pluginManager)).Unwrap();
                 // Every unit is awaited with the analyses, also one without output data nodes such as
                 // a final export.
                 analysisTasks.Add(processingTask);
@@ -158,10 +158,10 @@ namespace PerseusCmdLib
         }
         private static ProcessInfo ExecuteExportNode(ValueTuple<DataNode[], ExportNode, DataNode[]> unit, IDataRepository dataRepository, IPluginManager pluginManager)
         {
-            var (item1, item2, item3) = unit;
+            var (inputNodes, activityNode, outputNodes) = unit;
 
 
-            return ExecuteEverything<IExport>(new ValueTuple<DataNode[], ActivityNode, DataNode[]>(item1, item2, item3),
+            return ExecuteActivityNode<IExport>(new ValueTuple<DataNode[], ActivityNode, DataNode[]>(inputNodes, activityNode, outputNodes),
                 //do the job
                 (input, export, parameters, processinfo) =>
                 {
@@ -182,9 +182,9 @@ namespace PerseusCmdLib
 
         private static ProcessInfo ExecuteMergeWithMatrixNode(ValueTuple<DataNode[], MergeWithMatrixNode, DataNode[]> unit, IDataRepository dataRepository, IPluginManager pluginManager)
         {//network --matrix--> network
-            var (item1, item2, item3) = unit;
+            var (inputNodes, activityNode, outputNodes) = unit;
 
-            return ExecuteEverything<IMergeWithMatrix>(new ValueTuple<DataNode[], ActivityNode, DataNode[]>(item1, item2, item3),
+            return ExecuteActivityNode<IMergeWithMatrix>(new ValueTuple<DataNode[], ActivityNode, DataNode[]>(inputNodes, activityNode, outputNodes),
                 //do the job
                 (inputs, processing, parameters, processInfo) =>
                 {
@@ -215,15 +215,15 @@ namespace PerseusCmdLib
 
         private static ProcessInfo ExecuteMultiProcessingNode(ValueTuple<DataNode[], MultiProcessingNode, DataNode[]> unit, IDataRepository dataRepository, IPluginManager pluginManager)
         {
-            var (item1, item2, item3) = unit;
+            var (inputNodes, activityNode, outputNodes) = unit;
 
-            return ExecuteEverything<IMultiProcessing>(new ValueTuple<DataNode[], ActivityNode, DataNode[]>(item1, item2, item3),
+            return ExecuteActivityNode<IMultiProcessing>(new ValueTuple<DataNode[], ActivityNode, DataNode[]>(inputNodes, activityNode, outputNodes),
                 //do the job
                 (inputs, processing, parameters, processInfo) =>
                 {
                     // Every input is cloned so the plugin can change them without touching
                     // repository data; they are cast by the node's data type below.
-                    object[] clonedInputs = inputs.Select(input => (object)input.Clone()).ToArray();
+                    object[] clonedInputs = inputs.Select(input => input.Clone()).ToArray();
 
                     switch (unit.Item2.DataType)
                     {
@@ -293,9 +293,9 @@ namespace PerseusCmdLib
 
         private static ProcessInfo ExecuteFromMatrixNode(ValueTuple<DataNode[], FromMatrixNode, DataNode[]> unit, IDataRepository dataRepository, IPluginManager pluginManager)
         {//matrix --> network
-            var (item1, item2, item3) = unit;
+            var (inputNodes, activityNode, outputNodes) = unit;
 
-            return ExecuteEverything<IFromMatrix>(new ValueTuple<DataNode[], ActivityNode, DataNode[]>(item1, item2, item3),
+            return ExecuteActivityNode<IFromMatrix>(new ValueTuple<DataNode[], ActivityNode, DataNode[]>(inputNodes, activityNode, outputNodes),
                 //do the job
                 (inputs, processing, parameters, processInfo) =>
                 {
@@ -325,9 +325,9 @@ namespace PerseusCmdLib
 
         private static ProcessInfo ExecuteProcessingNode(ValueTuple<DataNode[], ProcessingNode, DataNode[]> unit, IDataRepository dataRepository, IPluginManager pluginManager)
         {
-            var (item1, item2, item3) = unit;
+            var (inputNodes, activityNode, outputNodes) = unit;
 
-            return ExecuteEverything<IProcessing>(new ValueTuple<DataNode[], ActivityNode, DataNode[]>(item1, item2, item3),
+            return ExecuteActivityNode<IProcessing>(new ValueTuple<DataNode[], ActivityNode, DataNode[]>(inputNodes, activityNode, outputNodes),
                 //do the job
                 (inputs, processing, parameters, processInfo) =>
                 {
@@ -348,9 +348,9 @@ namespace PerseusCmdLib
 
         private static ProcessInfo ExecuteLoadNode(ValueTuple<LoadNode, DataNode[]> unit, IDataRepository dataRepository, IPluginManager pluginManager)
         {
-            // A load has no inputs, so an empty input array is passed and ExecuteEverything reads
+            // A load has no inputs, so an empty input array is passed and ExecuteActivityNode reads
             // nothing from the repository.
-            return ExecuteEverything<IUpload>(new ValueTuple<DataNode[], ActivityNode, DataNode[]>(Enumerable.Empty<DataNode>().ToArray(), unit.Item1, unit.Item2),
+            return ExecuteActivityNode<IUpload>(new ValueTuple<DataNode[], ActivityNode, DataNode[]>(Enumerable.Empty<DataNode>().ToArray(), unit.Item1, unit.Item2),
 
                 //do the job
                 (inputs, upload, parameters, processinfo) =>
@@ -373,7 +373,7 @@ namespace PerseusCmdLib
             pluginManager);
         }
 
-        private static ProcessInfo ExecuteEverything<T>(ValueTuple<DataNode[], ActivityNode, DataNode[]> unit, ExecuteSomeThing<T> execute, IDataRepository dataRepository, IPluginManager pluginManager) where T : IActivity
+        private static ProcessInfo ExecuteActivityNode<T>(ValueTuple<DataNode[], ActivityNode, DataNode[]> unit, ExecuteActivity<T> execute, IDataRepository dataRepository, IPluginManager pluginManager) where T : IActivity
         {
             var activity = pluginManager.GetActivity<T>(unit.Item2.Name);
 
