@@ -20,7 +20,7 @@ namespace PerseusCmd
             // fails.
             IEnumerable<(string,IEnumerable<string>)> workflowLists = new (string,IEnumerable<string>)[0];
             bool teamcity = false;
-            ParserResultExtensions.WithParsed<CommandLineOptions>(Parser.Default.ParseArguments<CommandLineOptions>(args), options =>
+            Parser.Default.ParseArguments<CommandLineOptions>(args).WithParsed(options =>
             {
                 teamcity = options.Teamcity;
                 // Select is lazy, so each folder is listed only when the loop below reaches it.
@@ -40,7 +40,7 @@ namespace PerseusCmd
                     }
                 });
             });
-            using (ITeamCityWriter writer = new JetBrains.TeamCity.ServiceMessages.Write.Special.TeamCityServiceMessages().CreateWriter())
+            using (ITeamCityWriter writer = new TeamCityServiceMessages().CreateWriter())
             {
                 foreach ((string folder, IEnumerable<string> workflows) in workflowLists)
                 {

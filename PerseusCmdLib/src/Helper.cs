@@ -61,7 +61,7 @@ namespace PerseusCmdLib
                 formatter.Serialize(fs, sessionInfo);
             }
         }
-        public delegate PerseusLibS.Api.IData2[] ExecuteActivity<T>(IData2[] inputs, T activity, Parameters parameters, ProcessInfo processInfo);
+        public delegate IData2[] ExecuteActivity<T>(IData2[] inputs, T activity, Parameters parameters, ProcessInfo processInfo);
         
         #endregion
 
@@ -96,7 +96,7 @@ namespace PerseusCmdLib
                         // OnlyOnRanToCompletion means analyses never run on output whose
                         // processing faulted or was cancelled; the continuation is then cancelled,
                         // which WaitAll reports with the other failures.
-                        System.Threading.Tasks.Task<List<ProcessInfo>> analysisTask = processingTask.ContinueWith(
+                        Task<List<ProcessInfo>> analysisTask = processingTask.ContinueWith(
       finishedTask => Helper.ExecuteAnalyses(output, dataRepository, analysisRepository,pluginManager), TaskContinuationOptions.OnlyOnRanToCompletion);
                         analysisTasks.Add(analysisTask);
                     }
@@ -165,7 +165,7 @@ namespace PerseusCmdLib
                 //do the job
                 (input, export, parameters, processinfo) =>
                 {
-                    PerseusLibS.Data.DataType2 type = unit.Item2.DataType;
+                    DataType2 type = unit.Item2.DataType;
                     if (type == DataType2.Matrix)
                     {
                         IMatrixExport matrixExport = (IMatrixExport)export;
@@ -355,7 +355,7 @@ namespace PerseusCmdLib
                 //do the job
                 (inputs, upload, parameters, processinfo) =>
                 {
-                    PerseusLibS.Data.DataType2 type = unit.Item1.DataType;
+                    DataType2 type = unit.Item1.DataType;
                     if (type == DataType2.Matrix)
                     {
                         IMatrixData mdata = PerseusFactory.CreateMatrixData();
