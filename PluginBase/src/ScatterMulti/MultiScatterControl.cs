@@ -86,7 +86,7 @@ namespace PluginBase.ScatterMulti
 			pointsTableView.TableModel = result.pointsTable;
 			pointsTableView.SelectionChanged += PointsTableViewOnSelectionChanged;
 			categoriesTableView.TableModel = result.catTable;
-			categoriesTableView.SelectionChanged += DataGridView21SelectionChanged;
+			categoriesTableView.SelectionChanged += CategoriesTableViewOnSelectionChanged;
 			scatterPlot1.mainView.XLabel = "";
 			scatterPlot1.mainView.YLabel = "";
 			scatterPlot1.mainView.SelectionChanged += PlotDataSelectionChanged;
@@ -244,7 +244,7 @@ namespace PluginBase.ScatterMulti
 			SelectPlot();
 		}
 
-		private void DataGridView21SelectionChanged(object sender, EventArgs e)
+		private void CategoriesTableViewOnSelectionChanged(object sender, EventArgs e)
 		{
 			var rows = categoriesTableView.GetSelectedRows();
 			pointsTableView.SetSelectedRows(GetPointIndices(rows));
@@ -412,13 +412,13 @@ namespace PluginBase.ScatterMulti
 			multiScatterPanelControl.ResumeLayout();
 		}
 
-		private int[] GetPointIndices(IList<int> rows1)
+		private int[] GetPointIndices(IList<int> rows)
 		{
-			if (rows1.Count == 0)
+			if (rows.Count == 0)
 				return new int[0];
-			if (rows1.Count == 1)
+			if (rows.Count == 1)
 			{
-				var r = rows1[0];
+				var r = rows[0];
 				var t = categoriesTableView.TableModel;
 				string type = (string) t.GetEntry(r, t.GetColumnIndex("Type"));
 				string name = (string) t.GetEntry(r, t.GetColumnIndex("Name"));
@@ -427,7 +427,7 @@ namespace PluginBase.ScatterMulti
 			// Several categories may share points, so a set collects each point once, and the
 			// result is then sorted in ascending order.
 			var hash = new HashSet<int>();
-			foreach (var r in rows1)
+			foreach (var r in rows)
 			{
 				var t = categoriesTableView.TableModel;
 				string type = (string)t.GetEntry(r, t.GetColumnIndex("Type"));
@@ -555,9 +555,9 @@ namespace PluginBase.ScatterMulti
 			var dialog = new IntQueryForm(2, 0, 100);
 			if (dialog.ShowDialog() == DialogResult.OK)
 			{
-				var height = dialog.Value;
+				var size = dialog.Value;
 				foreach (var r in sel)
-					result.pointsTable.SetEntry(r, result.sizeIndex, height);
+					result.pointsTable.SetEntry(r, result.sizeIndex, size);
 			}
 			pointsTableView.Invalidate(true);
 			multiScatterPanel.InvalidatePlots();
@@ -598,10 +598,10 @@ namespace PluginBase.ScatterMulti
 			var dialog = new IntQueryForm(2, 0, 100);
 			if (dialog.ShowDialog() == DialogResult.OK)
 			{
-				var height = dialog.Value;
+				var size = dialog.Value;
 				var rows = GetPointIndices(sel);
 				foreach (var r in rows)
-					result.pointsTable.SetEntry(r, result.sizeIndex, height);
+					result.pointsTable.SetEntry(r, result.sizeIndex, size);
 			}
 			pointsTableView.Invalidate(true);
 			multiScatterPanel.InvalidatePlots();
