@@ -10,8 +10,8 @@ namespace PluginBase.Scatter
     {
         bool CutLabels { get; }
         bool ShowSelectedLabels { get; }
-        float FontSize1 { get; }
-        FontStyle2 FontStyle1 { get; }
+        float LabelFontSize { get; }
+        FontStyle2 LabelFontStyle { get; }
         void ProvideXData();
         void ProvideYData();
         void AddDataLayerButton();

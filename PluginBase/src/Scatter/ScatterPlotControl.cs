@@ -85,9 +85,9 @@ namespace PluginBase.Scatter {
 
 		public bool ShowSelectedLabels => dataPanels[0].ShowSelectedLabels;
 
-		public float FontSize1 => dataPanels[0].FontSize1;
+		public float LabelFontSize => dataPanels[0].LabelFontSize;
 
-		public FontStyle2 FontStyle1 => dataPanels[0].FontStyle1;
+		public FontStyle2 LabelFontStyle => dataPanels[0].LabelFontStyle;
 
 		public void ProvideXData() {
 			dataPanels[0].XDataComboBoxSelectedIndexChanged();

@@ -207,9 +207,9 @@ namespace PluginBase.Scatter {
             ColorsForm.ShowDialog();
         }
 
-        public FontStyle2 FontStyle1 => boldButton.Checked ? FontStyle2.Bold : FontStyle2.Regular;
+        public FontStyle2 LabelFontStyle => boldButton.Checked ? FontStyle2.Bold : FontStyle2.Regular;
 
-        public int FontSize1 {
+        public int LabelFontSize {
             get {
                 int i;
                 var r = int.TryParse(fontSizeTextBox.Text, out i);

@@ -126,8 +126,8 @@ namespace PluginBase.Scatter
             Rectangle plot = new Rectangle(left, top, Math.Max(1, width - left - right), Math.Max(1, height - top - bottom));
             IScatterPlotParent parent = view.ScatterPlotControl;
             using (Font font = new Font(FontFamily.GenericSansSerif, 8))
-            using (Font labelFont = new Font(FontFamily.GenericSansSerif, parent?.FontSize1 ?? 8,
-                parent?.FontStyle1 == FontStyle2.Bold ? FontStyle.Bold : FontStyle.Regular))
+            using (Font labelFont = new Font(FontFamily.GenericSansSerif, parent?.LabelFontSize ?? 8,
+                parent?.LabelFontStyle == FontStyle2.Bold ? FontStyle.Bold : FontStyle.Regular))
             {
                 PaintAxes(g, plot, font, width, height);
                 g.SetClip(plot);
