@@ -212,7 +212,7 @@ namespace PluginBase.ScatterMulti
 			panel1.Invalidate(true);
 		}
 
-		internal SymbolProperties GetSymbolProperties2(int index)
+		internal SymbolProperties GetGridSymbolProperties(int index)
 		{
 			var color = (Color2)result.pointsTable.GetEntry(index, result.colorIndex);
 			var size = (int)result.pointsTable.GetEntry(index, result.sizeIndex);

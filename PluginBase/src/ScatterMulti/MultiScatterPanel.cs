@@ -91,7 +91,7 @@ namespace PluginBase.ScatterMulti
                     {
                         bool sel = selection.Contains(k);
                         if (sel != (pass == 1) || float.IsNaN(xs[k]) || float.IsNaN(ys[k]) || float.IsInfinity(xs[k]) || float.IsInfinity(ys[k])) continue;
-                        SymbolProperties p = c.GetSymbolProperties2(k);
+                        SymbolProperties p = c.GetGridSymbolProperties(k);
                         Color2 color = sel ? selectionPointColor : p.Color;
                         SymbolType.allSymbols[p.Type].Draw(p.Size, (int)Scale(xs[k], minX, maxX, size, false),
                             (int)Scale(ys[k], minY, maxY, size, true), cg, new Pen2(color), new Brush2(color));
