@@ -156,7 +156,7 @@ namespace PluginBase.Scatter {
             ScatterPlot.XLabel = Result.GetNumColName(s);
             // The axis mode of the view is applied when the values are assigned, so changing the X
             // column keeps the current linear, log or ranked setting.
-            ScatterPlot.XValues = Rank(Result.GetCol1(s), scatterPlotControl.scatterPlotView.AxisModeX);
+            ScatterPlot.XValues = Rank(Result.GetPlotValues(s), scatterPlotControl.scatterPlotView.AxisModeX);
             ScatterPlot.InitScatterPlotData();
             UpdateCorrelationTable();
             correlationsTableView.TableModel = Result.correlationsTable;
@@ -166,7 +166,7 @@ namespace PluginBase.Scatter {
         internal void YDataComboBoxSelectedIndexChanged() {
             var s = yBox.SelectedIndex;
             ScatterPlot.YLabel = Result.GetNumColName(s);
-            ScatterPlot.YValues = Rank(Result.GetCol1(s), scatterPlotControl.scatterPlotView.AxisModeY);
+            ScatterPlot.YValues = Rank(Result.GetPlotValues(s), scatterPlotControl.scatterPlotView.AxisModeY);
             ScatterPlot.InitScatterPlotData();
             UpdateCorrelationTable();
             correlationsTableView.TableModel = Result.correlationsTable;
@@ -180,12 +180,12 @@ namespace PluginBase.Scatter {
             else {
                 // Color columns are looked up with the same index space as the X/Y boxes, so after
                 // removing the five special entries the remaining index must line up with
-                // Result.GetNumColName and Result.GetCol1; adding or removing a special entry in
+                // Result.GetNumColName and Result.GetPlotValues; adding or removing a special entry in
                 // Init requires changing the 4 and 5 here. Example: selecting item 7 uses column
                 // index 2.
                 s -= 5;
                 ScatterPlot.ColorLabel = Result.GetNumColName(s);
-                ScatterPlot.ColorValues = Result.GetCol1(s);
+                ScatterPlot.ColorValues = Result.GetPlotValues(s);
                 ColorsForm.ColorScale.Text = ScatterPlot.ColorLabel;
             }
             ScatterPlot.InitScatterPlotData();
@@ -413,14 +413,14 @@ namespace PluginBase.Scatter {
                 EmptyCorrelationTable();
                 return;
             }
-            var values1 = Result.GetCol1(index1);
+            var values1 = Result.GetPlotValues(index1);
             if (values1 == null)
                 return;
             if (values1.IsMulti) {
                 EmptyCorrelationTable();
                 return;
             }
-            var values2 = Result.GetCol1(index2);
+            var values2 = Result.GetPlotValues(index2);
             if (values2 == null)
                 return;
             if (values2.IsMulti) {
@@ -563,9 +563,9 @@ namespace PluginBase.Scatter {
             // If the two axes show the same column or either axis is multi-valued, the button does
             // nothing and no matrix is created.
             if (i == j) return;
-            var values1 = Result.GetCol1(i);
+            var values1 = Result.GetPlotValues(i);
             if (values1.IsMulti) return;
-            var values2 = Result.GetCol1(j);
+            var values2 = Result.GetPlotValues(j);
             if (values2.IsMulti) return;
             IList<double> d1 = values1.SingleValues;
             IList<double> d2 = values2.SingleValues;
@@ -685,9 +685,9 @@ namespace PluginBase.Scatter {
             var j1 = ScatterPlotDataPanel.XIndex;
             var j2 = ScatterPlotDataPanel.YIndex;
             if (j1 == j2) return;
-            var values1 = Result.GetCol1(j1);
+            var values1 = Result.GetPlotValues(j1);
             if (values1.IsMulti) return;
-            var values2 = Result.GetCol1(j2);
+            var values2 = Result.GetPlotValues(j2);
             if (values2.IsMulti) return;
             var t = new Tuple<int, int>(j1, j2);
             // The cached array is updated in place, so values calculated here stay in the cache

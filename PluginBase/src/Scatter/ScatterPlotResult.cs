@@ -76,7 +76,7 @@ namespace PluginBase.Scatter {
             polygonTables = new List<DataTable2>();
             equationsTable = InitEquationsTable();
             equations = new List<Function>();
-            // The order here must match GetNumColName, GetCol and GetCol1, which map one flat
+            // The order here must match GetNumColName, GetCol and GetPlotValues, which map one flat
             // index onto these parts in the same order. In row mode the expression rows come
             // first, then the numeric rows. In column mode the expression columns come first, then
             // numeric columns, then multi-numeric columns.
@@ -396,7 +396,7 @@ namespace PluginBase.Scatter {
         /// column 1 and index 5 gives multi-numeric column 0. A negative index means no series and
         /// returns null.
         /// </summary>
-        internal Utils.Util.ScatterPlotValues GetCol1(int index) {
+        internal Utils.Util.ScatterPlotValues GetPlotValues(int index) {
             if (index < 0) {
                 return null;
             }
@@ -428,7 +428,7 @@ namespace PluginBase.Scatter {
         }
 
         /// <summary>
-        /// Same index mapping as GetCol1, but returns plain values. In column mode it returns null
+        /// Same index mapping as GetPlotValues, but returns plain values. In column mode it returns null
         /// for negative indices and for indices past the numeric columns.
         /// </summary>
         internal double[] GetCol(int index) {
@@ -585,7 +585,7 @@ namespace PluginBase.Scatter {
         }
 
         /// <summary>
-        /// Name of the series at flat index i, using the same layout as GetCol1. A negative index
+        /// Name of the series at flat index i, using the same layout as GetPlotValues. A negative index
         /// gives an empty string.
         /// </summary>
         public string GetNumColName(int i) {
