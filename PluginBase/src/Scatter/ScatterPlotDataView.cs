@@ -360,7 +360,7 @@ namespace PluginBase.Scatter {
         /// every entry is -1.
         /// </summary>
         private int[] GetPointIndices2(IList<int> rows) {
-            int n = (int)Result.pointsTable.RowCount;
+            int n = Result.pointsTable.RowCount;
             if (rows.Count == 0) return ArrayUtils.FillArray(-1, n);
             var t = categoriesTableView.TableModel;
             int categoryTypeColumnIndex = t.GetColumnIndex("Type");
@@ -382,7 +382,7 @@ namespace PluginBase.Scatter {
         /// </summary>
         public int[] GetIndicesOf(IMatrixData data, string[] categoryNames, string[] values) {
             Dictionary<string, Dictionary<string, int>> map = HistogramControl.CreateMap(categoryNames, values);
-            int n = (int)Result.pointsTable.RowCount;
+            int n = Result.pointsTable.RowCount;
             int[] r = ArrayUtils.FillArray(-1, n);
             // When several category columns are selected, later columns overwrite the group
             // numbers written by earlier ones for the same point.

@@ -390,7 +390,7 @@ namespace PluginBase.Volcano {
         /// selected every entry is -1.
         /// </summary>
         private int[] GetPointIndices2(IList<int> rows) {
-            int n = (int)result.pointsTable.RowCount;
+            int n = result.pointsTable.RowCount;
             if (rows.Count == 0)
             {
                 return ArrayUtils.FillArray(-1, n);
@@ -421,7 +421,7 @@ namespace PluginBase.Volcano {
         public int[] GetIndicesOf(IMatrixData data, string[] categoryNames, string[] values)
         {
             Dictionary<string, Dictionary<string, int>> map = HistogramControl.CreateMap(categoryNames, values);
-            int n = (int) result.pointsTable.RowCount;
+            int n = result.pointsTable.RowCount;
             var sel = ArrayUtils.FillArray(-1, n);
             foreach (string cat in map.Keys)
             {
