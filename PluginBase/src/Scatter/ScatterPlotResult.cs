@@ -135,8 +135,7 @@ namespace PluginBase.Scatter {
             // The cell value is an index into SymbolType.allSymbols, drawn at 13 px and offset
             // into the cell. It is drawn white when selected so it stays visible on the selection
             // highlight.
-            table.AddColumn("Symbol type", 60, ColumnType.Number, "", (g1, selected, o, width, x1, y1) => {
-                var g = g1;
+            table.AddColumn("Symbol type", 60, ColumnType.Number, "", (g, selected, o, width, x1, y1) => {
                 int i = (int)o;
                 var sym = SymbolType.allSymbols[i];
                 if (selected) {
@@ -254,8 +253,7 @@ namespace PluginBase.Scatter {
             // The trailing true marks the styling columns that are user-editable per point, unlike
             // the data columns that follow.
             table.AddColumn("Symbol color", 60, ColumnType.Color, "", true);
-            table.AddColumn("Symbol type", 60, ColumnType.Number, "", (g1, selected, o, width, x1, y1) => {
-                var g = g1;
+            table.AddColumn("Symbol type", 60, ColumnType.Number, "", (g, selected, o, width, x1, y1) => {
                 int i = (int)o;
                 var sym = SymbolType.allSymbols[i];
                 if (selected) {
@@ -317,8 +315,7 @@ namespace PluginBase.Scatter {
         private VirtualDataTable2 InitPointsTableColumns() {
             var table = new VirtualDataTable2("Table", "", mdata.RowCount);
             table.AddColumn("Symbol color", 60, ColumnType.Color, "", true);
-            table.AddColumn("Symbol type", 60, ColumnType.Number, "", (g1, selected, o, width, x1, y1) => {
-                var g = g1;
+            table.AddColumn("Symbol type", 60, ColumnType.Number, "", (g, selected, o, width, x1, y1) => {
                 int i = (int)o;
                 var sym = SymbolType.allSymbols[i];
                 if (selected) {
