@@ -244,9 +244,9 @@ namespace PluginBase.Volcano{
             return CompletelyContained(colInds2, inds) ? 2 : 0;
         }
 
-        private static bool CompletelyContained(int[] colInds1, IEnumerable<int> inds){
-            foreach (var validInd in inds){
-                if (Array.BinarySearch(colInds1, validInd) < 0) return false;
+        private static bool CompletelyContained(int[] sortedInds, IEnumerable<int> inds){
+            foreach (var ind in inds){
+                if (Array.BinarySearch(sortedInds, ind) < 0) return false;
             }
             return true;
         }
@@ -320,12 +320,12 @@ namespace PluginBase.Volcano{
         /// and 5 give 5 and 3 after the swap. The swap can reverse which group comes out first,
         /// which is harmless because labels are random here.
         /// </summary>
-        public static Permutation BalancedPermutations(int[] group1, int[] inds2){
-            group1 = group1.SubArray(r2.NextPermutation(group1.Length));
+        public static Permutation BalancedPermutations(int[] inds1, int[] inds2){
+            inds1 = inds1.SubArray(r2.NextPermutation(inds1.Length));
             inds2 = inds2.SubArray(r2.NextPermutation(inds2.Length));
-            if (group1.Length < inds2.Length){
-                var tmp = group1;
-                group1 = inds2;
+            if (inds1.Length < inds2.Length){
+                var tmp = inds1;
+                inds1 = inds2;
                 inds2 = tmp;
             }
             var newInds1 = new List<int>();
@@ -339,7 +339,7 @@ namespace PluginBase.Volcano{
                         newInds1.Add(ind);
                     }
                 } else{
-                    if (newInds1.Count < group1.Length){
+                    if (newInds1.Count < inds1.Length){
                         newInds1.Add(ind);
                     } else{
                         newInds2.Add(ind);
@@ -347,18 +347,18 @@ namespace PluginBase.Volcano{
                 }
                 flip = !flip;
             }
-            foreach (var valid in group1){
+            foreach (var ind in inds1){
                 if (flip){
                     if (newInds2.Count < inds2.Length){
-                        newInds2.Add(valid);
+                        newInds2.Add(ind);
                     } else{
-                        newInds1.Add(valid);
+                        newInds1.Add(ind);
                     }
                 } else{
-                    if (newInds1.Count < group1.Length){
-                        newInds1.Add(valid);
+                    if (newInds1.Count < inds1.Length){
+                        newInds1.Add(ind);
                     } else{
-                        newInds2.Add(valid);
+                        newInds2.Add(ind);
                     }
                 }
                 flip = !flip;
