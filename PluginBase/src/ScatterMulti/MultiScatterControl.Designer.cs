@@ -6,7 +6,7 @@ namespace PluginBase.ScatterMulti
         /// Required designer variable.
         /// </summary>
         private System.ComponentModel.IContainer components = null;
-        private PluginBase.Scatter.ScatterPlotView2 scatterPlot1;
+        private PluginBase.Scatter.LabeledScatterPlotView scatterPlot1;
         private System.Windows.Forms.Panel leftPanel;
         private System.Windows.Forms.SplitContainer splitContainer1;
         private System.Windows.Forms.ToolStrip toolStrip1;
@@ -100,7 +100,7 @@ namespace PluginBase.ScatterMulti
             this.newEquationButton = new System.Windows.Forms.ToolStripButton();
             this.deleteEquationButton = new System.Windows.Forms.ToolStripButton();
             this.equationPropertiesButton = new System.Windows.Forms.ToolStripButton();
-            this.scatterPlot1 = new PluginBase.Scatter.ScatterPlotView2();
+            this.scatterPlot1 = new PluginBase.Scatter.LabeledScatterPlotView();
             ((System.ComponentModel.ISupportInitialize)(this.splitContainer1)).BeginInit();
             this.splitContainer1.Panel1.SuspendLayout();
             this.splitContainer1.Panel2.SuspendLayout();

@@ -30,7 +30,7 @@ namespace PluginBase.Volcano {
         private System.Windows.Forms.ToolStripButton categoriesShowLabelsButton;
         private System.Windows.Forms.ToolStripButton multipleColorsButton;
         private System.Windows.Forms.ToolStripButton multipleSymbolsButton;
-        private ScatterPlotView2 scatterPlot;
+        private LabeledScatterPlotView scatterPlot;
 
         private System.ComponentModel.IContainer components = null;
 
@@ -80,7 +80,7 @@ namespace PluginBase.Volcano {
             this.categoriesShowLabelsButton = new System.Windows.Forms.ToolStripButton();
             this.multipleColorsButton = new System.Windows.Forms.ToolStripButton();
             this.multipleSymbolsButton = new System.Windows.Forms.ToolStripButton();
-            this.scatterPlot = new PluginBase.Scatter.ScatterPlotView2();
+            this.scatterPlot = new PluginBase.Scatter.LabeledScatterPlotView();
             ((System.ComponentModel.ISupportInitialize)(this.splitContainer1)).BeginInit();
             this.splitContainer1.Panel1.SuspendLayout();
             this.splitContainer1.Panel2.SuspendLayout();

@@ -12,13 +12,13 @@ namespace PluginBase.Scatter
     /// A <see cref="ScatterPlotView"/> (<see cref="mainView"/>) under a tool strip that chooses the
     /// label column and the selection colour.
     /// </summary>
-    public class ScatterPlotView2 : UserControl
+    public class LabeledScatterPlotView : UserControl
     {
         public readonly ScatterPlotView mainView = new ScatterPlotView {Dock = DockStyle.Fill};
         private readonly ToolStripComboBox labelBox = new ToolStripComboBox {DropDownStyle = ComboBoxStyle.DropDownList};
         private Action<int> labelChange;
 
-        public ScatterPlotView2()
+        public LabeledScatterPlotView()
         {
             ToolStripButton selectionColorButton = new ToolStripButton("Selection color");
             selectionColorButton.Click += (s, e) =>
