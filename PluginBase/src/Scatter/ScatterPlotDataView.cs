@@ -142,12 +142,12 @@ namespace PluginBase.Scatter {
         /// Multi-valued columns are returned unchanged whatever the axis mode. Ranked modes replace
         /// values with their ranks, and the descending mode reverses that order.
         /// </summary>
-        private static Utils.Util.ScatterPlotValues Rank(Utils.Util.ScatterPlotValues x, AxisMode rank) {
+        private static Utils.Util.ScatterPlotValues Rank(Utils.Util.ScatterPlotValues x, AxisMode mode) {
             if (x.IsMulti) return x;
-            if (rank == AxisMode.Linear) return x;
-            if (rank == AxisMode.Logarithmic) return x.Log();
+            if (mode == AxisMode.Linear) return x;
+            if (mode == AxisMode.Logarithmic) return x.Log();
             var r = x.Rank();
-            if (rank == AxisMode.RankedDescending) r.Revert();
+            if (mode == AxisMode.RankedDescending) r.Revert();
             return r;
         }
 

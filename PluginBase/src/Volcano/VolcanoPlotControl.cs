@@ -234,9 +234,9 @@ namespace PluginBase.Volcano {
             var queryForm = new IntQueryForm(4, 0, 100);
             DialogResult d = queryForm.ShowDialog();
             if (d == DialogResult.OK) {
-                int st = queryForm.Value;
+                int size = queryForm.Value;
                 foreach (int row in rows) {
-                    result.pointsTable.SetEntry(row, result.sizeIndex, st);
+                    result.pointsTable.SetEntry(row, result.sizeIndex, size);
                 }
             }
             pointsTableView.Invalidate(true);
@@ -328,10 +328,10 @@ namespace PluginBase.Volcano {
             var queryForm = new IntQueryForm(4, 1, 100);
             DialogResult d = queryForm.ShowDialog();
             if (d == DialogResult.OK) {
-                int st = queryForm.Value;
+                int size = queryForm.Value;
                 int[] sel = GetPointIndices(rows);
                 foreach (int row in sel) {
-                    result.pointsTable.SetEntry(row, result.sizeIndex, st);
+                    result.pointsTable.SetEntry(row, result.sizeIndex, size);
                 }
             }
             pointsTableView.Invalidate(true);
