@@ -14,7 +14,7 @@ namespace PluginBase.Scatter
         FontStyle2 LabelFontStyle { get; }
         void ProvideXData();
         void ProvideYData();
-        void AddDataLayerButton();
-        void RemoveDataLayerButton();
+        void AddDataLayer();
+        void RemoveDataLayer();
     }
 }

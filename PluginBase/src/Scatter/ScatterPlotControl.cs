@@ -182,7 +182,7 @@ namespace PluginBase.Scatter {
 				scatterPlotView.Selection);
 		}
 
-		public void AddDataLayerButton() {
+		public void AddDataLayer() {
 			// Going from one layer to two, the first tab is renamed "Data1" to match the numbered
 			// tabs, and removal becomes possible.
 			if (dataPanels.Count == 1) {
@@ -198,7 +198,7 @@ namespace PluginBase.Scatter {
 			dataTabControl.TabPages.Insert(dataPanels.Count - 1, page);
 		}
 
-		public void RemoveDataLayerButton() {
+		public void RemoveDataLayer() {
 			if (dataPanels.Count == 1) {
 				return;
 			}

@@ -111,9 +111,9 @@ namespace PluginBase.Scatter
         public void AddDataLayerButtons()
         {
             ToolStripButton add = new ToolStripButton("Add layer");
-            add.Click += (s, e) => ScatterPlotControl?.AddDataLayerButton();
+            add.Click += (s, e) => ScatterPlotControl?.AddDataLayer();
             removeDataLayerButton = new ToolStripButton("Remove layer") {Enabled = false};
-            removeDataLayerButton.Click += (s, e) => ScatterPlotControl?.RemoveDataLayerButton();
+            removeDataLayerButton.Click += (s, e) => ScatterPlotControl?.RemoveDataLayer();
             toolStrip.Items.Add(add);
             toolStrip.Items.Add(removeDataLayerButton);
             toolStrip.Visible = true;
