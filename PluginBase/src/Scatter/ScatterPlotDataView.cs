@@ -359,7 +359,7 @@ namespace PluginBase.Scatter {
         /// otherwise the common group number from HistogramControl.CreateMap. With no rows selected
         /// every entry is -1.
         /// </summary>
-        private int[] GetPointIndices2(IList<int> rows) {
+        private int[] GetPointGroups(IList<int> rows) {
             int n = Result.pointsTable.RowCount;
             if (rows.Count == 0) return ArrayUtils.FillArray(-1, n);
             var t = categoriesTableView.TableModel;
@@ -640,12 +640,12 @@ namespace PluginBase.Scatter {
                 // Unlike GetPointIndices, this returns an array of length pointsTable.RowCount
                 // indexed by point, where each value is a group number shared by the selected
                 // categories, so different categories get different predefined colors.
-                int[] a = GetPointIndices2(rows);
+                int[] a = GetPointGroups(rows);
                 for (int i = 0; i < a.Length; i++) {
                     var x = a[i];
                     if (x < 0) continue;
                     Color2 c = GraphUtil.GetPredefinedColor(x);
-                    // The loop index i is the point row, not a category row: GetPointIndices2
+                    // The loop index i is the point row, not a category row: GetPointGroups
                     // returns one entry per point, holding the category group number or -1. Points
                     // whose entry is -1 keep their current color.
                     Result.pointsTable.SetEntry(i, Result.colorIndex, c);
@@ -661,7 +661,7 @@ namespace PluginBase.Scatter {
             if (rows.Length == 0) {
                 MessageBox.Show(Loc.PleaseSelectSomeRows);
             } else {
-                int[] a = GetPointIndices2(rows);
+                int[] a = GetPointGroups(rows);
                 for (int i = 0; i < a.Length; i++) {
                     var x = a[i];
                     if (x < 0) continue;

@@ -440,7 +440,7 @@ namespace PluginBase.ScatterMulti
 			return ret;
 		}
 
-		private int[][] GetPointIndices2(IList<int> rows)
+		private int[][] GetPointIndicesPerCategory(IList<int> rows)
 		{
 			if (rows.Count == 0)
 				return new int[0][];
@@ -617,7 +617,7 @@ namespace PluginBase.ScatterMulti
 				MessageBox.Show(Loc.PleaseSelectSomeRows);
 				return;
 			}
-			var rows = GetPointIndices2(sel);
+			var rows = GetPointIndicesPerCategory(sel);
 			for (int i = 0; i < rows.Length; i++)
 			{
 				var r = rows[i];

@@ -348,7 +348,7 @@ namespace PluginBase.Volcano {
             // inds has one entry per point row. A value below zero means no selected category
             // matched that row, and that row keeps its colour. Rows that matched get colour number
             // x from the predefined palette, so each selected category gets its own colour.
-            int[] inds = GetPointIndices2(rows);
+            int[] inds = GetPointGroups(rows);
             for (int i = 0; i < inds.Length; i++) {
                 int x = inds[i];
                 if (x < 0) {
@@ -369,7 +369,7 @@ namespace PluginBase.Volcano {
                 MessageBox.Show(Loc.PleaseSelectSomeRows);
                 return;
             }
-            int[] inds = GetPointIndices2(rows);
+            int[] inds = GetPointGroups(rows);
             for (int i = 0; i < inds.Length; i++) {
                 int x = inds[i];
                 if (x < 0) {
@@ -389,7 +389,7 @@ namespace PluginBase.Volcano {
         /// Returns one entry per point row: the matched category index, or -1. With no rows
         /// selected every entry is -1.
         /// </summary>
-        private int[] GetPointIndices2(IList<int> rows) {
+        private int[] GetPointGroups(IList<int> rows) {
             int n = result.pointsTable.RowCount;
             if (rows.Count == 0)
             {
