@@ -85,9 +85,9 @@ namespace PluginBase.Scatter {
 
 		public bool ShowSelectedLabels => dataPanels[0].ShowSelectedLabels;
 
-		public float FontSize1 => dataPanels[0].FontSize1;
+		public float LabelFontSize => dataPanels[0].LabelFontSize;
 
-		public FontStyle2 FontStyle1 => dataPanels[0].FontStyle1;
+		public FontStyle2 LabelFontStyle => dataPanels[0].LabelFontStyle;
 
 		public void ProvideXData() {
 			dataPanels[0].XDataComboBoxSelectedIndexChanged();
@@ -182,7 +182,7 @@ namespace PluginBase.Scatter {
 				scatterPlotView.Selection);
 		}
 
-		public void AddDataLayerButton() {
+		public void AddDataLayer() {
 			// Going from one layer to two, the first tab is renamed "Data1" to match the numbered
 			// tabs, and removal becomes possible.
 			if (dataPanels.Count == 1) {
@@ -198,7 +198,7 @@ namespace PluginBase.Scatter {
 			dataTabControl.TabPages.Insert(dataPanels.Count - 1, page);
 		}
 
-		public void RemoveDataLayerButton() {
+		public void RemoveDataLayer() {
 			if (dataPanels.Count == 1) {
 				return;
 			}

@@ -142,12 +142,12 @@ namespace PluginBase.Scatter {
         /// Multi-valued columns are returned unchanged whatever the axis mode. Ranked modes replace
         /// values with their ranks, and the descending mode reverses that order.
         /// </summary>
-        private static Utils.Util.ScatterPlotValues Rank(Utils.Util.ScatterPlotValues x, AxisMode rank) {
+        private static Utils.Util.ScatterPlotValues Rank(Utils.Util.ScatterPlotValues x, AxisMode mode) {
             if (x.IsMulti) return x;
-            if (rank == AxisMode.Linear) return x;
-            if (rank == AxisMode.Logarithmic) return x.Log();
+            if (mode == AxisMode.Linear) return x;
+            if (mode == AxisMode.Logarithmic) return x.Log();
             var r = x.Rank();
-            if (rank == AxisMode.RankedDescending) r.Revert();
+            if (mode == AxisMode.RankedDescending) r.Revert();
             return r;
         }
 
@@ -156,7 +156,7 @@ namespace PluginBase.Scatter {
             ScatterPlot.XLabel = Result.GetNumColName(s);
             // The axis mode of the view is applied when the values are assigned, so changing the X
             // column keeps the current linear, log or ranked setting.
-            ScatterPlot.XValues = Rank(Result.GetCol1(s), scatterPlotControl.scatterPlotView.AxisModeX);
+            ScatterPlot.XValues = Rank(Result.GetPlotValues(s), scatterPlotControl.scatterPlotView.AxisModeX);
             ScatterPlot.InitScatterPlotData();
             UpdateCorrelationTable();
             correlationsTableView.TableModel = Result.correlationsTable;
@@ -166,7 +166,7 @@ namespace PluginBase.Scatter {
         internal void YDataComboBoxSelectedIndexChanged() {
             var s = yBox.SelectedIndex;
             ScatterPlot.YLabel = Result.GetNumColName(s);
-            ScatterPlot.YValues = Rank(Result.GetCol1(s), scatterPlotControl.scatterPlotView.AxisModeY);
+            ScatterPlot.YValues = Rank(Result.GetPlotValues(s), scatterPlotControl.scatterPlotView.AxisModeY);
             ScatterPlot.InitScatterPlotData();
             UpdateCorrelationTable();
             correlationsTableView.TableModel = Result.correlationsTable;
@@ -180,12 +180,12 @@ namespace PluginBase.Scatter {
             else {
                 // Color columns are looked up with the same index space as the X/Y boxes, so after
                 // removing the five special entries the remaining index must line up with
-                // Result.GetNumColName and Result.GetCol1; adding or removing a special entry in
+                // Result.GetNumColName and Result.GetPlotValues; adding or removing a special entry in
                 // Init requires changing the 4 and 5 here. Example: selecting item 7 uses column
                 // index 2.
                 s -= 5;
                 ScatterPlot.ColorLabel = Result.GetNumColName(s);
-                ScatterPlot.ColorValues = Result.GetCol1(s);
+                ScatterPlot.ColorValues = Result.GetPlotValues(s);
                 ColorsForm.ColorScale.Text = ScatterPlot.ColorLabel;
             }
             ScatterPlot.InitScatterPlotData();
@@ -207,9 +207,9 @@ namespace PluginBase.Scatter {
             ColorsForm.ShowDialog();
         }
 
-        public FontStyle2 FontStyle1 => boldButton.Checked ? FontStyle2.Bold : FontStyle2.Regular;
+        public FontStyle2 LabelFontStyle => boldButton.Checked ? FontStyle2.Bold : FontStyle2.Regular;
 
-        public int FontSize1 {
+        public int LabelFontSize {
             get {
                 int i;
                 var r = int.TryParse(fontSizeTextBox.Text, out i);
@@ -359,8 +359,8 @@ namespace PluginBase.Scatter {
         /// otherwise the common group number from HistogramControl.CreateMap. With no rows selected
         /// every entry is -1.
         /// </summary>
-        private int[] GetPointIndices2(IList<int> rows) {
-            int n = (int)Result.pointsTable.RowCount;
+        private int[] GetPointGroups(IList<int> rows) {
+            int n = Result.pointsTable.RowCount;
             if (rows.Count == 0) return ArrayUtils.FillArray(-1, n);
             var t = categoriesTableView.TableModel;
             int categoryTypeColumnIndex = t.GetColumnIndex("Type");
@@ -382,7 +382,7 @@ namespace PluginBase.Scatter {
         /// </summary>
         public int[] GetIndicesOf(IMatrixData data, string[] categoryNames, string[] values) {
             Dictionary<string, Dictionary<string, int>> map = HistogramControl.CreateMap(categoryNames, values);
-            int n = (int)Result.pointsTable.RowCount;
+            int n = Result.pointsTable.RowCount;
             int[] r = ArrayUtils.FillArray(-1, n);
             // When several category columns are selected, later columns overwrite the group
             // numbers written by earlier ones for the same point.
@@ -413,14 +413,14 @@ namespace PluginBase.Scatter {
                 EmptyCorrelationTable();
                 return;
             }
-            var values1 = Result.GetCol1(index1);
+            var values1 = Result.GetPlotValues(index1);
             if (values1 == null)
                 return;
             if (values1.IsMulti) {
                 EmptyCorrelationTable();
                 return;
             }
-            var values2 = Result.GetCol1(index2);
+            var values2 = Result.GetPlotValues(index2);
             if (values2 == null)
                 return;
             if (values2.IsMulti) {
@@ -563,9 +563,9 @@ namespace PluginBase.Scatter {
             // If the two axes show the same column or either axis is multi-valued, the button does
             // nothing and no matrix is created.
             if (i == j) return;
-            var values1 = Result.GetCol1(i);
+            var values1 = Result.GetPlotValues(i);
             if (values1.IsMulti) return;
-            var values2 = Result.GetCol1(j);
+            var values2 = Result.GetPlotValues(j);
             if (values2.IsMulti) return;
             IList<double> d1 = values1.SingleValues;
             IList<double> d2 = values2.SingleValues;
@@ -640,12 +640,12 @@ namespace PluginBase.Scatter {
                 // Unlike GetPointIndices, this returns an array of length pointsTable.RowCount
                 // indexed by point, where each value is a group number shared by the selected
                 // categories, so different categories get different predefined colors.
-                int[] a = GetPointIndices2(rows);
+                int[] a = GetPointGroups(rows);
                 for (int i = 0; i < a.Length; i++) {
                     var x = a[i];
                     if (x < 0) continue;
                     Color2 c = GraphUtil.GetPredefinedColor(x);
-                    // The loop index i is the point row, not a category row: GetPointIndices2
+                    // The loop index i is the point row, not a category row: GetPointGroups
                     // returns one entry per point, holding the category group number or -1. Points
                     // whose entry is -1 keep their current color.
                     Result.pointsTable.SetEntry(i, Result.colorIndex, c);
@@ -661,7 +661,7 @@ namespace PluginBase.Scatter {
             if (rows.Length == 0) {
                 MessageBox.Show(Loc.PleaseSelectSomeRows);
             } else {
-                int[] a = GetPointIndices2(rows);
+                int[] a = GetPointGroups(rows);
                 for (int i = 0; i < a.Length; i++) {
                     var x = a[i];
                     if (x < 0) continue;
@@ -685,9 +685,9 @@ namespace PluginBase.Scatter {
             var j1 = ScatterPlotDataPanel.XIndex;
             var j2 = ScatterPlotDataPanel.YIndex;
             if (j1 == j2) return;
-            var values1 = Result.GetCol1(j1);
+            var values1 = Result.GetPlotValues(j1);
             if (values1.IsMulti) return;
-            var values2 = Result.GetCol1(j2);
+            var values2 = Result.GetPlotValues(j2);
             if (values2.IsMulti) return;
             var t = new Tuple<int, int>(j1, j2);
             // The cached array is updated in place, so values calculated here stay in the cache

@@ -234,9 +234,9 @@ namespace PluginBase.Volcano {
             var queryForm = new IntQueryForm(4, 0, 100);
             DialogResult d = queryForm.ShowDialog();
             if (d == DialogResult.OK) {
-                int st = queryForm.Value;
+                int size = queryForm.Value;
                 foreach (int row in rows) {
-                    result.pointsTable.SetEntry(row, result.sizeIndex, st);
+                    result.pointsTable.SetEntry(row, result.sizeIndex, size);
                 }
             }
             pointsTableView.Invalidate(true);
@@ -328,10 +328,10 @@ namespace PluginBase.Volcano {
             var queryForm = new IntQueryForm(4, 1, 100);
             DialogResult d = queryForm.ShowDialog();
             if (d == DialogResult.OK) {
-                int st = queryForm.Value;
+                int size = queryForm.Value;
                 int[] sel = GetPointIndices(rows);
                 foreach (int row in sel) {
-                    result.pointsTable.SetEntry(row, result.sizeIndex, st);
+                    result.pointsTable.SetEntry(row, result.sizeIndex, size);
                 }
             }
             pointsTableView.Invalidate(true);
@@ -348,7 +348,7 @@ namespace PluginBase.Volcano {
             // inds has one entry per point row. A value below zero means no selected category
             // matched that row, and that row keeps its colour. Rows that matched get colour number
             // x from the predefined palette, so each selected category gets its own colour.
-            int[] inds = GetPointIndices2(rows);
+            int[] inds = GetPointGroups(rows);
             for (int i = 0; i < inds.Length; i++) {
                 int x = inds[i];
                 if (x < 0) {
@@ -369,7 +369,7 @@ namespace PluginBase.Volcano {
                 MessageBox.Show(Loc.PleaseSelectSomeRows);
                 return;
             }
-            int[] inds = GetPointIndices2(rows);
+            int[] inds = GetPointGroups(rows);
             for (int i = 0; i < inds.Length; i++) {
                 int x = inds[i];
                 if (x < 0) {
@@ -389,8 +389,8 @@ namespace PluginBase.Volcano {
         /// Returns one entry per point row: the matched category index, or -1. With no rows
         /// selected every entry is -1.
         /// </summary>
-        private int[] GetPointIndices2(IList<int> rows) {
-            int n = (int)result.pointsTable.RowCount;
+        private int[] GetPointGroups(IList<int> rows) {
+            int n = result.pointsTable.RowCount;
             if (rows.Count == 0)
             {
                 return ArrayUtils.FillArray(-1, n);
@@ -421,7 +421,7 @@ namespace PluginBase.Volcano {
         public int[] GetIndicesOf(IMatrixData data, string[] categoryNames, string[] values)
         {
             Dictionary<string, Dictionary<string, int>> map = HistogramControl.CreateMap(categoryNames, values);
-            int n = (int) result.pointsTable.RowCount;
+            int n = result.pointsTable.RowCount;
             var sel = ArrayUtils.FillArray(-1, n);
             foreach (string cat in map.Keys)
             {
