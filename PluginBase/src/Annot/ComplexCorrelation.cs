@@ -60,10 +60,10 @@ namespace PluginBase.Annot
             var distances = CalcDistanceMatrix(distance, mdata);
             // Observed pass: each term's rows are scored by the median pairwise distance among
             // those rows; results come back sorted by that distance, ascending.
-            Xyz(catIndices, mdata, minSize, maxSize, out var allVals, out var sizes, out var avDist, out var catIndices0, normalize, distances);
+            CalcAllTermDistances(catIndices, mdata, minSize, maxSize, out var allVals, out var sizes, out var avDist, out var catIndices0, normalize, distances);
             // Null pass: the same terms and sizes, but every term's rows are remapped through one
             // random permutation per column, so its score reflects chance closeness.
-            Xyz(catIndices, mdata, minSize, maxSize, out var allValsR, out var sizesR, out var avDistR, out var categoryIndicesR, true, distances);
+            CalcAllTermDistances(catIndices, mdata, minSize, maxSize, out var allValsR, out var sizesR, out var avDistR, out var categoryIndicesR, true, distances);
             var fdr = param.GetParam<double>("FDR").Value;
             var len = allVals.Length + allValsR.Length;
             var offset = allVals.Length;
@@ -262,7 +262,7 @@ namespace PluginBase.Annot
         /// Fixed seed, but the generator is static and shared, so the shuffle depends on how many
         /// permutations were drawn earlier in the process.
         /// </summary>
-        private static readonly Random2 r2 = new Random2(7);
+        private static readonly Random2 random = new Random2(7);
         
         
 
@@ -270,7 +270,7 @@ namespace PluginBase.Annot
         /// Flattens the per-column results and records each term's column index, then co-sorts all
         /// four arrays by average distance, ascending.
         /// </summary>
-        private static void Xyz(IEnumerable<int> catIndices, IMatrixData matrixData, int minSize, int maxSize,
+        private static void CalcAllTermDistances(IEnumerable<int> catIndices, IMatrixData matrixData, int minSize, int maxSize,
             out string[] allVals, out int[] sizes, out double[] avDist, out int[] catInd, bool randomize,
             IList<float[]> distances)
         {
@@ -280,7 +280,7 @@ namespace PluginBase.Annot
             var catIndList = new List<int>();
             foreach (var catIndex in catIndices)
             {
-                Abc(matrixData, catIndex, minSize, maxSize, out var newVals, out var newSizes, out var newAvDist, randomize,
+                CalcTermDistances(matrixData, catIndex, minSize, maxSize, out var newVals, out var newSizes, out var newAvDist, randomize,
                     distances);
                 allValsList.AddRange(newVals);
                 sizesList.AddRange(newSizes);
@@ -301,7 +301,7 @@ namespace PluginBase.Annot
             avDist = avDist.SubArray(ix);
             catInd = catInd.SubArray(ix);
         }
-        private static void Abc(IMatrixData matrixData, int catIndex, int minSize, int maxSize, out string[] allVals,
+        private static void CalcTermDistances(IMatrixData matrixData, int catIndex, int minSize, int maxSize, out string[] allVals,
             out int[] sizes, out double[] avDist, bool randomize, IList<float[]> distances)
         {
             var cat = matrixData.GetCategoryColumnAt(catIndex);
@@ -318,7 +318,7 @@ namespace PluginBase.Annot
             // A single permutation is shared by all terms of the column, so overlapping terms stay
             // overlapping after shuffling; sizes are taken before the remap and so match the
             // observed pass.
-            var perm = randomize ? r2.NextPermutation(matrixData.RowCount) : ArrayUtils.ConsecutiveInts(matrixData.RowCount);
+            var perm = randomize ? random.NextPermutation(matrixData.RowCount) : ArrayUtils.ConsecutiveInts(matrixData.RowCount);
             for (int i = 0; i < allVals.Length; i++)
             {
                 var val = allVals[i];
@@ -349,7 +349,7 @@ namespace PluginBase.Annot
         private static double CalcAvDist(IList<int> inds, IList<float[]> distances)
         {
             var n = inds.Count;
-            var great = new float[n * (n - 1) / 2];
+            var pairDistances = new float[n * (n - 1) / 2];
             var cnt = 0;
             for (int i = 0; i < n; i++)
             {
@@ -362,17 +362,17 @@ namespace PluginBase.Annot
                     var xi1 = Math.Min(i1, i2);
                     var xi2 = Math.Max(i1, i2);
                     var d = distances[xi2][xi1];
-                    great[cnt] = float.IsNaN(d) ? float.MaxValue : d;
+                    pairDistances[cnt] = float.IsNaN(d) ? float.MaxValue : d;
                     cnt++;
                 }
             }
-            var median = ArrayUtils.Median(great);
+            var median = ArrayUtils.Median(pairDistances);
             if (median < float.MaxValue)
             {
                 return median;
             }
             var max = float.MinValue;
-            foreach (var f in great)
+            foreach (var f in pairDistances)
             {
                 if (f > max && f < float.MaxValue)
                 {

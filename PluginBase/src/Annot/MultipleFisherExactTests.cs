@@ -119,11 +119,11 @@ namespace PluginBase.Annot {
         /// by the prefix before that suffix. Each pair gives the prefix and the two column indices.
         /// </summary>
         private static (string, int, int)[] PairedColumns(IMatrixData mdata) {
-            (string, int)[] dh(string suffix) => mdata.CategoryColumnNames.Select(
+            (string, int)[] ColumnsWithSuffix(string suffix) => mdata.CategoryColumnNames.Select(
                 (col, i) => (col.ToLower(), i)).Where(tup => tup.Item1.EndsWith(suffix)).Select(
                     tup => (tup.Item1.Substring(0, tup.Item1.LastIndexOf(suffix)), tup.Item2)).ToArray();
-            var sigCols = dh("significant");
-            var backCols = dh("background");
+            var sigCols = ColumnsWithSuffix("significant");
+            var backCols = ColumnsWithSuffix("background");
 
             // This is an inner join, so a prefix with only one of the two suffixes yields no pair.
             // Duplicate prefixes yield every combination.
