@@ -91,7 +91,7 @@ namespace PluginBase.Hclust
 
         public abstract string[][] GetCategoryRowAt(int i);
 
-        public abstract string[] GetCategoryColumnEntryAt(int indexOf, int i);
+        public abstract string[] GetCategoryColumnEntryAt(int col, int row);
 
         public abstract void ExportRowClusters(Action<IData> createNewMatrix);
         public abstract void ExportColumnClusters(Action<IData> createNewMatrix);
@@ -185,6 +185,6 @@ namespace PluginBase.Hclust
             return rowEntries;
         }
 
-        public abstract string[] GetCategoryRowEntryAt(int indw, int ind);
+        public abstract string[] GetCategoryRowEntryAt(int row, int col);
     }
 }

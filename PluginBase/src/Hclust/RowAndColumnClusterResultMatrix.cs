@@ -84,9 +84,9 @@ namespace PluginBase.Hclust
             return mdata.GetCategoryRowAt(i);
         }
 
-        public override string[] GetCategoryColumnEntryAt(int indexOf, int i)
+        public override string[] GetCategoryColumnEntryAt(int col, int row)
         {
-            return mdata.GetCategoryColumnEntryAt(indexOf, i);
+            return mdata.GetCategoryColumnEntryAt(col, row);
         }
 
         public override void ExportRowClusters(Action<IData> createNewMatrix)
@@ -166,9 +166,9 @@ namespace PluginBase.Hclust
             createNewMatrix(newMatrixData);
         }
 
-        public override string[] GetCategoryRowEntryAt(int indw, int ind)
+        public override string[] GetCategoryRowEntryAt(int row, int col)
         {
-            return mdata.GetCategoryRowEntryAt(indw, ind);
+            return mdata.GetCategoryRowEntryAt(row, col);
         }
     }
 }
