@@ -68,8 +68,8 @@ namespace PluginBase.Impute {
             return M.yest;
         }
 
-        private static Mtype BPCA_initmodel(double[,] y, int components) {
-            var M = new Mtype();
+        private static BpcaModel BPCA_initmodel(double[,] y, int components) {
+            var M = new BpcaModel();
             M.rows = y.GetLength(0);
             M.cols = y.GetLength(1);
             M.comps = components;
@@ -102,7 +102,7 @@ namespace PluginBase.Impute {
             return M;
         }
 
-        private static Mtype BPCA_dostep(Mtype M, double[,] y) {
+        private static BpcaModel BPCA_dostep(BpcaModel M, double[,] y) {
             var scores = MatrixUtils.NewDoubleMatix(M.rows, M.comps, double.NaN);
             M.scores = scores;
             int d = M.cols, q = M.comps;
@@ -155,7 +155,7 @@ namespace PluginBase.Impute {
             return M;
         }
 
-        private static double[] UpdateAlpha(Mtype M) {
+        private static double[] UpdateAlpha(BpcaModel M) {
             var WtW = MatrixUtils.Multiply(MatrixUtils.Transpose(M.PA), M.PA);
             return Enumerable.Range(0, M.comps).Select(c => (2 * M.galpha0 + M.cols) / (M.tau * WtW[c, c] + M.SigW[c, c] + 2 * M.galpha0 / M.balpha0)).ToArray();
         }
@@ -172,7 +172,7 @@ namespace PluginBase.Impute {
     /// State passed from step to step. It stores the column count of the copied matrix, not of the
     /// table.
     /// </summary>
-    class Mtype {
+    class BpcaModel {
         internal double tau;
         internal int rows;
         internal int cols;
