@@ -50,7 +50,6 @@ namespace PluginBase.Impute {
         private static double[,] Bpca(double[,] matrix, int nPcs, int maxSteps, double threshold) {
             var M = BPCA_initmodel(matrix, nPcs);
             var tau = 1e3;
-            double[] tau_diff;
             for (var i = 1; i <= maxSteps; i++) {
                 M = BPCA_dostep(M, matrix);
                 // Convergence is tested only every 10th step, and against tau at the previous test
@@ -64,7 +63,6 @@ namespace PluginBase.Impute {
                     tau = tau_act;
                 }
             }
-            tau_diff = ArrayUtils.FillArray(double.NaN, nPcs);
             return M.yest;
         }
 
