@@ -26,7 +26,7 @@ namespace PluginBase.Genome
         /// Shared static generator with a fixed seed. The first run in a process is repeatable, and
         /// later runs continue the same sequence.
         /// </summary>
-        private static readonly Random2 r1 = new Random2(7);
+        private static readonly Random2 random = new Random2(7);
 
         public bool HasButton
         {
@@ -248,23 +248,23 @@ namespace PluginBase.Genome
             int[] ord = ArrayUtils.Order(randpvals.ToArray());
             isObs = ArrayUtils.SubArray(isObs, ord);
             int thres = -1;
-            double obsAbove = 0;
-            double obsBelow = 0;
+            double observedCount = 0;
+            double randomCount = 0;
             for (int i = 0; i < isObs.Length; i++)
             {
                 if (isObs[i])
                 {
-                    obsAbove++;
+                    observedCount++;
                 }
                 else
                 {
-                    obsBelow++;
+                    randomCount++;
                 }
                 // Pooled p-values are walked in ascending order. Scaling by npts/nobs turns the
                 // count ratio into a rate ratio: (null windows so far / npts) / (observed so far /
                 // nobs) must stay below fdr. The last index meeting it wins, even if the ratio
                 // rises again later.
-                if (obsBelow/obsAbove < npts / (double) nobs * fdr)
+                if (randomCount/observedCount < npts / (double) nobs * fdr)
                 {
                     thres = i;
                 }
@@ -341,7 +341,7 @@ namespace PluginBase.Genome
             double[][][] ret = new double[profiles.Count][][];
             for (int i = 0; i < ret.Length; i++)
             {
-                ret[i] = Apply(profiles[i]);
+                ret[i] = ShuffleProfiles(profiles[i]);
             }
             return ret;
         }
@@ -350,7 +350,7 @@ namespace PluginBase.Genome
         /// Shuffles values across all chromosomes of one column. Each chromosome keeps its length
         /// but draws values from anywhere in the column.
         /// </summary>
-        private static double[][] Apply(IList<double[]> profiles)
+        private static double[][] ShuffleProfiles(IList<double[]> profiles)
         {
             int[] lengths = GetLengths(profiles);
             int total = (int) ArrayUtils.Sum(lengths);
@@ -362,7 +362,7 @@ namespace PluginBase.Genome
             }
             // Each permuted flat index is mapped back to a chromosome and offset. For example,
             // lengths [3,2] give starts [0,3], and flat index 4 becomes chromosome 1, offset 1.
-            int[] perm = r1.NextPermutation(total);
+            int[] perm = random.NextPermutation(total);
             int[] chromos, pos;
             PermToChrPos(perm, starts, out chromos, out pos);
             int[][] newChromos = Split(chromos, starts, lengths);
