@@ -441,11 +441,10 @@ namespace PluginBase.Genome
                     foreach (int m in chromoInds)
                     {
                         double ratio = matrix.Get(m, i);
-                        int chromoPos = m;
                         if (!double.IsNaN(ratio))
                         {
                             f.Add(ratio);
-                            list.Add(chromoPos);
+                            list.Add(m);
                         }
                     }
                     profiles[i][j] = f.ToArray();
