@@ -92,12 +92,12 @@ namespace PluginBase.Cluster {
                 },
                 new IntParam ("Restarts", 1) { Help ="Run the clustering a specified number of times,  report the best solution" }
             });
-            Parameters params1 = new Parameters(Distances.GetDistanceParameters());
+            Parameters kmedoidsOptions = new Parameters(Distances.GetDistanceParameters());
             // SubParams must stay parallel to Values, and both must match the case numbers in
             // ProcessData.
             Parameters parameters = new Parameters(new SingleChoiceWithSubParams("Method") {
                 Values = new[] { "K-means", "Fuzzy c-means", "K-medoids" },
-                SubParams = new[] { kmeansOptions, new Parameters(), params1 }
+                SubParams = new[] { kmeansOptions, new Parameters(), kmedoidsOptions }
             }, new IntParam("Number of clusters", 10) );
             return parameters;
         }

@@ -101,7 +101,7 @@ namespace PluginBase.Cluster {
 			return parameters;
 		}
 
-		private void Cluster(IMatrixData mdata, ref IMatrixData[] supplTables, string[] win2, int nClustsFrom, int nClustsTo, int nRestarts, float sigmaParam, double lambdaParam, float betaParam, bool useTrash) {
+		private void Cluster(IMatrixData mdata, ref IMatrixData[] supplTables, string[] patterns, int nClustsFrom, int nClustsTo, int nRestarts, float sigmaParam, double lambdaParam, float betaParam, bool useTrash) {
 
 
 			Dictionary<int, double[]> assign = new Dictionary<int, double[]>();
@@ -111,10 +111,10 @@ namespace PluginBase.Cluster {
 			double quality = 0;
 		    for (int nClust = nClustsFrom; nClust <= nClustsTo; nClust++) {
 				// A new array for each count, so the stored columns never share storage.
-				int[] assign2 = new int[win2.Length];
-				Utils.Num.Clust.MotifClustering.GenerateClusters(win2, nClust, nRestarts, sigmaParam, lambdaParam, betaParam, ref assign2, ref quality, useTrash);
+				int[] assign2 = new int[patterns.Length];
+				Utils.Num.Clust.MotifClustering.GenerateClusters(patterns, nClust, nRestarts, sigmaParam, lambdaParam, betaParam, ref assign2, ref quality, useTrash);
 				// Cluster ids are turned into doubles because they are added as numeric columns.
-				double[] assign2d = new double[win2.Length];
+				double[] assign2d = new double[patterns.Length];
 				int idA2d = 0;
 				foreach (int id in assign2) {
 					assign2d[idA2d++] = Convert.ToDouble(id);

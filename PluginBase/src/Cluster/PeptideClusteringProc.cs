@@ -64,7 +64,7 @@ namespace PluginBase.Cluster{
 	        int[] groupids = new int[seqs.Length];
 	        int[] grouplens = new int[seqs.Length];
 	        // A length suffix is added to labels only when more than one distinct length occurs.
-	        bool unique = lens.Length > 1;
+	        bool severalLengths = lens.Length > 1;
 	        for (int i = 0; i < sortedseqs.Length; i++) {
 		        string[] seqGroup = sortedseqs[i];
 		        int[] inds2 = inds[i];
@@ -85,7 +85,7 @@ namespace PluginBase.Cluster{
 	        int ndigits = (int)Math.Log10(ArrayUtils.Max(groupids) + 1);
 	        for (int i = 0; i < names.Length; i++) {
 		        string clustName = "Cluster" + FillUp(groupids[i] + 1, ndigits);
-		        if (unique) {
+		        if (severalLengths) {
 			        clustName += " (len=" + grouplens[i] + ")";
 		        }
 		        names[i] = new[] { clustName };
@@ -138,8 +138,8 @@ namespace PluginBase.Cluster{
             }
             // int.MaxValue is passed as the iteration count, and k-means runs with a single
             // restart.
-            int nReset = Int32.MaxValue;
-            KmeansClustering.GenerateClusters(new FloatMatrixIndexer(discr), nclusters, nReset, 1, pInfo.Progress, out _, out var assignment);
+            int maxIter = Int32.MaxValue;
+            KmeansClustering.GenerateClusters(new FloatMatrixIndexer(discr), nclusters, maxIter, 1, pInfo.Progress, out _, out var assignment);
             return assignment;
         }
 
