@@ -238,16 +238,16 @@ namespace PluginBase.Outlier {
                 mdata.AddCategoryColumn(catRowNames[i], catRowNames[i], CreateCatCol(catRows[i], colInds));
             }
             // supplementary outliers x conditions table
-            int[] islands = ArrayUtils.UniqueValues(rowIndList);
-            int[] jlands = ArrayUtils.UniqueValues(colIndList);
-            double[,] outlCondVal = new double[islands.Length, jlands.Length];
+            int[] outlierRows = ArrayUtils.UniqueValues(rowIndList);
+            int[] outlierPairs = ArrayUtils.UniqueValues(colIndList);
+            double[,] outlCondVal = new double[outlierRows.Length, outlierPairs.Length];
             int nv = 0;
             while (nv < colIndList.Count) {
-                int isl = Array.BinarySearch(islands, rowIndList[nv]);
-                int jsl = Array.BinarySearch(jlands, colIndList[nv]);
+                int rowPos = Array.BinarySearch(outlierRows, rowIndList[nv]);
+                int pairPos = Array.BinarySearch(outlierPairs, colIndList[nv]);
                 // A cell is 1 when that matrix row was an outlier for that column pair and 0
                 // otherwise; repeated hits have no further effect.
-                outlCondVal[isl, jsl] = 1;
+                outlCondVal[rowPos, pairPos] = 1;
                 nv++;
             }
             IMatrixData suppl = PerseusFactory.CreateMatrixData();
@@ -255,25 +255,25 @@ namespace PluginBase.Outlier {
             suppl.Quality.Set(new double[outlCondVal.GetLength(0), outlCondVal.GetLength(1)]);
             suppl.IsImputed.Set(new bool[outlCondVal.GetLength(0), outlCondVal.GetLength(1)]);
             supplTables = new[] {suppl};
-            string[] condiRowNames = new string[jlands.Length];
+            string[] condiRowNames = new string[outlierPairs.Length];
             for (int i = 0; i < condiRowNames.Length; i++) {
-                // jlands holds pair positions, not matrix column indices, so they are mapped
+                // outlierPairs holds pair positions, not matrix column indices, so they are mapped
                 // through forwCols and revCols to rebuild the pair name.
-                condiRowNames[i] = rowNames[forwCols[jlands[i]]] + "_" + rowNames[revCols[jlands[i]]];
+                condiRowNames[i] = rowNames[forwCols[outlierPairs[i]]] + "_" + rowNames[revCols[outlierPairs[i]]];
             }
             suppl.ColumnNames = condiRowNames.ToList();
             suppl.ColumnDescriptions = condiRowNames.ToList();
             for (int i = 0; i < colNames.Count; i++) {
                 suppl.AddStringColumn(colNames[i], colNames[i],
-                    ArrayUtils.SubArray(strColumns[i], islands));
+                    ArrayUtils.SubArray(strColumns[i], outlierRows));
             }
             for (int i = 0; i < catColNames.Count; i++) {
                 suppl.AddCategoryColumn(catColNames[i], catColNames[i],
-                    ArrayUtils.SubArray(catCols[i], islands));
+                    ArrayUtils.SubArray(catCols[i], outlierRows));
             }
             for (int i = 0; i < catRowNames.Count; i++) {
                 suppl.AddCategoryRow(catRowNames[i], catRowNames[i],
-                    ArrayUtils.SubArray(GetCatRow(catRows[i], forwCols, revCols), jlands));
+                    ArrayUtils.SubArray(GetCatRow(catRows[i], forwCols, revCols), outlierPairs));
             }
         }
 

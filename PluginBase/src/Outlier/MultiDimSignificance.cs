@@ -48,7 +48,7 @@ namespace PluginBase.Outlier {
                 processInfo.ErrString = "Please select some columns.";
                 return;
             }
-            var noWork = param.GetParam<bool>("Use standard covariance matrix").Value;
+            var standardCovariance = param.GetParam<bool>("Use standard covariance matrix").Value;
             // Index 0 selects p values and 1 selects FDR; any other index maps to OFF, which
             // reaches the exception in the switch below.
             var testTruncation = param.GetParam<int>("Use for truncation").Value == 0 ? TestTruncation.PVAL : (param.GetParam<int>("Use for truncation").Value ==
@@ -76,7 +76,7 @@ namespace PluginBase.Outlier {
             var subdata = mdata.Values.ExtractColumns(columns);
             // When the -Log10 option is chosen, significance is still taken from the raw p-values
             // below, because the transform comes after this step.
-            var pvals = CalculatePvalues(subdata, iterations, noWork, quantFun);
+            var pvals = CalculatePvalues(subdata, iterations, standardCovariance, quantFun);
             double[] fdr = null;
             string[][] isSig;
             switch (testTruncation) {
@@ -105,7 +105,7 @@ namespace PluginBase.Outlier {
         /// Repeats the fit with different seeds and reports the median p-value per row, which makes
         /// the result less sensitive to one random MCD subset.
         /// </summary>
-        private static double[] CalculatePvalues(MatrixIndexer r, int iterations, bool noWork, Function f) {
+        private static double[] CalculatePvalues(MatrixIndexer r, int iterations, bool standardCovariance, Function f) {
             double[][] values = new double[r.RowCount][];
             for (int j = 0; j < r.RowCount; j++) {
                 values[j] = new double[iterations];
@@ -114,7 +114,7 @@ namespace PluginBase.Outlier {
             // same p-values.
             var rand = new Random(iterations);
             for (int j = 0; j < iterations; j++) {
-                var subres = CalcMultidimSignificance(r, noWork, f, rand.Next());
+                var subres = CalcMultidimSignificance(r, standardCovariance, f, rand.Next());
                 for (int i = 0; i < subres.Length; i++) {
                     values[i][j] = subres[i];
                 }
@@ -126,7 +126,7 @@ namespace PluginBase.Outlier {
             return res;
         }
 
-        private static double[] CalcMultidimSignificance(MatrixIndexer mdata, bool noWork, Function f, int seed) {
+        private static double[] CalcMultidimSignificance(MatrixIndexer mdata, bool standardCovariance, Function f, int seed) {
             double[,] data = new double[mdata.RowCount, mdata.ColumnCount];
             for (int i = 0; i < data.GetLength(0); i++) {
                 for (int j = 0; j < data.GetLength(1); j++) {
@@ -135,7 +135,7 @@ namespace PluginBase.Outlier {
             }
             // CLASSIC uses the ordinary covariance over all rows; MCD fits on a subset so outliers
             // have less pull on the estimate.
-            CovRobMethod method = noWork ? CovRobMethod.CLASSIC : CovRobMethod.MCD;
+            CovRobMethod method = standardCovariance ? CovRobMethod.CLASSIC : CovRobMethod.MCD;
             double[] center = null;
             double[,] cov = null;
             LqsR.CovRob(ref center, ref cov, data, method, f, false, "best", seed);
