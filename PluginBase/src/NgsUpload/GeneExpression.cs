@@ -39,7 +39,7 @@ namespace PluginBase.NgsUpload
             processInfo.Status("BAM File(s) processing.");
 
             // Progress updater on the BAM streams; it is aborted once all files have been counted.
-            var bt = Utils.UpdateThread(bamHandles.Select(t => t.Stream).ToArray(), processInfo);
+            var progressThread = Utils.UpdateThread(bamHandles.Select(t => t.Stream).ToArray(), processInfo);
 
             Utils.ThreadCustomDistributor(
                 delegate(int j)
@@ -48,7 +48,7 @@ namespace PluginBase.NgsUpload
                         includeUncertainRead, minMapq);
                 }, processInfo.Settings.Nthreads, bamThreads, processInfo.RegisterThread);
 
-            bt.Abort();
+            progressThread.Abort();
         }
 
         private static void GeneExpressionProcessingImpl(int index, Bam bamHandle, GenomeBioMap map,
@@ -59,7 +59,7 @@ namespace PluginBase.NgsUpload
             var deletions = new int[50];
             var intronStrand = new bool[100];
             var exonCounter = 0;
-            var prevChrLen = -1;
+            var prevRefId = -1;
             Chromosome chromosome = null;
             foreach (var alignment in bamHandle.GetAlignment(t => new Record2(t), false))
             {
@@ -68,11 +68,11 @@ namespace PluginBase.NgsUpload
                     continue;
                 // Chromosome lookup and exon counter are reset only when the reference id changes,
                 // which relies on the records being grouped by reference.
-                if (prevChrLen != alignment.SeqL.RefId)
+                if (prevRefId != alignment.SeqL.RefId)
                 {
-                    prevChrLen = alignment.SeqL.RefId;
+                    prevRefId = alignment.SeqL.RefId;
                     exonCounter = 0;
-                    map.Chromosomes.TryGetValue(bamHandle.Head.Id2RefName[prevChrLen], out chromosome);
+                    map.Chromosomes.TryGetValue(bamHandle.Head.Id2RefName[prevRefId], out chromosome);
                 }
                 // Reads on references absent from the annotation are skipped.
                 if (chromosome == null)
@@ -108,10 +108,10 @@ namespace PluginBase.NgsUpload
                     columns[i] = columns[i].Substring(0, dot);
             }
             mdata.ColumnNames = columns.ToList();
-            var array2 = result.ExpressionTable;
-            mdata.Values.Set(ArrayUtils.ToDoubles(array2));
-            mdata.Quality.Set(new double[array2.GetLength(0), array2.GetLength(1)]);
-            mdata.IsImputed.Set(new bool[array2.GetLength(0), array2.GetLength(1)]);
+            var counts = result.ExpressionTable;
+            mdata.Values.Set(ArrayUtils.ToDoubles(counts));
+            mdata.Quality.Set(new double[counts.GetLength(0), counts.GetLength(1)]);
+            mdata.IsImputed.Set(new bool[counts.GetLength(0), counts.GetLength(1)]);
             mdata.SetAnnotationColumns(
                 new List<string>(),
                 new List<string[]>(), new List<string>(),
