@@ -129,13 +129,13 @@ namespace PluginBase.Norm {
                 System.Array.Copy(order, ranges[i], binMat[i], 0, ranges[i + 1] - ranges[i]);
             }
             for (int i = 0; i < nbins; i++) {
-                double[] sorted = ArrayUtils.SubArray(values, binMat[i]);
-                int[] orderinner = ArrayUtils.Order(sorted);
+                double[] binValues = ArrayUtils.SubArray(values, binMat[i]);
+                int[] orderinner = ArrayUtils.Order(binValues);
                 // Middle element by rank; for an even count the rounding picks one of the two
                 // middle values, not their mean.
-                double median = sorted[orderinner[(int)System.Math.Round(.5 * (sorted.Length - 1))]];
+                double median = binValues[orderinner[(int)System.Math.Round(.5 * (binValues.Length - 1))]];
                 for (int j = 0; j < binMat[i].Length; j++) {
-                    double v = sorted[j];
+                    double v = binValues[j];
                     res[binMat[i][j]] = v - median;
                 }
             }
