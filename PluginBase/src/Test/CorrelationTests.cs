@@ -101,8 +101,8 @@ namespace PluginBase.Test {
 		}
 
 		public void ProcessData(IMatrixData mdata, Parameters param, ref IMatrixData[] supplTables, ref IDocumentData[] documents, ProcessInfo processInfo) {
-			int numRowSplit = param.GetParam<int>("Numerical row").Value;
-			double[] numRow = mdata.NumericRows[numRowSplit];
+			int numRowInd = param.GetParam<int>("Numerical row").Value;
+			double[] numRow = mdata.NumericRows[numRowInd];
 			string[] uniqueGroupNames;
 			int[][] colInds = GetColInds(param.GetParamWithSubParams<int>("Column mode"), mdata, numRow, out uniqueGroupNames);
 			string suffix = param.GetParam<string>("Suffix").Value;
@@ -397,21 +397,21 @@ namespace PluginBase.Test {
 		}
 
 		private static double[] GetValues(int rowIndex, IEnumerable<int> colIndeces, IMatrixData data) {
-			var pValues = new List<double>();
+			var values = new List<double>();
 			foreach (int l in colIndeces) {
-				double pVal = data.Values.Get(rowIndex, l);
-				pValues.Add(pVal);
+				double value = data.Values.Get(rowIndex, l);
+				values.Add(value);
 			}
-			return pValues.ToArray();
+			return values.ToArray();
 		}
 
 		private static double[] GetDataValues(int rowIndex, IEnumerable<int> colIndeces, IMatrixData data) {
-			var pValues = new List<double>();
+			var values = new List<double>();
 			foreach (int l in colIndeces) {
-				var pVal = data.Values.Get(rowIndex, l);
-				pValues.Add(pVal);
+				var value = data.Values.Get(rowIndex, l);
+				values.Add(value);
 			}
-			return pValues.ToArray();
+			return values.ToArray();
 		}
 
 		private static double[] GetNumRowValues(IEnumerable<int> colIndeces, double[] numRowValues) {
