@@ -223,9 +223,9 @@ namespace PluginBase.Hclust
                 subParams("Columns"),
                 new MultiChoiceMultiBinParam("Which columns to use")
                 {
-                    Values = ((IDataWithAnnotationRows)mdata).ColumnNames.Concat(((IDataWithAnnotationColumns)mdata).NumericColumnNames).ToList(),
+                    Values = mdata.ColumnNames.Concat(mdata.NumericColumnNames).ToList(),
                     Bins = new []{"Use for clustering", "Display in heat map but do not use for clustering"}, 
-                    Value = new[] {ArrayUtils.ConsecutiveInts(((IDataWithAnnotationRows)mdata).ColumnCount), new int[0] },
+                    Value = new[] {ArrayUtils.ConsecutiveInts(mdata.ColumnCount), new int[0] },
                     Help = "Specific columns can be excluded here from clustering. "+ 
                            "Columns that were not used for clustering can still be displayed in the heat map."
                 }
