@@ -262,20 +262,16 @@ namespace PluginBase.Histo {
         internal bool ShowImputation => imputationComboBox.SelectedIndex == 1;
 
         private void PropertiesButton_OnClick(object sender, EventArgs e) {
-            int nbins = histogramPanel.nbins;
-            double s = histogramPanel.minVal;
-            double e1 = histogramPanel.maxVal;
-            var d = new HistogramPropertiesForm(histogramPanel.PlotWidth, histogramPanel.PlotHeight, s, e1, nbins);
+            var d = new HistogramPropertiesForm(histogramPanel.PlotWidth, histogramPanel.PlotHeight, histogramPanel.minVal, histogramPanel.maxVal, histogramPanel.nbins);
             if (d.ShowDialog() == DialogResult.OK) {
                 histogramPanel.PlotWidth = d.HistogramWidth;
                 histogramPanel.PlotHeight = d.HistogramHeight;
                 double start = d.Min;
                 double end = d.Max;
-                int nbins1 = d.Nbins;
                 // The plot size is applied even when the range is rejected. Bin count, min and max
                 // are only applied together, when neither bound is NaN.
                 if (!double.IsNaN(start) && !double.IsNaN(end)) {
-                    histogramPanel.nbins = nbins1;
+                    histogramPanel.nbins = d.Nbins;
                     histogramPanel.minVal = start;
                     histogramPanel.maxVal = end;
                     histogramPanel.FillSelectedBins();
