@@ -192,7 +192,7 @@ namespace PluginBase.Histo {
         private int[] GetIndicesOf(IMatrixData data, string[] categoryNames, string[] values) {
             Dictionary<string, Dictionary<string, int>> map = CreateMap(categoryNames, values);
             int n = result.pointsTable.RowCount;
-            int[] result1 = ArrayUtils.FillArray(-1, n);
+            int[] positions = ArrayUtils.FillArray(-1, n);
             foreach (string categoryName in map.Keys) {
                 int ind = data.GetIndexOf(categoryName);
                 var submap = map[categoryName];
@@ -202,11 +202,11 @@ namespace PluginBase.Histo {
                 for (int j = 0; j < data.RowCount; j++)
                     foreach (string cv in data.GetCategoryColumnEntryAt(ind, j))
                         if (submap.ContainsKey(cv)) {
-                            result1[j] = submap[cv];
+                            positions[j] = submap[cv];
                             break;
                         }
             }
-            return result1;
+            return positions;
         }
 
         /// <summary>

@@ -48,8 +48,8 @@ namespace PluginBase.Histo {
 			}
 		}
 
-		public void Init(HistogramResult result1) {
-			result = result1;
+		public void Init(HistogramResult histogramResult) {
+			result = histogramResult;
 			ColumnCount = Math.Min(result.HistCount, 3);
 			minVal = double.MaxValue;
 			maxVal = double.MinValue;
