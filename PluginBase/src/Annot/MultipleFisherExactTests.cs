@@ -105,7 +105,7 @@ namespace PluginBase.Annot {
                 background, foreground, sub.GetParam<bool>("Collapse foreground to single category").Value);
             var collapse = idCol > 0 ? annots.Last().Select((id, i) => (id[0], i)).GroupBy(t => t.Item1)
                 .Select(g => g.Select(t => t.Item2).ToArray()).ToArray() : null;
-            var result = new EnrichmentResult2();
+            var result = new TermPairEnrichmentResult();
             CalcEnrichments(mdata.CategoryColumnNames[pValues.Value], newCat, mdata.CategoryColumnNames.SubArray(annotInds),
                 annots.Take(annotInds.Length), param.GetParam<double>("Threshold value").Value,
                 param.GetParam<int>("Use for truncation").Value == 1, collapse, result);
@@ -173,7 +173,7 @@ namespace PluginBase.Annot {
         /// same index groups before testing, so rows sharing an identifier count once.
         /// </summary>
         private static void CalcEnrichments(string name, IList<string[]> catCol, string[] annotationNames,
-            IEnumerable<string[][]> annotations, double threshold, bool benjaminiHochberg, int[][] collapse, EnrichmentResult2 result) {
+            IEnumerable<string[][]> annotations, double threshold, bool benjaminiHochberg, int[][] collapse, TermPairEnrichmentResult result) {
             if (collapse != null) {
                 catCol = PerseusPluginUtils.CollapseCatCol(catCol.ToArray(), collapse);
             }
@@ -189,7 +189,7 @@ namespace PluginBase.Annot {
             }
         }
 
-        private static void CreateMatrixData(IMatrixData matrixData, EnrichmentResult2 result) {
+        private static void CreateMatrixData(IMatrixData matrixData, TermPairEnrichmentResult result) {
             var resultSize = result.Count;
             var categoricalAnnotationRows = new string[resultSize][];
             var categoricalAnnotationRowNames = new string[resultSize][];
@@ -309,7 +309,7 @@ namespace PluginBase.Annot {
 
         private static void CalcEnrichments(string categoryName1, IList<string[]> annot1,
             string categoryName2, IList<string[]> annot2, double threshold,
-            bool benjaminiHochberg, EnrichmentResult2 result) {
+            bool benjaminiHochberg, TermPairEnrichmentResult result) {
             // The term lists are sorted in place because the BinarySearch calls below need sorted
             // input. This changes the arrays the caller passed in.
             foreach (var cat in annot1) {

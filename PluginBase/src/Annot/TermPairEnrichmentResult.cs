@@ -7,7 +7,7 @@ namespace PluginBase.Annot
     /// Holds parallel lists, one entry per tested pair of terms. Every list must have the same
     /// length and order, and Sort must permute all of them together.
     /// </summary>
-    public class EnrichmentResult2
+    public class TermPairEnrichmentResult
     {
         private IList<string> allCategoryType1 = new List<string>();
         private IList<string> allCategory1 = new List<string>();

@@ -4,28 +4,32 @@ using BaseLibS.Num;
 namespace PluginBase.Annot
 {
     /// <summary>
-    /// Holds parallel per-term lists kept aligned by index; every list must be permuted whenever
-    /// the order changes.
+    /// Like ColumnEnrichmentResult, but for a pair of columns with a difference value on each side; the
+    /// lists must stay equal in length and order.
     /// </summary>
-    public class EnrichmentResult3
+    public class ColumnPairEnrichmentResult
     {
         public int Count => expName1.Count;
 
         private IList<string> expName1 = new List<string>();
+        private IList<string> expName2 = new List<string>();
         private IList<string> catName1 = new List<string>();
         private IList<double> pvals1 = new List<double>();
         private IList<double> bhFdr1 = new List<double>();
-        private IList<double> mean1 = new List<double>();
-        private IList<double> median1 = new List<double>();
         private IList<int> sizes1 = new List<int>();
         private IList<double> diffs1 = new List<double>();
+        private IList<double> diffs2 = new List<double>();
         private IList<string> terms1 = new List<string>();
 
-        public string GetColumnAt(int i)
+        public string GetColumn1At(int i)
         {
             return expName1[i];
         }
 
+        public string GetColumn2At(int i)
+        {
+            return expName2[i];
+        }
         public string GetTypeAt(int i)
         {
             return catName1[i];
@@ -38,9 +42,13 @@ namespace PluginBase.Annot
         {
             return sizes1[i];
         }
-        public double GetDifferenceAt(int i)
+        public double GetDifference1At(int i)
         {
             return diffs1[i];
+        }
+        public double GetDifference2At(int i)
+        {
+            return diffs2[i];
         }
         public double GetPvalueAt(int i)
         {
@@ -50,53 +58,42 @@ namespace PluginBase.Annot
         {
             return bhFdr1[i];
         }
-        public double GetMeanAt(int i)
-        {
-            return mean1[i];
-        }
-        public double GetMedianAt(int i)
-        {
-            return median1[i];
-        }
-
 
         /// <summary>
-        /// Orders by p value, ascending; every list is reordered with the same permutation.
+        /// Orders by p value, ascending, applying the same permutation to all nine lists.
         /// </summary>
         public void Sort()
         {
             var ix = ArrayUtils.Order(pvals1);
             expName1 = expName1.SubArray(ix);
+            expName2 = expName2.SubArray(ix);
             catName1 = catName1.SubArray(ix);
-            bhFdr1 = bhFdr1.SubArray(ix);
             pvals1 = pvals1.SubArray(ix);
+            bhFdr1 = bhFdr1.SubArray(ix);
             sizes1 = sizes1.SubArray(ix);
             diffs1 = diffs1.SubArray(ix);
+            diffs2 = diffs2.SubArray(ix);
             terms1 = terms1.SubArray(ix);
-            mean1 = mean1.SubArray(ix);
-            median1 = median1.SubArray(ix);
         }
-        
         /// <summary>
-        /// Appends one row per p value, repeating expName and catName. All arrays must be at least
-        /// as long as pvals.
+        /// Adds one row per entry of pvals, with the column names repeated on each row; the other
+        /// arrays must be at least that long.
         /// </summary>
-        public void Add(string expName, string catName, double[] pvals, double[] bhFdr, int[] sizes, double[] diffs, string[]terms, double[]mean, double[]median)
+        public void Add(string colname1, string colname2, string categoryColumnName, double[] pvals, double[] bhFdr, int[] sizes, double[] diffsX, double[] diffsY, string[] allTerms)
         {
             for (int i = 0; i < pvals.Length; i++)
             {
-                expName1.Add(expName);
-                catName1.Add(catName);
+                expName1.Add(colname1);
+                expName2.Add(colname2);
+                catName1.Add(categoryColumnName);
                 pvals1.Add(pvals[i]);
                 bhFdr1.Add(bhFdr[i]);
                 sizes1.Add(sizes[i]);
-                diffs1.Add(diffs[i]);
-                terms1.Add(terms[i]);
-                mean1.Add(mean[i]);
-                median1.Add(median[i]);
-
+                diffs1.Add(diffsX[i]);
+                diffs2.Add(diffsY[i]);
+                terms1.Add(allTerms[i]);
+                
             }
         }
-
     }
 }
