@@ -94,11 +94,11 @@ namespace PluginBase.Annot
             }
             // The surface is built from both passes with their true/false labels, then read back
             // at each point as a score p; sorting below is ascending in p.
-            var xset = new BayesianInversion2D(xx, yy, w, processInfo.Settings.Nthreads, 0, null, BuildType.debug);
+            var inversion = new BayesianInversion2D(xx, yy, w, processInfo.Settings.Nthreads, 0, null, BuildType.debug);
             var p = new double[xx.Length];
             for (int i = 0; i < p.Length; i++)
             {
-                p[i] = xset.GetValue(xx[i], yy[i]);
+                p[i] = inversion.GetValue(xx[i], yy[i]);
             }
             var ix = ArrayUtils.Order(p);
             p = p.SubArray(ix);
@@ -139,16 +139,16 @@ namespace PluginBase.Annot
 
             // Only observed entries survive; the shuffled ones were needed only to set the
             // cut-off.
-            var wx = new List<int>();
+            var observedInds = new List<int>();
             for (int i = 0; i < w.Length; i++)
             {
                 if (w[i])
                 {
-                    wx.Add(i);
+                    observedInds.Add(i);
                 }
             }
 
-            var ix1 = wx.ToArray();
+            var ix1 = observedInds.ToArray();
             p = p.SubArray(ix1);
             xx = xx.SubArray(ix1);
             yy = yy.SubArray(ix1);
