@@ -165,7 +165,7 @@ namespace PluginBase.Histo {
             return dt;
         }
 
-        private int[] GetPointIndices2(IList<int> rows) {
+        private int[] GetPointGroups(IList<int> rows) {
             int n = result.pointsTable.RowCount;
             // With nothing selected, every point maps to -1, so no point is recoloured.
             if (rows.Count == 0)
@@ -469,7 +469,7 @@ namespace PluginBase.Histo {
             // Each entry is the position, within the current selection, of the category row the
             // point matched. So the i-th selected category gets predefined colour i, and points
             // with -1 keep their current colours.
-            int[] ind = GetPointIndices2(rows);
+            int[] ind = GetPointGroups(rows);
             for (int i = 0; i < ind.Length; i++) {
                 if (ind[i] < 0)
                     continue;
