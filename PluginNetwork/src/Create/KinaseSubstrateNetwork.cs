@@ -69,10 +69,10 @@ namespace PluginNetwork.Create
         {
             // kinIds is filled from the "Kinase uniprot column" parameter and subIds from the
             // "Protein group uniprot column" parameter.
-            int subIdx = param.GetParam<int>("Kinase uniprot column").Value;
-            string[] kinIds = inData.StringColumns[subIdx];
-            int kinIdx = param.GetParam<int>("Protein group uniprot column").Value;
-            string[] subIds = inData.StringColumns[kinIdx];
+            int kinIdx = param.GetParam<int>("Kinase uniprot column").Value;
+            string[] kinIds = inData.StringColumns[kinIdx];
+            int subIdx = param.GetParam<int>("Protein group uniprot column").Value;
+            string[] subIds = inData.StringColumns[subIdx];
 
             // Get the first uniprot id
             string[] firstSubIds = subIds.Select(ids => ids.Split(';')[0]).ToArray();
