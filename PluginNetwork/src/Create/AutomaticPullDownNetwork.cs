@@ -16,7 +16,6 @@ using Utils;
 using Utils.Num.Corr;
 using Utils.Num.Test.Univariate.TwoSamples;
 using static PerseusApi.Generic.ProcessInfo;
-using static PluginNetwork.Create.VolcanoResult2;
 
 namespace PluginNetwork.Create {
     public class AutomaticPullDownNetwork : INetworkFromMatrix {
@@ -74,8 +73,8 @@ namespace PluginNetwork.Create {
             foreach (var x in sampleGrouping) {
                 // The same grouping is tested twice, once per class threshold pair; with the
                 // defaults, class A uses FDR 0.01 and class B uses FDR 0.05, both with s0 0.1.
-                bool[] aIsInteracting = new VolcanoResult2(inData, "", x.Item3, test, (s0A, fdrA), permutations).Significant();
-                bool[] bIsInteracting = new VolcanoResult2(inData, "", x.Item3, test, (s0B, fdrB), permutations).Significant();
+                bool[] aIsInteracting = new VolcanoTest(inData, "", x.Item3, test, (s0A, fdrA), permutations).Significant();
+                bool[] bIsInteracting = new VolcanoTest(inData, "", x.Item3, test, (s0B, fdrB), permutations).Significant();
                 // Each protein's two flags become an index into IsInteracting: A alone gives 1, B
                 // alone gives 2, both give 3 and neither gives 0, which yields no class labels.
                 var interactors = aIsInteracting

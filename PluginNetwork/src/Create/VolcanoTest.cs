@@ -9,13 +9,13 @@ namespace PluginNetwork.Create
     /// The volcano test of the case columns against the control columns, with the FDR estimated
     /// from balanced permutations of the columns, as the volcano plot does it.
     /// </summary>
-    public class VolcanoResult2
+    public class VolcanoTest
     {
         private readonly S0Data s0Data;
         private readonly int permutations;
         private readonly double fdr;
 
-        public VolcanoResult2(IMatrixData mdata, string name, (int[] caseColumns, int[] controlColumns) columns,
+        public VolcanoTest(IMatrixData mdata, string name, (int[] caseColumns, int[] controlColumns) columns,
             (TwoSampleTest test, TestSide side) test, (double s0, double fdr) cutoff, int permutations)
         {
             s0Data = VolcanoPlotAnalysis.GetS0Data(permutations, null, null, columns.caseColumns, columns.controlColumns, mdata,
