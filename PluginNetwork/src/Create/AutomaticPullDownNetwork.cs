@@ -75,10 +75,10 @@ namespace PluginNetwork.Create {
                 // defaults, class A uses FDR 0.01 and class B uses FDR 0.05, both with s0 0.1.
                 bool[] aIsInteracting = new VolcanoTest(inData, "", x.Item3, test, (s0A, fdrA), permutations).Significant();
                 bool[] bIsInteracting = new VolcanoTest(inData, "", x.Item3, test, (s0B, fdrB), permutations).Significant();
-                // Each protein's two flags become an index into IsInteracting: A alone gives 1, B
+                // Each protein's two flags become an index into InteractionClasses: A alone gives 1, B
                 // alone gives 2, both give 3 and neither gives 0, which yields no class labels.
                 var interactors = aIsInteracting
-                    .Zip(bIsInteracting, (a, b) => IsInteracting[(a ? 1 : 0) + (b ? 2 : 0)]).ToArray();
+                    .Zip(bIsInteracting, (a, b) => InteractionClasses[(a ? 1 : 0) + (b ? 2 : 0)]).ToArray();
                 try {
                     INetworkInfo info = PullDownNetwork.CreateNetwork(x.bait, geneColumn, interactors, new string[interactors.Length][], true);
                     outData.AddNetworks(info);
@@ -108,7 +108,7 @@ namespace PluginNetwork.Create {
         /// The order is fixed by the bit arithmetic in ProcessData, with class A as bit 1 and class
         /// B as bit 2, so reordering these entries swaps the labels.
         /// </summary>
-        private static readonly string[][] IsInteracting = { new string[0], new[] { "A" }, new[] { "B" }, new[] { "A", "B" } };
+        private static readonly string[][] InteractionClasses = { new string[0], new[] { "A" }, new[] { "B" }, new[] { "A", "B" } };
 
         /// <summary>
         /// Case 0 reads one annotation row, case 1 reads bait and control rows, and case 2 adds a
@@ -221,10 +221,10 @@ namespace PluginNetwork.Create {
         }
 
         public static (double s0, double fdr) GetTestParameters(Parameters param, string @class) {
-            string[] p = param.GetAllGroupHeadings();
-            Parameters classAparams = param.GetSubGroupAt(Array.IndexOf(p, @class));
-            double s0 = classAparams.GetParam<double>(S0ParameterName).Value;
-            double fdr = classAparams.GetParam<double>(FdrParameterName).Value;
+            string[] headings = param.GetAllGroupHeadings();
+            Parameters classParams = param.GetSubGroupAt(Array.IndexOf(headings, @class));
+            double s0 = classParams.GetParam<double>(S0ParameterName).Value;
+            double fdr = classParams.GetParam<double>(FdrParameterName).Value;
             return (s0, fdr);
         }
 
@@ -234,9 +234,9 @@ namespace PluginNetwork.Create {
         }
 
         public Parameters GetParameters(IMatrixData mdata, ref string errString) {
-            (string Item1, Parameters Item2) tuple = GetParameters(mdata);
-            errString = tuple.Item1;
-            return tuple.Item2;
+            (string error, Parameters parameters) tuple = GetParameters(mdata);
+            errString = tuple.error;
+            return tuple.parameters;
         }
 
         /// <summary>
