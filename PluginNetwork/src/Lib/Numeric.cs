@@ -167,8 +167,7 @@ namespace PluginNetwork.Lib
             {
                 fixed (double* x = &array.Data[array.GetRawIndex(i, 0)])
                 {
-                    double tmp = Numeric.cblas_dasum(shape1, x, stride1);
-                    sum[i] = tmp;
+                    sum[i] = Numeric.cblas_dasum(shape1, x, stride1);
                 }
             }
             return new NdArray<double>(sum);
@@ -189,8 +188,7 @@ namespace PluginNetwork.Lib
             {
                 fixed (double* x = &array.Data[array.GetRawIndex(0, i)])
                 {
-                    double tmp = Numeric.cblas_dasum(shape0, x, stride1);
-                    sum[i] = tmp;
+                    sum[i] = Numeric.cblas_dasum(shape0, x, stride1);
                 }
             }
             return new NdArray<double>(sum);
