@@ -183,12 +183,12 @@ namespace PluginNetwork.Lib
             double[] sum = new double[array.Shape[1]];
             int shape1 = array.Shape[1];
             int shape0 = array.Shape[0];
-            int stride1 = array.Stride[0];
+            int stride0 = array.Stride[0];
             for (int i = 0; i < shape1; i++)
             {
                 fixed (double* x = &array.Data[array.GetRawIndex(0, i)])
                 {
-                    sum[i] = Numeric.cblas_dasum(shape0, x, stride1);
+                    sum[i] = Numeric.cblas_dasum(shape0, x, stride0);
                 }
             }
             return new NdArray<double>(sum);
@@ -333,8 +333,8 @@ namespace PluginNetwork.Lib
             {
                 // For a vector times a matrix, x·y equals transpose(y)·x, so this reuses the
                 // matrix-vector path.
-                var xT = y.Transpose();
-                return MatrixDotVector(xT, x);
+                var yT = y.Transpose();
+                return MatrixDotVector(yT, x);
             }
             else if (x.Dim == 2 && y.Dim == 2)
             {
