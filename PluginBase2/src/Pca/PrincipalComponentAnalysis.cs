@@ -259,7 +259,7 @@ namespace PluginBase2.Pca {
         /// Splits the rows by whether they carry term i and records the test result at index i.
         /// Each thread writes only its own slot, so no locking is needed.
         /// </summary>
-        private static void Calc1(int i, IList<double> values, IList<string[]> annot, IList<string> allTerms, double[] allPvals, double[] allDiffs, IList<int> allSize) {
+        private static void TestTerm(int i, IList<double> values, IList<string[]> annot, IList<string> allTerms, double[] allPvals, double[] allDiffs, IList<int> allSize) {
             List<double> set1Values = new List<double>();
             List<double> set0Values = new List<double>();
             for (int j = 0; j < values.Count; j++) {
@@ -294,7 +294,7 @@ namespace PluginBase2.Pca {
             double[] diffs = new double[termCount];
             int[] size = new int[termCount];
             void Action(int i) {
-                Calc1(i, values, annot, possibleTerms, pvals, diffs, size);
+                TestTerm(i, values, annot, possibleTerms, pvals, diffs, size);
             }
 
             // Start is expected to return only after all terms are done, because pvals is read
