@@ -63,16 +63,16 @@ namespace PluginBase2.Pca {
                 return null;
             }
 
-            int cats = 0;
-            int extra = -1;
+            int numComponents = 0;
+            int collapseColumn = -1;
             bool benjaminiHochberg = false;
             double threshold = double.NaN;
             ParameterWithSubParams<bool> enrich = param.GetParamWithSubParams<bool>("Category enrichment in components");
             if (enrich.Value) {
-                cats = enrich.GetSubParameters().GetParam<int>("Number of components").Value;
+                numComponents = enrich.GetSubParameters().GetParam<int>("Number of components").Value;
                 // Choice 0 is "<None>", so subtracting 1 gives -1 for no collapsing, or else a
                 // string column index.
-                extra = enrich.GetSubParameters().GetParam<int>("Relative enrichment").Value - 1;
+                collapseColumn = enrich.GetSubParameters().GetParam<int>("Relative enrichment").Value - 1;
                 ParameterWithSubParams<int> cutoff = enrich.GetSubParameters().GetParamWithSubParams<int>("Cutoff method");
                 // Value 1 is the "Benjamini-Hochberg" entry in the Values list.
                 benjaminiHochberg = cutoff.Value == 1;
@@ -120,12 +120,12 @@ namespace PluginBase2.Pca {
             int[] order = ArrayUtils.Order(w);
             ArrayUtils.Revert(order);
             Array.Resize(ref order, order.Length - 1);
-            // Enrichment runs only on the first cats ranked components; when cats is 0, no
+            // Enrichment runs only on the first numComponents ranked components; when numComponents is 0, no
             // component is tested.
-            int[] usedIndices = cats < order.Length ? ArrayUtils.SubArray(order, cats) : order;
+            int[] usedIndices = numComponents < order.Length ? ArrayUtils.SubArray(order, numComponents) : order;
             int[][] collapse = null;
-            if (extra >= 0) {
-                collapse = NumUtils.CalcCollapse(mdata.StringColumns[extra]);
+            if (collapseColumn >= 0) {
+                collapse = NumUtils.CalcCollapse(mdata.StringColumns[collapseColumn]);
             }
 
             // Each squared singular value is that component's variance, so after scaling w is in
