@@ -131,14 +131,14 @@ namespace PerseusLib.Forms
                 propertiesGrid.Controls.Add(new ActivityPropertiesControl(actNode.parameters, actNode.TypeName,
                     actNode.Name, actNode.timeSpan));
             }
-            else if (node is VisualizationDataNode vMode)
+            else if (node is VisualizationDataNode visualizationNode)
             {
                 propertiesGrid.Controls.Clear();
-                propertiesGrid.Controls.Add(new ActivityPropertiesControl(vMode.parameters, "visualization",
-                    vMode.Name, vMode.timeSpan));
+                propertiesGrid.Controls.Add(new ActivityPropertiesControl(visualizationNode.parameters, "visualization",
+                    visualizationNode.Name, visualizationNode.timeSpan));
                 if (updateTable)
                 {
-                    ActivateDataForm(vMode);
+                    ActivateDataForm(visualizationNode);
                 }
             }
             else
@@ -775,8 +775,8 @@ namespace PerseusLib.Forms
                 ShowMessage("Please select two elements");
                 return;
             }
-            var matrixWithScalar = dataNodeMatrix[0];
-            var mdata = WorkflowModel.GetMatrixData(matrixWithScalar.Name);
+            var matrixNode = dataNodeMatrix[0];
+            var mdata = WorkflowModel.GetMatrixData(matrixNode.Name);
             var parameters = GetParameters(processing, baseData, mdata);
             if (parameters == null)
             {
@@ -858,9 +858,9 @@ namespace PerseusLib.Forms
                     workflowPanelControl.Invalidate();
                     // The first result for a data object creates its list, and later results are
                     // appended in completion order.
-                    if (AnalysisRepository.TryGetValue(mdata, out var analysissSet))
+                    if (AnalysisRepository.TryGetValue(mdata, out var analysisSet))
                     {
-                        analysissSet.Add(result);
+                        analysisSet.Add(result);
                     }
                     else
                     {
@@ -1062,9 +1062,9 @@ namespace PerseusLib.Forms
         /// retried headerless. It only reports the saved and current assembly versions when they
         /// differ.
         /// </summary>
-        internal void LoadSession(string fileName1)
+        internal void LoadSession(string fileName)
         {
-            using (var fs = new FileStream(fileName1, FileMode.Open, FileAccess.Read))
+            using (var fs = new FileStream(fileName, FileMode.Open, FileAccess.Read))
             {
                 if (PerseusConstants.TryDeserializeVersion(fs, out var version))
                 {
@@ -1084,7 +1084,7 @@ namespace PerseusLib.Forms
             }
             // A fresh stream is needed because the version attempt has already moved the position
             // of the first one.
-            using (var fs = new FileStream(fileName1, FileMode.Open, FileAccess.Read))
+            using (var fs = new FileStream(fileName, FileMode.Open, FileAccess.Read))
             {
                 if (!PerseusConstants.TryDeserializeSessionInfo(fs, out var si))
                 {
@@ -1326,7 +1326,7 @@ namespace PerseusLib.Forms
         /// menu item is added whenever a menu is given, but a button is returned only when the
         /// plugin asks for one.
         /// </summary>
-        private static ToolStripButton AddActivity(IActivity activity, Action<object> click, ToolStripDropDownItem rmb)
+        private static ToolStripButton AddActivity(IActivity activity, Action<object> click, ToolStripDropDownItem menu)
         {
             if (!activity.IsActive)
             {
@@ -1350,7 +1350,7 @@ namespace PerseusLib.Forms
                 Image = display
             };
             item.Click += (sender, args) => click(sender);
-            rmb?.DropDownItems.Add(item);
+            menu?.DropDownItems.Add(item);
             if (!activity.HasButton)
             {
                 return null;
@@ -1367,11 +1367,11 @@ namespace PerseusLib.Forms
             return button;
         }
 
-        private static void AddButtons(IList<ToolStripButton> buttons, CommandSectionControl rg)
+        private static void AddButtons(IList<ToolStripButton> buttons, CommandSectionControl section)
         {
             foreach (var button in buttons)
             {
-                rg.Buttons.Add(button);
+                section.Buttons.Add(button);
             }
         }
 
@@ -1379,9 +1379,9 @@ namespace PerseusLib.Forms
         /// The font scales with the display factor. For example, sfX = 1.25 gives 8.10 * 1.25 =
         /// 10.125 points.
         /// </summary>
-        private static List<ToolStripButton> AddToSubMenu1(string header, CommandSectionControl rg, IEnumerable<IActivity> activities, Action<object> click, float sfX)
+        private static List<ToolStripButton> AddToSubMenu1(string header, CommandSectionControl section, IEnumerable<IActivity> activities, Action<object> click, float sfX)
         {
-            var menu1 = new ToolStripDropDownButton
+            var menu = new ToolStripDropDownButton
             {
                 Text = header,
                 AutoToolTip = false,
@@ -1390,11 +1390,11 @@ namespace PerseusLib.Forms
                 Margin = new Padding(1),
                 Font = new System.Drawing.Font(System.Drawing.FontFamily.GenericSansSerif, (float)(8.10*sfX))
             };
-            rg.Menues.Add(menu1);
+            section.Menues.Add(menu);
             var buttons = new List<ToolStripButton>();
             foreach (var a in activities)
             {
-                var button = AddActivity(a, click, menu1);
+                var button = AddActivity(a, click, menu);
                 if (button != null)
                 {
                     buttons.Add(button);
@@ -1407,24 +1407,24 @@ namespace PerseusLib.Forms
         /// The "Misc." menu is created only when some activity has no heading.
         /// </summary>
         private static IEnumerable<ToolStripButton> AddSubMenuRemaining(IEnumerable<IActivity> activities, Action<object> click,
-            CommandSectionControl rg, float sfX)
+            CommandSectionControl section, float sfX)
         {
-            return !activities.Any() ? new List<ToolStripButton>() : AddToSubMenu1("Misc.", rg, activities, click, sfX);
+            return !activities.Any() ? new List<ToolStripButton>() : AddToSubMenu1("Misc.", section, activities, click, sfX);
         }
 
         /// <summary>
         /// Builds the visualization ribbon tab, with the same heading grouping as the other
         /// sections, from the heading file headingOrderVisualization.txt.
         /// </summary>
-        private void AddVisualization(IVisualization[] activities, CommandControl commander, float sfY)
+        private void AddVisualization(IVisualization[] activities, CommandControl commander, float sfX)
         {
             if (!activities.Any())
             {
                 return;
             }
 
-            var tab7 = new CommandTabControl {Text = Resources.PerseusMainControl_AddVisualization_Visualization};
-            commander.AddTab(tab7);
+            var tab = new CommandTabControl {Text = Resources.PerseusMainControl_AddVisualization_Visualization};
+            commander.AddTab(tab);
             var panel = new CommandSectionControl
             {
                 Text = Resources.PerseusMainControl_AddVisualization_Visualization,
@@ -1433,17 +1433,17 @@ namespace PerseusLib.Forms
                 Dock = DockStyle.Fill,
                 Margin = new Padding(0)
             };
-            tab7.Panels.Add(panel);
+            tab.Panels.Add(panel);
             var buttons = new List<ToolStripButton>();
             var headings = PerseusConstants.GetAllHeadings(activities, Path.Combine("perseus", "headingOrderVisualization.txt"));
             void click(object sender) => Visualization(PerseusConstants.GetPluginByName<IVisualization>(GetName(sender)));
             foreach (var heading in headings)
             {
                 buttons.AddRange(AddToSubMenu1(heading, panel,
-                    PerseusConstants.GetActivitiesByHeading(heading, activities), click, sfY));
+                    PerseusConstants.GetActivitiesByHeading(heading, activities), click, sfX));
             }
             var remaining = PerseusConstants.GetActivitiesWithoutHeading(activities);
-            buttons.AddRange(AddSubMenuRemaining(remaining, click, panel, sfY));
+            buttons.AddRange(AddSubMenuRemaining(remaining, click, panel, sfX));
             AddButtons(buttons, panel);
         }
 
