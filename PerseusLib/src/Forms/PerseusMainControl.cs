@@ -1312,7 +1312,7 @@ namespace PerseusLib.Forms
             var headings = PerseusConstants.GetAllHeadings(activities, headingFile);
             foreach (var heading in headings)
             {
-                buttons.AddRange(AddToSubMenu1(heading, panel,
+                buttons.AddRange(AddToSubMenu(heading, panel,
                     PerseusConstants.GetActivitiesByHeading(heading, activities), click, sfX));
             }
             var remaining = PerseusConstants.GetActivitiesWithoutHeading(activities);
@@ -1379,7 +1379,7 @@ namespace PerseusLib.Forms
         /// The font scales with the display factor. For example, sfX = 1.25 gives 8.10 * 1.25 =
         /// 10.125 points.
         /// </summary>
-        private static List<ToolStripButton> AddToSubMenu1(string header, CommandSectionControl section, IEnumerable<IActivity> activities, Action<object> click, float sfX)
+        private static List<ToolStripButton> AddToSubMenu(string header, CommandSectionControl section, IEnumerable<IActivity> activities, Action<object> click, float sfX)
         {
             var menu = new ToolStripDropDownButton
             {
@@ -1409,7 +1409,7 @@ namespace PerseusLib.Forms
         private static IEnumerable<ToolStripButton> AddSubMenuRemaining(IEnumerable<IActivity> activities, Action<object> click,
             CommandSectionControl section, float sfX)
         {
-            return !activities.Any() ? new List<ToolStripButton>() : AddToSubMenu1("Misc.", section, activities, click, sfX);
+            return !activities.Any() ? new List<ToolStripButton>() : AddToSubMenu("Misc.", section, activities, click, sfX);
         }
 
         /// <summary>
@@ -1439,7 +1439,7 @@ namespace PerseusLib.Forms
             void click(object sender) => Visualization(PerseusConstants.GetPluginByName<IVisualization>(GetName(sender)));
             foreach (var heading in headings)
             {
-                buttons.AddRange(AddToSubMenu1(heading, panel,
+                buttons.AddRange(AddToSubMenu(heading, panel,
                     PerseusConstants.GetActivitiesByHeading(heading, activities), click, sfX));
             }
             var remaining = PerseusConstants.GetActivitiesWithoutHeading(activities);
