@@ -1385,7 +1385,7 @@ namespace PerseusLib.Forms
             {
                 Text = header,
                 AutoToolTip = false,
-                Size = new System.Drawing.Size(100, 20),
+                Size = new System.Drawing.Size(ribbonMenuWidth, ribbonItemHeight),
                 BackColor = System.Drawing.Color.AliceBlue,
                 Margin = new Padding(1),
                 Font = new System.Drawing.Font(System.Drawing.FontFamily.GenericSansSerif, (float)(8.10*sfX))
