@@ -1023,22 +1023,22 @@ namespace PerseusLib.Forms
                 case ".tsv":
                 case ".csv":
                     Upload(
-                        (IUpload) PerseusConstants.GetPluginByName<IMatrixUpload>("Generic matrix upload"),
+                        PerseusConstants.GetPluginByName<IMatrixUpload>("Generic matrix upload"),
                         PerseusFactoryOld.Create(DataType2.Matrix), file);
                     break;
                 case ".dontKnow":
                     Upload(
-                        (IUpload) PerseusConstants.GetPluginByName<INetworkUpload>("Generic network upload"),
+                        PerseusConstants.GetPluginByName<INetworkUpload>("Generic network upload"),
                         PerseusFactoryOld.Create(DataType2.Network), file);
                     break;
                 case ".dontKnow3":
                     Upload(
-                        (IUpload) PerseusConstants.GetPluginByName<ISequenceUpload>("Generic sequence upload"),
+                        PerseusConstants.GetPluginByName<ISequenceUpload>("Generic sequence upload"),
                         PerseusFactoryOld.Create(DataType2.Sequence), file);
                     break;
                 case ".dontKnow4":
                     Upload(
-                        (IUpload) PerseusConstants.GetPluginByName<IDocumentUpload>("Generic document upload"),
+                        PerseusConstants.GetPluginByName<IDocumentUpload>("Generic document upload"),
                         PerseusFactoryOld.Create(DataType2.Document), file);
                     break;
                 case ".sps":
@@ -1498,7 +1498,7 @@ namespace PerseusLib.Forms
                 AddStandardActivities(allPlugins, commandControl1, "Matrix",
                     (sender) =>
                         Upload(
-                            (IUpload)PerseusConstants.GetPluginByName<IMatrixUpload>(GetName(sender)),
+                            PerseusConstants.GetPluginByName<IMatrixUpload>(GetName(sender)),
                             DataType2.Matrix),
                     (sender) =>
                         Processing(PerseusConstants.GetPluginByName<IMatrixProcessing>(GetName(sender)),
@@ -1528,7 +1528,7 @@ namespace PerseusLib.Forms
                 var allPlugins = FileUtils.GetPluginsOfType<INetworkActivity>(activities);
                 AddStandardActivities(allPlugins, commandControl1, "Network",
                     (sender) =>
-                        Upload((IUpload)PerseusConstants.GetPluginByName<INetworkUpload>(GetName(sender)),
+                        Upload(PerseusConstants.GetPluginByName<INetworkUpload>(GetName(sender)),
                             DataType2.Network),
                     (sender) =>
                         Processing(PerseusConstants.GetPluginByName<INetworkProcessing>(GetName(sender)),
@@ -1558,7 +1558,7 @@ namespace PerseusLib.Forms
                 var allPlugins = FileUtils.GetPluginsOfType<ISequenceActivity>(activities);
                 AddStandardActivities(allPlugins, commandControl1, "Sequence",
                     (sender) =>
-                        Upload((IUpload)PerseusConstants.GetPluginByName<ISequenceUpload>(GetName(sender)),
+                        Upload(PerseusConstants.GetPluginByName<ISequenceUpload>(GetName(sender)),
                             DataType2.Sequence),
                     (sender) =>
                         Processing(PerseusConstants.GetPluginByName<ISequenceProcessing>(GetName(sender)),
@@ -1588,7 +1588,7 @@ namespace PerseusLib.Forms
                 var allPlugins = FileUtils.GetPluginsOfType<IDocumentActivity>(activities);
                 AddStandardActivities(allPlugins, commandControl1, "Document",
                     (sender) =>
-                        Upload((IUpload)PerseusConstants.GetPluginByName<IDocumentUpload>(GetName(sender)),
+                        Upload(PerseusConstants.GetPluginByName<IDocumentUpload>(GetName(sender)),
                             DataType2.Document),
                     (sender) =>
                         Processing(PerseusConstants.GetPluginByName<IDocumentProcessing>(GetName(sender)),

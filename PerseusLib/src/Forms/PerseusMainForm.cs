@@ -416,7 +416,7 @@ namespace PerseusLib.Forms
 
         private void ExportGraphicsButton_OnClick(object sender, EventArgs e)
         {
-            Printing.Print(mainControl.workflowPanelControl, "Workflow", ((IScrollableControl)mainControl.workflowPanelControl).Width1, ((IScrollableControl)mainControl.workflowPanelControl).Height1);
+            Printing.Print(mainControl.workflowPanelControl, "Workflow", mainControl.workflowPanelControl.Width1, mainControl.workflowPanelControl.Height1);
         }
 		
         public void SetTitle()
@@ -517,7 +517,7 @@ namespace PerseusLib.Forms
         private void NewMenuItem_OnClick(object sender, EventArgs e)
         {
             mainControl.ClearSessionInfo();
-            ((IScrollableControl)mainControl.workflowPanelControl).InvalidateOverview();
+            mainControl.workflowPanelControl.InvalidateOverview();
         }
 
         private static void NewWindowMenuItem_OnClick(object sender, EventArgs e)
@@ -692,7 +692,7 @@ namespace PerseusLib.Forms
             // Re-layout runs after the data is set and the data nodes are disabled, so the view
             // reflects both changes.
             mainControl.WorkflowModel.Relayout();
-            ((IScrollableControl)mainControl.workflowPanelControl).InvalidateOverview();
+            mainControl.workflowPanelControl.InvalidateOverview();
         }
 
         private void WorkflowExportMenuItem_OnClick(object sender, EventArgs e)
