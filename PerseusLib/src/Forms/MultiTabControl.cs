@@ -41,8 +41,8 @@ namespace PerseusLib.Forms {
             get
             {
                 var controls = new List<Control>();
-                foreach (var dataDocumentView in tabControls) {
-                    foreach (TabPage tabPage in dataDocumentView.TabPages) {
+                foreach (var tabControl in tabControls) {
+                    foreach (TabPage tabPage in tabControl.TabPages) {
                         controls.Add(tabPage.Controls[0]);
                     }
                 }
@@ -55,8 +55,8 @@ namespace PerseusLib.Forms {
             get
             {
                 var tabList = new List<TabPage>();
-                foreach (var dataDocumentView in tabControls) {
-                    foreach (TabPage tabPage in dataDocumentView.TabPages) {
+                foreach (var tabControl in tabControls) {
+                    foreach (TabPage tabPage in tabControl.TabPages) {
                         tabList.Add(tabPage);
                     }
                 }
@@ -73,8 +73,8 @@ namespace PerseusLib.Forms {
         {
             get
             {
-                foreach (var dataDocumentView in tabControls) {
-                    if (dataDocumentView.TabPages.Count > 0) {
+                foreach (var tabControl in tabControls) {
+                    if (tabControl.TabPages.Count > 0) {
                         return true;
                     }
                 }
@@ -105,14 +105,14 @@ namespace PerseusLib.Forms {
         /// <summary>
         /// Always adds to group 0, because getEmptiest is false, and selects the new page.
         /// </summary>
-        public void AddControl(DataMainControl c, string title, Color fillBrush)
+        public void AddControl(DataMainControl c, string title, Color fillColor)
         {
             int row;
             var tc = GetNextTabControl(out row, false);
             // Set before the page is selected so that listeners reached through
             // SelectedIndexChanged read ActiveChild from the right group.
             activeRow = row;
-            var tp = CreateTabPage(title, fillBrush);
+            var tp = CreateTabPage(title, fillColor);
             tp.Controls.Add(c);
             // Choosing a result tab inside the active view is a selection change too.
             c.TabSelected += () => {
