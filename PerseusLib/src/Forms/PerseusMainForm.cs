@@ -670,7 +670,7 @@ namespace PerseusLib.Forms
 
         private void WorkflowImport(string path)
         {
-            XmlSerializer xmlFormatter1 =
+            XmlSerializer serializer =
                 new XmlSerializer(typeof(WorkflowData));
             WorkflowData data;
             // FileMode.Open throws if the file is missing. The reader prohibits DTDs and has no
@@ -678,7 +678,7 @@ namespace PerseusLib.Forms
             using (FileStream stream = new FileStream(path, FileMode.Open))
             using (XmlReader reader = XmlReader.Create(stream, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null }))
             {
-                data = (WorkflowData)xmlFormatter1.Deserialize(reader);
+                data = (WorkflowData)serializer.Deserialize(reader);
             }
             // The graph replaces the data too, so no tab of the old data may stay.
             mainControl.resultsControl.Clear();
