@@ -30,7 +30,7 @@ namespace PerseusGui {
             PerseusMainForm f = new PerseusMainForm(new PerseusWorkflowModel());
             if (args.Length > 0) {
                 // The files are opened once the window shows, so that their dialogs appear over it.
-                f.Shown += (sender, e) => f.Init2(args);
+                f.Shown += (sender, e) => f.LoadFiles(args);
             }
             // Cef.Shutdown has to run on the UI thread after all browsers close, so it is tied to
             // the main form closing.

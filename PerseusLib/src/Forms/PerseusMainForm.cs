@@ -391,7 +391,7 @@ namespace PerseusLib.Forms
         /// <summary>
         /// A null argument loads nothing. Files are loaded one at a time, in the order given.
         /// </summary>
-        public void Init2(IEnumerable<string> inFiles)
+        public void LoadFiles(IEnumerable<string> inFiles)
         {
             if (inFiles != null)
             {
