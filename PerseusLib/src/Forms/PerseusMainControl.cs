@@ -57,7 +57,7 @@ namespace PerseusLib.Forms
 
         internal readonly ISimpleScrollableControl workflowPanelControl;
         internal readonly MultiTabControl resultsControl;
-        internal PerseusMainForm _MainForm;
+        internal PerseusMainForm mainForm;
 
         internal SplitContainer splitContainer1;
         internal Panel multiTabControlPlaceholder;
@@ -100,7 +100,7 @@ namespace PerseusLib.Forms
             dataPropertiesControl = new DataPropertiesControl {Dock = DockStyle.Fill, Margin = new Padding(0)};
             // Clicking the progress bar forces a full garbage collection.
             progressBar.MouseDown += (_, args) => GC.Collect();
-            _MainForm = mainForm;
+            this.mainForm = mainForm;
             // The tuple fields are (data type, id, analysis index) and (data type, id), matching
             // the parameter order of the two handlers.
             workflowModel.AnalysisRemoved += (_, analysis) => RemoveAnalysisTabFromDataMainControl(analysis.Item1, analysis.Item2, analysis.Item3);
@@ -1044,13 +1044,13 @@ namespace PerseusLib.Forms
                 case ".sps":
                     LoadSession(file);
                     var fileName = Path.GetFileNameWithoutExtension(file);
-                    if (!fileName.Equals(_MainForm.FileName))
+                    if (!fileName.Equals(mainForm.FileName))
                     {
-                        _MainForm.FileName = fileName;
-                        _MainForm.SetTitle();
+                        mainForm.FileName = fileName;
+                        mainForm.SetTitle();
                         auxWindow?.SetTitle();
                     }
-                    _MainForm.FolderPath = Path.GetDirectoryName(file);
+                    mainForm.FolderPath = Path.GetDirectoryName(file);
                     break;
             }
         }
@@ -1119,7 +1119,7 @@ namespace PerseusLib.Forms
                 }
                 if (d == DialogResult.Yes)
                 {
-                    _MainForm.SaveSession();
+                    mainForm.SaveSession();
                 }
                 resultsControl.Clear();
             }
@@ -1148,7 +1148,7 @@ namespace PerseusLib.Forms
                 }
                 if (c == DialogResult.Yes)
                 {
-                    _MainForm.SaveSession();
+                    mainForm.SaveSession();
                 }
                 resultsControl.Clear();
             }
