@@ -1238,28 +1238,28 @@ namespace PerseusLib.Forms
             {
                 return;
             }
-            var tab1 = new CommandTabControl {Text = dataTypeName};
-            commander.AddTab(tab1);
+            var tab = new CommandTabControl {Text = dataTypeName};
+            commander.AddTab(tab);
             var plugins = FileUtils.GetPluginsOfType<IUpload>(activities);
-            AddActivities(plugins, tab1, clickUpload, "Load", new Bitmap(Resources.import, 30, 30));
+            AddActivities(plugins, tab, clickUpload, "Load", new Bitmap(Resources.import, 30, 30));
             var processings = FileUtils.GetPluginsOfType<IProcessing>(activities);
-            AddActivitiesWithHeading(processings, tab1, clickProcessing, "Processing", new Bitmap(Resources.processing, 30, 30),
+            AddActivitiesWithHeading(processings, tab, clickProcessing, "Processing", new Bitmap(Resources.processing, 30, 30),
                 Path.Combine("perseus", "headingOrder" + dataTypeName + "Processing" + ".txt"), sfX);
             var fromMatrixs = FileUtils.GetPluginsOfType<IFromMatrix>(activities);
-            AddActivitiesWithHeading(fromMatrixs, tab1, clickFromMatrix, "From matrix", new Bitmap(Resources.processing, 30, 30), Path.Combine("perseus", "headingOrder" + dataTypeName + "FromMatrix" + ".txt"), sfX);
+            AddActivitiesWithHeading(fromMatrixs, tab, clickFromMatrix, "From matrix", new Bitmap(Resources.processing, 30, 30), Path.Combine("perseus", "headingOrder" + dataTypeName + "FromMatrix" + ".txt"), sfX);
             var toMatrixes = FileUtils.GetPluginsOfType<IToMatrix>(activities);
-            AddActivitiesWithHeading(toMatrixes, tab1, clickToMatrix, "To matrix", new Bitmap(Resources.processing, 30, 30), Path.Combine("perseus", "headingOrder" + dataTypeName + "ToMatrix" + ".txt"), sfX);
+            AddActivitiesWithHeading(toMatrixes, tab, clickToMatrix, "To matrix", new Bitmap(Resources.processing, 30, 30), Path.Combine("perseus", "headingOrder" + dataTypeName + "ToMatrix" + ".txt"), sfX);
             var mergWithMatrices = FileUtils.GetPluginsOfType<IMergeWithMatrix>(activities);
-            AddActivitiesWithHeading(mergWithMatrices, tab1, clickMergeWithMatrix, "Merge with matrix", new Bitmap(Resources.processing, 30, 30), Path.Combine("perseus", "headingOrder" + dataTypeName + "MergeWithMatrix" + ".txt"), sfX);
+            AddActivitiesWithHeading(mergWithMatrices, tab, clickMergeWithMatrix, "Merge with matrix", new Bitmap(Resources.processing, 30, 30), Path.Combine("perseus", "headingOrder" + dataTypeName + "MergeWithMatrix" + ".txt"), sfX);
             var analyses = FileUtils.GetPluginsOfType<IAnalysis>(activities);
-            AddActivitiesWithHeading(analyses, tab1, clickAnalysis, "Analysis", new Bitmap(Resources.multProc, 30, 30), Path.Combine("perseus", "headingOrder" + dataTypeName + "Analysis" + ".txt"), sfX);
+            AddActivitiesWithHeading(analyses, tab, clickAnalysis, "Analysis", new Bitmap(Resources.multProc, 30, 30), Path.Combine("perseus", "headingOrder" + dataTypeName + "Analysis" + ".txt"), sfX);
             var multis = FileUtils.GetPluginsOfType<IMultiProcessing>(activities);
-            AddActivitiesWithHeading(multis, tab1, clickMultiProcessing, "Multi-proc.", new Bitmap(Resources.multProc, 30, 30), Path.Combine("perseus", "headingOrder" + dataTypeName + "MultiProcessing" + ".txt"), sfX);
+            AddActivitiesWithHeading(multis, tab, clickMultiProcessing, "Multi-proc.", new Bitmap(Resources.multProc, 30, 30), Path.Combine("perseus", "headingOrder" + dataTypeName + "MultiProcessing" + ".txt"), sfX);
             var exports = FileUtils.GetPluginsOfType<IExport>(activities);
-            AddActivities(exports, tab1, clickExport, "Export", new Bitmap(Resources.export, 30, 30));
+            AddActivities(exports, tab, clickExport, "Export", new Bitmap(Resources.export, 30, 30));
         }
 
-        private static void AddActivities(IActivity[] activities, CommandTabControl tab1, Action<object> click,
+        private static void AddActivities(IActivity[] activities, CommandTabControl tab, Action<object> click,
             string header, System.Drawing.Image image)
         {
             if (!activities.Any())
@@ -1274,7 +1274,7 @@ namespace PerseusLib.Forms
                 Dock = DockStyle.Fill,
                 Margin = new Padding(0)
             };
-            tab1.Panels.Add(panel);
+            tab.Panels.Add(panel);
             var buttons = new List<ToolStripButton>();
             foreach (var a in activities)
             {
@@ -1292,7 +1292,7 @@ namespace PerseusLib.Forms
         /// Activities without a heading go into a trailing "Misc." menu. Buttons are collected
         /// across all groups and added after the menus.
         /// </summary>
-        private static void AddActivitiesWithHeading(IList<IActivityWithHeading> activities, CommandTabControl tab1, Action<object> click,
+        private static void AddActivitiesWithHeading(IList<IActivityWithHeading> activities, CommandTabControl tab, Action<object> click,
             string header, System.Drawing.Image image, string headingFile, float sfX)
         {
             if (!activities.Any())
@@ -1307,7 +1307,7 @@ namespace PerseusLib.Forms
                 Dock = DockStyle.Fill,
                 Margin = new Padding(0)
             };
-            tab1.Panels.Add(panel);
+            tab.Panels.Add(panel);
             var buttons = new List<ToolStripButton>();
             var headings = PerseusConstants.GetAllHeadings(activities, headingFile);
             foreach (var heading in headings)
