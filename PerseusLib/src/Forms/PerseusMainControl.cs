@@ -57,7 +57,7 @@ namespace PerseusLib.Forms
 
         internal readonly ISimpleScrollableControl workflowPanelControl;
         internal readonly MultiTabControl resultsControl;
-        internal PerseusMainForm _MainForm;
+        internal PerseusMainForm mainForm;
 
         internal SplitContainer splitContainer1;
         internal Panel multiTabControlPlaceholder;
@@ -100,7 +100,7 @@ namespace PerseusLib.Forms
             dataPropertiesControl = new DataPropertiesControl {Dock = DockStyle.Fill, Margin = new Padding(0)};
             // Clicking the progress bar forces a full garbage collection.
             progressBar.MouseDown += (_, args) => GC.Collect();
-            _MainForm = mainForm;
+            this.mainForm = mainForm;
             // The tuple fields are (data type, id, analysis index) and (data type, id), matching
             // the parameter order of the two handlers.
             workflowModel.AnalysisRemoved += (_, analysis) => RemoveAnalysisTabFromDataMainControl(analysis.Item1, analysis.Item2, analysis.Item3);
@@ -131,14 +131,14 @@ namespace PerseusLib.Forms
                 propertiesGrid.Controls.Add(new ActivityPropertiesControl(actNode.parameters, actNode.TypeName,
                     actNode.Name, actNode.timeSpan));
             }
-            else if (node is VisualizationDataNode vMode)
+            else if (node is VisualizationDataNode visualizationNode)
             {
                 propertiesGrid.Controls.Clear();
-                propertiesGrid.Controls.Add(new ActivityPropertiesControl(vMode.parameters, "visualization",
-                    vMode.Name, vMode.timeSpan));
+                propertiesGrid.Controls.Add(new ActivityPropertiesControl(visualizationNode.parameters, "visualization",
+                    visualizationNode.Name, visualizationNode.timeSpan));
                 if (updateTable)
                 {
-                    ActivateDataForm(vMode);
+                    ActivateDataForm(visualizationNode);
                 }
             }
             else
@@ -775,8 +775,8 @@ namespace PerseusLib.Forms
                 ShowMessage("Please select two elements");
                 return;
             }
-            var matrixWithScalar = dataNodeMatrix[0];
-            var mdata = WorkflowModel.GetMatrixData(matrixWithScalar.Name);
+            var matrixNode = dataNodeMatrix[0];
+            var mdata = WorkflowModel.GetMatrixData(matrixNode.Name);
             var parameters = GetParameters(processing, baseData, mdata);
             if (parameters == null)
             {
@@ -858,9 +858,9 @@ namespace PerseusLib.Forms
                     workflowPanelControl.Invalidate();
                     // The first result for a data object creates its list, and later results are
                     // appended in completion order.
-                    if (AnalysisRepository.TryGetValue(mdata, out var analysissSet))
+                    if (AnalysisRepository.TryGetValue(mdata, out var analysisSet))
                     {
-                        analysissSet.Add(result);
+                        analysisSet.Add(result);
                     }
                     else
                     {
@@ -1023,34 +1023,34 @@ namespace PerseusLib.Forms
                 case ".tsv":
                 case ".csv":
                     Upload(
-                        (IUpload) PerseusConstants.GetPluginByName<IMatrixUpload>("Generic matrix upload"),
+                        PerseusConstants.GetPluginByName<IMatrixUpload>("Generic matrix upload"),
                         PerseusFactoryOld.Create(DataType2.Matrix), file);
                     break;
                 case ".dontKnow":
                     Upload(
-                        (IUpload) PerseusConstants.GetPluginByName<INetworkUpload>("Generic network upload"),
+                        PerseusConstants.GetPluginByName<INetworkUpload>("Generic network upload"),
                         PerseusFactoryOld.Create(DataType2.Network), file);
                     break;
                 case ".dontKnow3":
                     Upload(
-                        (IUpload) PerseusConstants.GetPluginByName<ISequenceUpload>("Generic sequence upload"),
+                        PerseusConstants.GetPluginByName<ISequenceUpload>("Generic sequence upload"),
                         PerseusFactoryOld.Create(DataType2.Sequence), file);
                     break;
                 case ".dontKnow4":
                     Upload(
-                        (IUpload) PerseusConstants.GetPluginByName<IDocumentUpload>("Generic document upload"),
+                        PerseusConstants.GetPluginByName<IDocumentUpload>("Generic document upload"),
                         PerseusFactoryOld.Create(DataType2.Document), file);
                     break;
                 case ".sps":
                     LoadSession(file);
                     var fileName = Path.GetFileNameWithoutExtension(file);
-                    if (!fileName.Equals(_MainForm.FileName))
+                    if (!fileName.Equals(mainForm.FileName))
                     {
-                        _MainForm.FileName = fileName;
-                        _MainForm.SetTitle();
+                        mainForm.FileName = fileName;
+                        mainForm.SetTitle();
                         auxWindow?.SetTitle();
                     }
-                    _MainForm.FolderPath = Path.GetDirectoryName(file);
+                    mainForm.FolderPath = Path.GetDirectoryName(file);
                     break;
             }
         }
@@ -1062,9 +1062,9 @@ namespace PerseusLib.Forms
         /// retried headerless. It only reports the saved and current assembly versions when they
         /// differ.
         /// </summary>
-        internal void LoadSession(string fileName1)
+        internal void LoadSession(string fileName)
         {
-            using (var fs = new FileStream(fileName1, FileMode.Open, FileAccess.Read))
+            using (var fs = new FileStream(fileName, FileMode.Open, FileAccess.Read))
             {
                 if (PerseusConstants.TryDeserializeVersion(fs, out var version))
                 {
@@ -1084,7 +1084,7 @@ namespace PerseusLib.Forms
             }
             // A fresh stream is needed because the version attempt has already moved the position
             // of the first one.
-            using (var fs = new FileStream(fileName1, FileMode.Open, FileAccess.Read))
+            using (var fs = new FileStream(fileName, FileMode.Open, FileAccess.Read))
             {
                 if (!PerseusConstants.TryDeserializeSessionInfo(fs, out var si))
                 {
@@ -1119,7 +1119,7 @@ namespace PerseusLib.Forms
                 }
                 if (d == DialogResult.Yes)
                 {
-                    _MainForm.SaveSession();
+                    mainForm.SaveSession();
                 }
                 resultsControl.Clear();
             }
@@ -1148,7 +1148,7 @@ namespace PerseusLib.Forms
                 }
                 if (c == DialogResult.Yes)
                 {
-                    _MainForm.SaveSession();
+                    mainForm.SaveSession();
                 }
                 resultsControl.Clear();
             }
@@ -1238,28 +1238,28 @@ namespace PerseusLib.Forms
             {
                 return;
             }
-            var tab1 = new CommandTabControl {Text = dataTypeName};
-            commander.AddTab(tab1);
+            var tab = new CommandTabControl {Text = dataTypeName};
+            commander.AddTab(tab);
             var plugins = FileUtils.GetPluginsOfType<IUpload>(activities);
-            AddActivities(plugins, tab1, clickUpload, "Load", new Bitmap(Resources.import, 30, 30));
+            AddActivities(plugins, tab, clickUpload, "Load", new Bitmap(Resources.import, 30, 30));
             var processings = FileUtils.GetPluginsOfType<IProcessing>(activities);
-            AddActivitiesWithHeading(processings, tab1, clickProcessing, "Processing", new Bitmap(Resources.processing, 30, 30),
+            AddActivitiesWithHeading(processings, tab, clickProcessing, "Processing", new Bitmap(Resources.processing, 30, 30),
                 Path.Combine("perseus", "headingOrder" + dataTypeName + "Processing" + ".txt"), sfX);
             var fromMatrixs = FileUtils.GetPluginsOfType<IFromMatrix>(activities);
-            AddActivitiesWithHeading(fromMatrixs, tab1, clickFromMatrix, "From matrix", new Bitmap(Resources.processing, 30, 30), Path.Combine("perseus", "headingOrder" + dataTypeName + "FromMatrix" + ".txt"), sfX);
+            AddActivitiesWithHeading(fromMatrixs, tab, clickFromMatrix, "From matrix", new Bitmap(Resources.processing, 30, 30), Path.Combine("perseus", "headingOrder" + dataTypeName + "FromMatrix" + ".txt"), sfX);
             var toMatrixes = FileUtils.GetPluginsOfType<IToMatrix>(activities);
-            AddActivitiesWithHeading(toMatrixes, tab1, clickToMatrix, "To matrix", new Bitmap(Resources.processing, 30, 30), Path.Combine("perseus", "headingOrder" + dataTypeName + "ToMatrix" + ".txt"), sfX);
+            AddActivitiesWithHeading(toMatrixes, tab, clickToMatrix, "To matrix", new Bitmap(Resources.processing, 30, 30), Path.Combine("perseus", "headingOrder" + dataTypeName + "ToMatrix" + ".txt"), sfX);
             var mergWithMatrices = FileUtils.GetPluginsOfType<IMergeWithMatrix>(activities);
-            AddActivitiesWithHeading(mergWithMatrices, tab1, clickMergeWithMatrix, "Merge with matrix", new Bitmap(Resources.processing, 30, 30), Path.Combine("perseus", "headingOrder" + dataTypeName + "MergeWithMatrix" + ".txt"), sfX);
+            AddActivitiesWithHeading(mergWithMatrices, tab, clickMergeWithMatrix, "Merge with matrix", new Bitmap(Resources.processing, 30, 30), Path.Combine("perseus", "headingOrder" + dataTypeName + "MergeWithMatrix" + ".txt"), sfX);
             var analyses = FileUtils.GetPluginsOfType<IAnalysis>(activities);
-            AddActivitiesWithHeading(analyses, tab1, clickAnalysis, "Analysis", new Bitmap(Resources.multProc, 30, 30), Path.Combine("perseus", "headingOrder" + dataTypeName + "Analysis" + ".txt"), sfX);
+            AddActivitiesWithHeading(analyses, tab, clickAnalysis, "Analysis", new Bitmap(Resources.multProc, 30, 30), Path.Combine("perseus", "headingOrder" + dataTypeName + "Analysis" + ".txt"), sfX);
             var multis = FileUtils.GetPluginsOfType<IMultiProcessing>(activities);
-            AddActivitiesWithHeading(multis, tab1, clickMultiProcessing, "Multi-proc.", new Bitmap(Resources.multProc, 30, 30), Path.Combine("perseus", "headingOrder" + dataTypeName + "MultiProcessing" + ".txt"), sfX);
+            AddActivitiesWithHeading(multis, tab, clickMultiProcessing, "Multi-proc.", new Bitmap(Resources.multProc, 30, 30), Path.Combine("perseus", "headingOrder" + dataTypeName + "MultiProcessing" + ".txt"), sfX);
             var exports = FileUtils.GetPluginsOfType<IExport>(activities);
-            AddActivities(exports, tab1, clickExport, "Export", new Bitmap(Resources.export, 30, 30));
+            AddActivities(exports, tab, clickExport, "Export", new Bitmap(Resources.export, 30, 30));
         }
 
-        private static void AddActivities(IActivity[] activities, CommandTabControl tab1, Action<object> click,
+        private static void AddActivities(IActivity[] activities, CommandTabControl tab, Action<object> click,
             string header, System.Drawing.Image image)
         {
             if (!activities.Any())
@@ -1274,7 +1274,7 @@ namespace PerseusLib.Forms
                 Dock = DockStyle.Fill,
                 Margin = new Padding(0)
             };
-            tab1.Panels.Add(panel);
+            tab.Panels.Add(panel);
             var buttons = new List<ToolStripButton>();
             foreach (var a in activities)
             {
@@ -1292,7 +1292,7 @@ namespace PerseusLib.Forms
         /// Activities without a heading go into a trailing "Misc." menu. Buttons are collected
         /// across all groups and added after the menus.
         /// </summary>
-        private static void AddActivitiesWithHeading(IList<IActivityWithHeading> activities, CommandTabControl tab1, Action<object> click,
+        private static void AddActivitiesWithHeading(IList<IActivityWithHeading> activities, CommandTabControl tab, Action<object> click,
             string header, System.Drawing.Image image, string headingFile, float sfX)
         {
             if (!activities.Any())
@@ -1307,12 +1307,12 @@ namespace PerseusLib.Forms
                 Dock = DockStyle.Fill,
                 Margin = new Padding(0)
             };
-            tab1.Panels.Add(panel);
+            tab.Panels.Add(panel);
             var buttons = new List<ToolStripButton>();
             var headings = PerseusConstants.GetAllHeadings(activities, headingFile);
             foreach (var heading in headings)
             {
-                buttons.AddRange(AddToSubMenu1(heading, panel,
+                buttons.AddRange(AddToSubMenu(heading, panel,
                     PerseusConstants.GetActivitiesByHeading(heading, activities), click, sfX));
             }
             var remaining = PerseusConstants.GetActivitiesWithoutHeading(activities);
@@ -1326,7 +1326,7 @@ namespace PerseusLib.Forms
         /// menu item is added whenever a menu is given, but a button is returned only when the
         /// plugin asks for one.
         /// </summary>
-        private static ToolStripButton AddActivity(IActivity activity, Action<object> click, ToolStripDropDownItem rmb)
+        private static ToolStripButton AddActivity(IActivity activity, Action<object> click, ToolStripDropDownItem menu)
         {
             if (!activity.IsActive)
             {
@@ -1350,7 +1350,7 @@ namespace PerseusLib.Forms
                 Image = display
             };
             item.Click += (sender, args) => click(sender);
-            rmb?.DropDownItems.Add(item);
+            menu?.DropDownItems.Add(item);
             if (!activity.HasButton)
             {
                 return null;
@@ -1367,11 +1367,11 @@ namespace PerseusLib.Forms
             return button;
         }
 
-        private static void AddButtons(IList<ToolStripButton> buttons, CommandSectionControl rg)
+        private static void AddButtons(IList<ToolStripButton> buttons, CommandSectionControl section)
         {
             foreach (var button in buttons)
             {
-                rg.Buttons.Add(button);
+                section.Buttons.Add(button);
             }
         }
 
@@ -1379,22 +1379,22 @@ namespace PerseusLib.Forms
         /// The font scales with the display factor. For example, sfX = 1.25 gives 8.10 * 1.25 =
         /// 10.125 points.
         /// </summary>
-        private static List<ToolStripButton> AddToSubMenu1(string header, CommandSectionControl rg, IEnumerable<IActivity> activities, Action<object> click, float sfX)
+        private static List<ToolStripButton> AddToSubMenu(string header, CommandSectionControl section, IEnumerable<IActivity> activities, Action<object> click, float sfX)
         {
-            var menu1 = new ToolStripDropDownButton
+            var menu = new ToolStripDropDownButton
             {
                 Text = header,
                 AutoToolTip = false,
-                Size = new System.Drawing.Size(100, 20),
+                Size = new System.Drawing.Size(ribbonMenuWidth, ribbonItemHeight),
                 BackColor = System.Drawing.Color.AliceBlue,
                 Margin = new Padding(1),
                 Font = new System.Drawing.Font(System.Drawing.FontFamily.GenericSansSerif, (float)(8.10*sfX))
             };
-            rg.Menues.Add(menu1);
+            section.Menues.Add(menu);
             var buttons = new List<ToolStripButton>();
             foreach (var a in activities)
             {
-                var button = AddActivity(a, click, menu1);
+                var button = AddActivity(a, click, menu);
                 if (button != null)
                 {
                     buttons.Add(button);
@@ -1407,24 +1407,24 @@ namespace PerseusLib.Forms
         /// The "Misc." menu is created only when some activity has no heading.
         /// </summary>
         private static IEnumerable<ToolStripButton> AddSubMenuRemaining(IEnumerable<IActivity> activities, Action<object> click,
-            CommandSectionControl rg, float sfX)
+            CommandSectionControl section, float sfX)
         {
-            return !activities.Any() ? new List<ToolStripButton>() : AddToSubMenu1("Misc.", rg, activities, click, sfX);
+            return !activities.Any() ? new List<ToolStripButton>() : AddToSubMenu("Misc.", section, activities, click, sfX);
         }
 
         /// <summary>
         /// Builds the visualization ribbon tab, with the same heading grouping as the other
         /// sections, from the heading file headingOrderVisualization.txt.
         /// </summary>
-        private void AddVisualization(IVisualization[] activities, CommandControl commander, float sfY)
+        private void AddVisualization(IVisualization[] activities, CommandControl commander, float sfX)
         {
             if (!activities.Any())
             {
                 return;
             }
 
-            var tab7 = new CommandTabControl {Text = Resources.PerseusMainControl_AddVisualization_Visualization};
-            commander.AddTab(tab7);
+            var tab = new CommandTabControl {Text = Resources.PerseusMainControl_AddVisualization_Visualization};
+            commander.AddTab(tab);
             var panel = new CommandSectionControl
             {
                 Text = Resources.PerseusMainControl_AddVisualization_Visualization,
@@ -1433,17 +1433,17 @@ namespace PerseusLib.Forms
                 Dock = DockStyle.Fill,
                 Margin = new Padding(0)
             };
-            tab7.Panels.Add(panel);
+            tab.Panels.Add(panel);
             var buttons = new List<ToolStripButton>();
             var headings = PerseusConstants.GetAllHeadings(activities, Path.Combine("perseus", "headingOrderVisualization.txt"));
             void click(object sender) => Visualization(PerseusConstants.GetPluginByName<IVisualization>(GetName(sender)));
             foreach (var heading in headings)
             {
-                buttons.AddRange(AddToSubMenu1(heading, panel,
-                    PerseusConstants.GetActivitiesByHeading(heading, activities), click, sfY));
+                buttons.AddRange(AddToSubMenu(heading, panel,
+                    PerseusConstants.GetActivitiesByHeading(heading, activities), click, sfX));
             }
             var remaining = PerseusConstants.GetActivitiesWithoutHeading(activities);
-            buttons.AddRange(AddSubMenuRemaining(remaining, click, panel, sfY));
+            buttons.AddRange(AddSubMenuRemaining(remaining, click, panel, sfX));
             AddButtons(buttons, panel);
         }
 
@@ -1498,7 +1498,7 @@ namespace PerseusLib.Forms
                 AddStandardActivities(allPlugins, commandControl1, "Matrix",
                     (sender) =>
                         Upload(
-                            (IUpload)PerseusConstants.GetPluginByName<IMatrixUpload>(GetName(sender)),
+                            PerseusConstants.GetPluginByName<IMatrixUpload>(GetName(sender)),
                             DataType2.Matrix),
                     (sender) =>
                         Processing(PerseusConstants.GetPluginByName<IMatrixProcessing>(GetName(sender)),
@@ -1528,7 +1528,7 @@ namespace PerseusLib.Forms
                 var allPlugins = FileUtils.GetPluginsOfType<INetworkActivity>(activities);
                 AddStandardActivities(allPlugins, commandControl1, "Network",
                     (sender) =>
-                        Upload((IUpload)PerseusConstants.GetPluginByName<INetworkUpload>(GetName(sender)),
+                        Upload(PerseusConstants.GetPluginByName<INetworkUpload>(GetName(sender)),
                             DataType2.Network),
                     (sender) =>
                         Processing(PerseusConstants.GetPluginByName<INetworkProcessing>(GetName(sender)),
@@ -1558,7 +1558,7 @@ namespace PerseusLib.Forms
                 var allPlugins = FileUtils.GetPluginsOfType<ISequenceActivity>(activities);
                 AddStandardActivities(allPlugins, commandControl1, "Sequence",
                     (sender) =>
-                        Upload((IUpload)PerseusConstants.GetPluginByName<ISequenceUpload>(GetName(sender)),
+                        Upload(PerseusConstants.GetPluginByName<ISequenceUpload>(GetName(sender)),
                             DataType2.Sequence),
                     (sender) =>
                         Processing(PerseusConstants.GetPluginByName<ISequenceProcessing>(GetName(sender)),
@@ -1588,7 +1588,7 @@ namespace PerseusLib.Forms
                 var allPlugins = FileUtils.GetPluginsOfType<IDocumentActivity>(activities);
                 AddStandardActivities(allPlugins, commandControl1, "Document",
                     (sender) =>
-                        Upload((IUpload)PerseusConstants.GetPluginByName<IDocumentUpload>(GetName(sender)),
+                        Upload(PerseusConstants.GetPluginByName<IDocumentUpload>(GetName(sender)),
                             DataType2.Document),
                     (sender) =>
                         Processing(PerseusConstants.GetPluginByName<IDocumentProcessing>(GetName(sender)),

@@ -391,7 +391,7 @@ namespace PerseusLib.Forms
         /// <summary>
         /// A null argument loads nothing. Files are loaded one at a time, in the order given.
         /// </summary>
-        public void Init2(IEnumerable<string> inFiles)
+        public void LoadFiles(IEnumerable<string> inFiles)
         {
             if (inFiles != null)
             {
@@ -416,7 +416,7 @@ namespace PerseusLib.Forms
 
         private void ExportGraphicsButton_OnClick(object sender, EventArgs e)
         {
-            Printing.Print(mainControl.workflowPanelControl, "Workflow", ((IScrollableControl)mainControl.workflowPanelControl).Width1, ((IScrollableControl)mainControl.workflowPanelControl).Height1);
+            Printing.Print(mainControl.workflowPanelControl, "Workflow", mainControl.workflowPanelControl.Width1, mainControl.workflowPanelControl.Height1);
         }
 		
         public void SetTitle()
@@ -517,7 +517,7 @@ namespace PerseusLib.Forms
         private void NewMenuItem_OnClick(object sender, EventArgs e)
         {
             mainControl.ClearSessionInfo();
-            ((IScrollableControl)mainControl.workflowPanelControl).InvalidateOverview();
+            mainControl.workflowPanelControl.InvalidateOverview();
         }
 
         private static void NewWindowMenuItem_OnClick(object sender, EventArgs e)
@@ -670,7 +670,7 @@ namespace PerseusLib.Forms
 
         private void WorkflowImport(string path)
         {
-            XmlSerializer xmlFormatter1 =
+            XmlSerializer serializer =
                 new XmlSerializer(typeof(WorkflowData));
             WorkflowData data;
             // FileMode.Open throws if the file is missing. The reader prohibits DTDs and has no
@@ -678,7 +678,7 @@ namespace PerseusLib.Forms
             using (FileStream stream = new FileStream(path, FileMode.Open))
             using (XmlReader reader = XmlReader.Create(stream, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null }))
             {
-                data = (WorkflowData)xmlFormatter1.Deserialize(reader);
+                data = (WorkflowData)serializer.Deserialize(reader);
             }
             // The graph replaces the data too, so no tab of the old data may stay.
             mainControl.resultsControl.Clear();
@@ -692,7 +692,7 @@ namespace PerseusLib.Forms
             // Re-layout runs after the data is set and the data nodes are disabled, so the view
             // reflects both changes.
             mainControl.WorkflowModel.Relayout();
-            ((IScrollableControl)mainControl.workflowPanelControl).InvalidateOverview();
+            mainControl.workflowPanelControl.InvalidateOverview();
         }
 
         private void WorkflowExportMenuItem_OnClick(object sender, EventArgs e)
