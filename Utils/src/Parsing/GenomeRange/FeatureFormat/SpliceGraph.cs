@@ -71,7 +71,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
             Orient = orient;
             Names = transcripts.Select(x => x.Id).ToArray();
             // Exons are keyed by GetLong so that an exon shared by several transcripts becomes one
-            // range. The sorted dictionary then hands them to SpliceGraphImpl in key order.
+            // range. The sorted dictionary then hands them to MakeNodes in key order.
             var ranges = new SortedDictionary<long, Range>();
             foreach (var transcript in transcripts) {
                 foreach (var exon in transcript.Exons) {
@@ -80,7 +80,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
                     }
                 }
             }
-            var nodeMaker = SpliceGraphImpl(ranges.Values.ToArray());
+            var nodeMaker = MakeNodes(ranges.Values.ToArray());
             Topology = new bool[nodeMaker.Length, Names.Length];
             var rangesOfRanges = new Range[Names.Length][];
             for (int i = 0; i < Names.Length; i++) {
@@ -91,7 +91,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
             }
             // Fills Topology and the per-node edge maps as a side effect, so Nodes must be built
             // from nodeMaker only after this call.
-            Edges = SpliceGraphImpl0(rangesOfRanges, orient, Topology, nodeMaker);
+            Edges = MakeEdges(rangesOfRanges, orient, Topology, nodeMaker);
             Nodes = new Node[nodeMaker.Length];
             for (int i = 0; i < nodeMaker.Length; i++) {
                 Nodes[i] = new Node(nodeMaker[i]);
@@ -114,7 +114,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
                     }
                 }
             }
-            var nodeMaker = SpliceGraphImpl(ranges.Values.ToArray());
+            var nodeMaker = MakeNodes(ranges.Values.ToArray());
             var topology = new bool[nodeMaker.Length, Names.Length];
             var rangesOfRanges = new Range[Names.Length][];
             for (int i = 0; i < Names.Length; i++) {
@@ -123,7 +123,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
                     rangesOfRanges[i][j] = proteins[i].Cdss[j];
                 }
             }
-            Edges = SpliceGraphImpl0(rangesOfRanges, orient, topology, nodeMaker);
+            Edges = MakeEdges(rangesOfRanges, orient, topology, nodeMaker);
             Nodes = new Node[nodeMaker.Length];
             for (int i = 0; i < nodeMaker.Length; i++) {
                 Nodes[i] = new Node(nodeMaker[i]);
@@ -175,7 +175,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
         /// give segments [10,30], [30,50] and [50,80]. Node ids are assigned in ascending
         /// coordinate order.
         /// </summary>
-        private static NodeMaker[] SpliceGraphImpl(Range[] uniqRange) {
+        private static NodeMaker[] MakeNodes(Range[] uniqRange) {
             var temp = new List<NodeMaker>();
             var ranges = new uint[uniqRange.Length * 2];
             var flag = new bool[uniqRange.Length * 2];
@@ -204,7 +204,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
         }
 
         /// <returns>Id to Edge[index]</returns>
-        private static Edge[] SpliceGraphImpl0(Range[][] ranges, bool orient, bool[,] topology, NodeMaker[] nodeMaker) {
+        private static Edge[] MakeEdges(Range[][] ranges, bool orient, bool[,] topology, NodeMaker[] nodeMaker) {
             var id = 0;
             var dic0 = new Dictionary<long, int>();
             var dic1 = new Dictionary<long, int>();
@@ -214,7 +214,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
                 var old = -1;
                 for (int k = 0; k < ranges[i].Length; k++) {
                     // Assumes each variant's ranges are sorted by coordinate and that every range
-                    // starts on a segment boundary, which SpliceGraphImpl guarantees because it
+                    // starts on a segment boundary, which MakeNodes guarantees because it
                     // splits at every range end.
                     while (j != nodeMaker.Length && (ranges[i][k].Start > nodeMaker[j].Start || nodeMaker[j].End > ranges[i][k].End)) {
                         j++;
@@ -474,14 +474,14 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
                 var w = new List<ulong>();
                 switch (strandSpecificity) {
                     case StrandSpecificityEnum.NotStranded:
-                        Add0(alignment.SeqL, true, ref w);
-                        Add0(alignment.SeqL, false, ref w);
+                        CollectNodeEdges(alignment.SeqL, true, ref w);
+                        CollectNodeEdges(alignment.SeqL, false, ref w);
                         break;
                     case StrandSpecificityEnum.StrandedForward:
-                        Add0(alignment.SeqL, false, ref w);
+                        CollectNodeEdges(alignment.SeqL, false, ref w);
                         break;
                     case StrandSpecificityEnum.StrandedReverse:
-                        Add0(alignment.SeqL, true, ref w);
+                        CollectNodeEdges(alignment.SeqL, true, ref w);
                         break;
                 }
                 Add(w.ToArray(), index);
@@ -491,18 +491,18 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
             var tmpR = new List<ulong>();
             switch (strandSpecificity) {
                 case StrandSpecificityEnum.NotStranded:
-                    Add0(alignment.SeqL, true, ref tmpL);
-                    Add0(alignment.SeqR, false, ref tmpR);
-                    Add0(alignment.SeqL, false, ref tmpL);
-                    Add0(alignment.SeqR, true, ref tmpR);
+                    CollectNodeEdges(alignment.SeqL, true, ref tmpL);
+                    CollectNodeEdges(alignment.SeqR, false, ref tmpR);
+                    CollectNodeEdges(alignment.SeqL, false, ref tmpL);
+                    CollectNodeEdges(alignment.SeqR, true, ref tmpR);
                     break;
                 case StrandSpecificityEnum.StrandedForward:
-                    Add0(alignment.SeqL, false, ref tmpL);
-                    Add0(alignment.SeqR, false, ref tmpR);
+                    CollectNodeEdges(alignment.SeqL, false, ref tmpL);
+                    CollectNodeEdges(alignment.SeqR, false, ref tmpR);
                     break;
                 case StrandSpecificityEnum.StrandedReverse:
-                    Add0(alignment.SeqL, true, ref tmpL);
-                    Add0(alignment.SeqR, true, ref tmpR);
+                    CollectNodeEdges(alignment.SeqL, true, ref tmpL);
+                    CollectNodeEdges(alignment.SeqR, true, ref tmpR);
                     break;
             }
             // If either mate maps nowhere on this graph, neither mate is counted.
@@ -510,7 +510,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
             Add(tmpL.ToArray(), tmpR.ToArray(), index);
         }
 
-        private void Add0(Record2 seq, bool switchStrand, ref List<ulong> result) {
+        private void CollectNodeEdges(Record2 seq, bool switchStrand, ref List<ulong> result) {
             // 0x10 is the SAM reverse-strand flag. The read is used only when its effective
             // strand, after the optional switch, matches Orient. A second mate (0x1 and 0x80) is
             // turned to the fragment strand, as in the acceptance test.
@@ -526,9 +526,9 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
                 if (i == Nodes.Length) return;
                 tempCigar = new Cigar(seq.CigarB, true);
                 // Widens the first CIGAR operation by the offset from the segment start, so the
-                // walk in Add0 can consume whole segment lengths from the start of node i.
+                // walk in CollectNodeEdges can consume whole segment lengths from the start of node i.
                 tempCigar.Values[0] += (int)(seq.Pos - Nodes[i].Start);
-                Add0(i, tempCigar, ref result);
+                CollectNodeEdges(i, tempCigar, ref result);
             } else {
                 for (i = Nodes.Length - 1; i != -1; i--) {
                     if (seq.PosEnd > Nodes[i].Start) break;
@@ -538,7 +538,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
                 // Same widening from the far end, since the CIGAR is read in reverse for this
                 // direction.
                 tempCigar.Values[0] += (int)(Nodes[i].End - seq.PosEnd);
-                Add0(i, tempCigar, ref result);
+                CollectNodeEdges(i, tempCigar, ref result);
             }
         }
 
@@ -546,24 +546,24 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
             if (alignment.SeqR == null) {
                 switch (strandSpecificity) {
                     case StrandSpecificityEnum.NotStranded:
-                        return (Add0(alignment.SeqL, true, includeBoundaryRead) || Add0(alignment.SeqL, false, includeBoundaryRead));
+                        return (Fits(alignment.SeqL, true, includeBoundaryRead) || Fits(alignment.SeqL, false, includeBoundaryRead));
                     case StrandSpecificityEnum.StrandedForward:
-                        return Add0(alignment.SeqL, false, includeBoundaryRead);
+                        return Fits(alignment.SeqL, false, includeBoundaryRead);
                     case StrandSpecificityEnum.StrandedReverse:
-                        return Add0(alignment.SeqL, true, includeBoundaryRead);
+                        return Fits(alignment.SeqL, true, includeBoundaryRead);
                     default:
                         throw new ArgumentOutOfRangeException(nameof(strandSpecificity), strandSpecificity, null);
                 }
             }
             switch (strandSpecificity) {
                 case StrandSpecificityEnum.NotStranded:
-                    return (Add0(alignment.SeqL, true, includeBoundaryRead) || Add0(alignment.SeqL, false, includeBoundaryRead))
+                    return (Fits(alignment.SeqL, true, includeBoundaryRead) || Fits(alignment.SeqL, false, includeBoundaryRead))
                            &&
-                           (Add0(alignment.SeqR, true, includeBoundaryRead) || Add0(alignment.SeqR, false, includeBoundaryRead));
+                           (Fits(alignment.SeqR, true, includeBoundaryRead) || Fits(alignment.SeqR, false, includeBoundaryRead));
                 case StrandSpecificityEnum.StrandedForward:
-                    return Add0(alignment.SeqL, false, includeBoundaryRead) && Add0(alignment.SeqR, false, includeBoundaryRead);
+                    return Fits(alignment.SeqL, false, includeBoundaryRead) && Fits(alignment.SeqR, false, includeBoundaryRead);
                 case StrandSpecificityEnum.StrandedReverse:
-                    return Add0(alignment.SeqL, true, includeBoundaryRead) && Add0(alignment.SeqR, true, includeBoundaryRead);
+                    return Fits(alignment.SeqL, true, includeBoundaryRead) && Fits(alignment.SeqR, true, includeBoundaryRead);
                 default:
                     throw new ArgumentOutOfRangeException(nameof(strandSpecificity), strandSpecificity, null);
             }
@@ -572,17 +572,17 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
         public bool Add(Record2 rec, StrandSpecificityEnum strandSpecificity, bool includeBoundaryRead) {
             switch (strandSpecificity) {
                 case StrandSpecificityEnum.NotStranded:
-                    return (Add0(rec, true, includeBoundaryRead) || Add0(rec, false, includeBoundaryRead));
+                    return (Fits(rec, true, includeBoundaryRead) || Fits(rec, false, includeBoundaryRead));
                 case StrandSpecificityEnum.StrandedForward:
-                    return Add0(rec, false, includeBoundaryRead);
+                    return Fits(rec, false, includeBoundaryRead);
                 case StrandSpecificityEnum.StrandedReverse:
-                    return Add0(rec, true, includeBoundaryRead);
+                    return Fits(rec, true, includeBoundaryRead);
                 default:
                     throw new ArgumentOutOfRangeException(nameof(strandSpecificity), strandSpecificity, null);
             }
         }
 
-        private bool Add0(Record2 seq, bool switchStrand, bool includeBoundaryRead) {
+        private bool Fits(Record2 seq, bool switchStrand, bool includeBoundaryRead) {
             int i;
             Cigar tempCigar;
             bool flag;
@@ -619,7 +619,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
                 tempCigar = new Cigar(seq.CigarB, false);
                 tempCigar.Values[0] += (int)(Nodes[i].End - seq.PosEnd);
             }
-            return Add0(i, 0, tempCigar, includeBoundaryRead);
+            return Fits(i, 0, tempCigar, includeBoundaryRead);
         }
 
         /// <summary>
@@ -627,7 +627,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
         /// once the read ends inside the graph, and false if a gap length or continuation is not
         /// found. Operations are assumed to alternate between matches and skips.
         /// </summary>
-        private bool Add0(int i, int j, Cigar c, bool includeBoundaryRead) {
+        private bool Fits(int i, int j, Cigar c, bool includeBoundaryRead) {
             for (;;) {
                 c.Values[j] -= (int)Nodes[i].Length;
                 switch (c.Values[j].CompareTo(0)) {
@@ -652,7 +652,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
             }
         }
 
-        private void Add0(int i, Cigar c, ref List<ulong> tmpResult) {
+        private void CollectNodeEdges(int i, Cigar c, ref List<ulong> tmpResult) {
             int j = 0;
             c.Values[j] -= (int)Nodes[i].Length;
             for (;;) {
