@@ -176,7 +176,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
         /// coordinate order.
         /// </summary>
         private static NodeMaker[] MakeNodes(Range[] uniqRange) {
-            var temp = new List<NodeMaker>();
+            var nodes = new List<NodeMaker>();
             var ranges = new uint[uniqRange.Length * 2];
             var flag = new bool[uniqRange.Length * 2];
             for (int i = 0; i < uniqRange.Length; i++) {
@@ -198,17 +198,17 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
                 // The last boundary has no segment after it, and a zero depth means the stretch up
                 // to the next boundary lies outside every range.
                 if (k == uniqRange.Length * 2 || sum == 0) continue;
-                temp.Add(new NodeMaker(ranges[j], ranges[k], id++));
+                nodes.Add(new NodeMaker(ranges[j], ranges[k], id++));
             }
-            return temp.ToArray();
+            return nodes.ToArray();
         }
 
         /// <returns>Id to Edge[index]</returns>
         private static Edge[] MakeEdges(Range[][] ranges, bool orient, bool[,] topology, NodeMaker[] nodeMaker) {
             var id = 0;
-            var dic0 = new Dictionary<long, int>();
-            var dic1 = new Dictionary<long, int>();
-            var dic2 = new Dictionary<int, long>();
+            var pair2Id = new Dictionary<long, int>();
+            var pair2Index = new Dictionary<long, int>();
+            var id2Pair = new Dictionary<int, long>();
             for (int i = 0; i < topology.GetLength(1); i++) {
                 var j = 0;
                 var old = -1;
@@ -227,28 +227,28 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
                             var distance = nodeMaker[j].Start - nodeMaker[old].End;
                             if (orient) {
                                 var nodeId = ((long)old << 32) | (uint)j;
-                                if (!dic0.ContainsKey(nodeId)) {
-                                    dic0.Add(nodeId, id);
-                                    dic2.Add(id, nodeId);
+                                if (!pair2Id.ContainsKey(nodeId)) {
+                                    pair2Id.Add(nodeId, id);
+                                    id2Pair.Add(id, nodeId);
                                     id++;
                                 }
                                 // Only the first edge seen for a given gap length is reachable
                                 // through Distance2EdgeId. Another target at the same distance is
                                 // stored in neither map.
                                 if (!nodeMaker[old].Distance2EdgeId.ContainsKey(distance)) {
-                                    nodeMaker[old].Distance2EdgeId.Add(distance, dic0[nodeId]);
-                                    nodeMaker[old].NodeToId2EdgeId.Add(j, dic0[nodeId]);
+                                    nodeMaker[old].Distance2EdgeId.Add(distance, pair2Id[nodeId]);
+                                    nodeMaker[old].NodeToId2EdgeId.Add(j, pair2Id[nodeId]);
                                 }
                             } else {
                                 var nodeId = ((long)j << 32) | (uint)old;
-                                if (!dic0.ContainsKey(nodeId)) {
-                                    dic0.Add(nodeId, id);
-                                    dic2.Add(id, nodeId);
+                                if (!pair2Id.ContainsKey(nodeId)) {
+                                    pair2Id.Add(nodeId, id);
+                                    id2Pair.Add(id, nodeId);
                                     id++;
                                 }
                                 if (!nodeMaker[j].Distance2EdgeId.ContainsKey(distance)) {
-                                    nodeMaker[j].Distance2EdgeId.Add(distance, dic0[nodeId]);
-                                    nodeMaker[j].NodeToId2EdgeId.Add(old, dic0[nodeId]);
+                                    nodeMaker[j].Distance2EdgeId.Add(distance, pair2Id[nodeId]);
+                                    nodeMaker[j].NodeToId2EdgeId.Add(old, pair2Id[nodeId]);
                                 }
                             }
                         }
@@ -258,22 +258,22 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
                     } while (j != nodeMaker.Length && ranges[i][k].Start <= nodeMaker[j].Start && nodeMaker[j].End <= ranges[i][k].End);
                 }
             }
-            var j1 = 0;
-            var result = new Edge[dic0.Count];
-            // Renumbers edges in key order. dic2 maps the provisional id back to its key and dic1
+            var index = 0;
+            var result = new Edge[pair2Id.Count];
+            // Renumbers edges in key order. id2Pair maps the provisional id back to its key and pair2Index
             // maps the key to the final index, so the node maps can be rewritten below.
-            foreach (var kvp in dic0.OrderBy(x => x.Key)) {
-                result[j1] = new Edge(j1, ((int)(kvp.Key >> 32)), (int)kvp.Key);
-                dic1[kvp.Key] = j1;
-                j1++;
+            foreach (var kvp in pair2Id.OrderBy(x => x.Key)) {
+                result[index] = new Edge(index, ((int)(kvp.Key >> 32)), (int)kvp.Key);
+                pair2Index[kvp.Key] = index;
+                index++;
             }
             foreach (var n in nodeMaker) {
                 // ToArray copies the keys first because values are reassigned while iterating.
                 foreach (var d in n.Distance2EdgeId.Keys.ToArray()) {
-                    n.Distance2EdgeId[d] = dic1[dic2[n.Distance2EdgeId[d]]];
+                    n.Distance2EdgeId[d] = pair2Index[id2Pair[n.Distance2EdgeId[d]]];
                 }
                 foreach (var t2Id in n.NodeToId2EdgeId.Keys.ToArray()) {
-                    n.NodeToId2EdgeId[t2Id] = dic1[dic2[n.NodeToId2EdgeId[t2Id]]];
+                    n.NodeToId2EdgeId[t2Id] = pair2Index[id2Pair[n.NodeToId2EdgeId[t2Id]]];
                 }
             }
             return result;
@@ -320,15 +320,15 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
 
         public uint[] Lengths {
             get {
-                var temp = new uint[Names.Length];
+                var lengths = new uint[Names.Length];
                 for (int i = 0; i < Names.Length; i++) {
                     for (int j = 0; j < Nodes.Length; j++) {
                         if (Topology[j, i]) {
-                            temp[i] += Nodes[j].Length;
+                            lengths[i] += Nodes[j].Length;
                         }
                     }
                 }
-                return temp;
+                return lengths;
             }
         }
 
@@ -396,31 +396,31 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
         /// maps. Recursion depth is bounded by the node-distance limit in the caller.
         /// </summary>
         private Stack<int> PathFinder(int from, int to) {
-            if (@from == to) {
-                var temp = new Stack<int>();
-                temp.Push(@from);
-                return temp;
+            if (from == to) {
+                var path = new Stack<int>();
+                path.Push(from);
+                return path;
             }
             Stack<int> result = null;
             if (Orient) {
-                foreach (var i in Nodes[@from].NodeToId2EdgeId.Keys) {
+                foreach (var i in Nodes[from].NodeToId2EdgeId.Keys) {
                     if (i > to) continue;
-                    var tempResult = PathFinder(i, to);
-                    if (result == null && tempResult != null) {
-                        tempResult.Push(@from);
-                        result = tempResult;
-                    } else if (result != null && tempResult != null) {
+                    var subPath = PathFinder(i, to);
+                    if (result == null && subPath != null) {
+                        subPath.Push(from);
+                        result = subPath;
+                    } else if (result != null && subPath != null) {
                         return null;
                     }
                 }
             } else {
                 foreach (var i in Nodes[to].NodeToId2EdgeId.Keys) {
                     if (i < from) continue;
-                    var tempResult = PathFinder(@from, i);
-                    if (result == null && tempResult != null) {
-                        tempResult.Push(to);
-                        result = tempResult;
-                    } else if (result != null && tempResult != null) {
+                    var subPath = PathFinder(from, i);
+                    if (result == null && subPath != null) {
+                        subPath.Push(to);
+                        result = subPath;
+                    } else if (result != null && subPath != null) {
                         return null;
                     }
                 }
@@ -471,43 +471,43 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
 
         public void Add(Alignment<Record2> alignment, StrandSpecificityEnum strandSpecificity, int index) {
             if (alignment.SeqR == null) {
-                var w = new List<ulong>();
+                var nodeEdge = new List<ulong>();
                 switch (strandSpecificity) {
                     case StrandSpecificityEnum.NotStranded:
-                        CollectNodeEdges(alignment.SeqL, true, ref w);
-                        CollectNodeEdges(alignment.SeqL, false, ref w);
+                        CollectNodeEdges(alignment.SeqL, true, ref nodeEdge);
+                        CollectNodeEdges(alignment.SeqL, false, ref nodeEdge);
                         break;
                     case StrandSpecificityEnum.StrandedForward:
-                        CollectNodeEdges(alignment.SeqL, false, ref w);
+                        CollectNodeEdges(alignment.SeqL, false, ref nodeEdge);
                         break;
                     case StrandSpecificityEnum.StrandedReverse:
-                        CollectNodeEdges(alignment.SeqL, true, ref w);
+                        CollectNodeEdges(alignment.SeqL, true, ref nodeEdge);
                         break;
                 }
-                Add(w.ToArray(), index);
+                Add(nodeEdge.ToArray(), index);
                 return;
             }
-            var tmpL = new List<ulong>();
-            var tmpR = new List<ulong>();
+            var nodeEdgeL = new List<ulong>();
+            var nodeEdgeR = new List<ulong>();
             switch (strandSpecificity) {
                 case StrandSpecificityEnum.NotStranded:
-                    CollectNodeEdges(alignment.SeqL, true, ref tmpL);
-                    CollectNodeEdges(alignment.SeqR, false, ref tmpR);
-                    CollectNodeEdges(alignment.SeqL, false, ref tmpL);
-                    CollectNodeEdges(alignment.SeqR, true, ref tmpR);
+                    CollectNodeEdges(alignment.SeqL, true, ref nodeEdgeL);
+                    CollectNodeEdges(alignment.SeqR, false, ref nodeEdgeR);
+                    CollectNodeEdges(alignment.SeqL, false, ref nodeEdgeL);
+                    CollectNodeEdges(alignment.SeqR, true, ref nodeEdgeR);
                     break;
                 case StrandSpecificityEnum.StrandedForward:
-                    CollectNodeEdges(alignment.SeqL, false, ref tmpL);
-                    CollectNodeEdges(alignment.SeqR, false, ref tmpR);
+                    CollectNodeEdges(alignment.SeqL, false, ref nodeEdgeL);
+                    CollectNodeEdges(alignment.SeqR, false, ref nodeEdgeR);
                     break;
                 case StrandSpecificityEnum.StrandedReverse:
-                    CollectNodeEdges(alignment.SeqL, true, ref tmpL);
-                    CollectNodeEdges(alignment.SeqR, true, ref tmpR);
+                    CollectNodeEdges(alignment.SeqL, true, ref nodeEdgeL);
+                    CollectNodeEdges(alignment.SeqR, true, ref nodeEdgeR);
                     break;
             }
             // If either mate maps nowhere on this graph, neither mate is counted.
-            if (tmpL.Count == 0 || tmpR.Count == 0) return;
-            Add(tmpL.ToArray(), tmpR.ToArray(), index);
+            if (nodeEdgeL.Count == 0 || nodeEdgeR.Count == 0) return;
+            Add(nodeEdgeL.ToArray(), nodeEdgeR.ToArray(), index);
         }
 
         private void CollectNodeEdges(Record2 seq, bool switchStrand, ref List<ulong> result) {
@@ -517,28 +517,28 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
             var forward = (((seq.Flag & 0x10) != 0) == switchStrand) != (((seq.Flag & 0x1) != 0) && ((seq.Flag & 0x80) != 0));
             if (forward != Orient) return;
             int i;
-            Cigar tempCigar;
+            Cigar cigar;
             if (forward) {
                 for (i = 0; i != Nodes.Length; i++) {
                     if (Nodes[i].End <= seq.Pos) continue;
                     break;
                 }
                 if (i == Nodes.Length) return;
-                tempCigar = new Cigar(seq.CigarB, true);
+                cigar = new Cigar(seq.CigarB, true);
                 // Widens the first CIGAR operation by the offset from the segment start, so the
                 // walk in CollectNodeEdges can consume whole segment lengths from the start of node i.
-                tempCigar.Values[0] += (int)(seq.Pos - Nodes[i].Start);
-                CollectNodeEdges(i, tempCigar, ref result);
+                cigar.Values[0] += (int)(seq.Pos - Nodes[i].Start);
+                CollectNodeEdges(i, cigar, ref result);
             } else {
                 for (i = Nodes.Length - 1; i != -1; i--) {
                     if (seq.PosEnd > Nodes[i].Start) break;
                 }
                 if (i == -1) return;
-                tempCigar = new Cigar(seq.CigarB, false);
+                cigar = new Cigar(seq.CigarB, false);
                 // Same widening from the far end, since the CIGAR is read in reverse for this
                 // direction.
-                tempCigar.Values[0] += (int)(Nodes[i].End - seq.PosEnd);
-                CollectNodeEdges(i, tempCigar, ref result);
+                cigar.Values[0] += (int)(Nodes[i].End - seq.PosEnd);
+                CollectNodeEdges(i, cigar, ref result);
             }
         }
 
@@ -584,7 +584,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
 
         private bool Fits(Record2 seq, bool switchStrand, bool includeBoundaryRead) {
             int i;
-            Cigar tempCigar;
+            Cigar cigar;
             bool flag;
             // 0x1 and 0x80 mean paired, second in pair. The second mate's strand is compared
             // directly, while other reads are inverted, so both mates of a pair resolve to the
@@ -606,8 +606,8 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
                 // because it would sit in a gap between segments.
                 if (!includeBoundaryRead && seq.Pos < Nodes[i].Start && FirstNodes.Any(t => i == t)) return false;
                 if (seq.Pos < Nodes[i].Start && FirstNodes.All(t => i != t)) return false;
-                tempCigar = new Cigar(seq.CigarB, true);
-                tempCigar.Values[0] += (int)(seq.Pos - Nodes[i].Start);
+                cigar = new Cigar(seq.CigarB, true);
+                cigar.Values[0] += (int)(seq.Pos - Nodes[i].Start);
             } else {
                 for (i = Nodes.Length - 1; i != -1; i--) {
                     if (Nodes[i].Start >= seq.PosEnd) continue;
@@ -616,10 +616,10 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
                 if (i == -1 || seq.Pos > Nodes[i].End) return false;
                 if (!includeBoundaryRead && seq.PosEnd > Nodes[i].End && FirstNodes.Any(t => i == t)) return false;
                 if (seq.PosEnd > Nodes[i].End && FirstNodes.All(t => i != t)) return false;
-                tempCigar = new Cigar(seq.CigarB, false);
-                tempCigar.Values[0] += (int)(Nodes[i].End - seq.PosEnd);
+                cigar = new Cigar(seq.CigarB, false);
+                cigar.Values[0] += (int)(Nodes[i].End - seq.PosEnd);
             }
-            return Fits(i, 0, tempCigar, includeBoundaryRead);
+            return Fits(i, 0, cigar, includeBoundaryRead);
         }
 
         /// <summary>
@@ -652,40 +652,40 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
             }
         }
 
-        private void CollectNodeEdges(int i, Cigar c, ref List<ulong> tmpResult) {
+        private void CollectNodeEdges(int i, Cigar c, ref List<ulong> result) {
             int j = 0;
             c.Values[j] -= (int)Nodes[i].Length;
             for (;;) {
                 switch (c.Values[j].CompareTo(0)) {
                     case -1: {
                         // Read ends inside node i.
-                        tmpResult.Add(((ulong)i << 32) | 0xFFFFffff);
+                        result.Add(((ulong)i << 32) | 0xFFFFffff);
                         return;
                     }
                     case 0: {
                         j++;
                         if (c.Types.Length != j && Nodes[i].Distance2EdgeId.ContainsKey((uint)c.Values[j])) {
-                            tmpResult.Add(((ulong)i << 32) | 0xFFFFffff);
-                            tmpResult.Add(((ulong)i << 32) | (uint)c.Values[j]);
+                            result.Add(((ulong)i << 32) | 0xFFFFffff);
+                            result.Add(((ulong)i << 32) | (uint)c.Values[j]);
                             i = Nodes[Edges[Nodes[i].Distance2EdgeId[(uint)c.Values[j]]].NodeTo].Id;
                             j++;
                             c.Values[j] -= (int)Nodes[i].Length;
                             continue;
                         }
                         // A read ending exactly at a segment boundary counts its final node.
-                        if (c.Types.Length == j) tmpResult.Add(((ulong)i << 32) | 0xFFFFffff);
+                        if (c.Types.Length == j) result.Add(((ulong)i << 32) | 0xFFFFffff);
                         return;
                     }
                     default: {
                         if (Nodes[i].Distance2EdgeId.ContainsKey(0)) {
-                            tmpResult.Add(((ulong)i << 32) | 0xFFFFffff);
-                            tmpResult.Add((ulong)i << 32);
+                            result.Add(((ulong)i << 32) | 0xFFFFffff);
+                            result.Add((ulong)i << 32);
                             i = Nodes[Edges[Nodes[i].Distance2EdgeId[0]].NodeTo].Id;
                             c.Values[j] -= (int)Nodes[i].Length;
                             continue;
                         }
                         if (Nodes[i].IsLast) {
-                            tmpResult.Add(((ulong)i << 32) | 0xFFFFffff);
+                            result.Add(((ulong)i << 32) | 0xFFFFffff);
                         } else {
                             return;
                         }
