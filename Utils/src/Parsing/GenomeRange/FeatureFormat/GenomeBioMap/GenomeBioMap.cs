@@ -340,7 +340,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat.GenomeBioMap
                     {
                         using (BinaryReader reader = new BinaryReader(gZipStream))
                         {
-                            GenomeBioMap0(reader, Chromosomes, Genes, Transcripts, Proteins);
+                            ReadSections(reader, Chromosomes, Genes, Transcripts, Proteins);
                         }
                     }
                     else
@@ -357,7 +357,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat.GenomeBioMap
                 {
                     using (BinaryReader reader = new BinaryReader(baseStream))
                     {
-                        GenomeBioMap0(reader, Chromosomes, Genes, Transcripts, Proteins);
+                        ReadSections(reader, Chromosomes, Genes, Transcripts, Proteins);
                     }
                 }
                 else
@@ -371,7 +371,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat.GenomeBioMap
         /// Order must match Write: proteins, transcripts, genes, then chromosomes. Chromosomes come
         /// last because they resolve genes from geneD.
         /// </summary>
-        private static void GenomeBioMap0(BinaryReader reader, Dictionary<string, Chromosome> chrD,
+        private static void ReadSections(BinaryReader reader, Dictionary<string, Chromosome> chrD,
             Dictionary<string, Gene> geneD, Dictionary<string, Transcript> trD, Dictionary<string, Protein> prD)
         {
             int count = reader.ReadInt32();
@@ -459,7 +459,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat.GenomeBioMap
                 arrBool = new bool[arrIntL.Length - 1];
             }
 
-            Add2Gene0(arrIntL, specificity, alignment.SeqL, chr, Genes, feature, includeUncertainRead, ref arrBool);
+            MarkAcceptingGenes(arrIntL, specificity, alignment.SeqL, chr, Genes, feature, includeUncertainRead, ref arrBool);
 
             if (alignment.SeqR != null)
             {
@@ -574,7 +574,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat.GenomeBioMap
         /// For each candidate gene, records whether its splice graph accepts the record. For CDS, a
         /// gene without a protein graph always rejects.
         /// </summary>
-        private static void Add2Gene0(int[] roughGeneArr, StrandSpecificityEnum specificity, Record2 rec,
+        private static void MarkAcceptingGenes(int[] roughGeneArr, StrandSpecificityEnum specificity, Record2 rec,
             Chromosome chr, Dictionary<string, Gene> genes,
             FeatureEnum feature, bool includeUncertainRead, ref bool[] arrBool)
         {
