@@ -74,7 +74,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat.GenomeBioMap
             if (!Transcripts.ContainsKey(transcriptId = tmpLst.First()))
             {
                 Transcripts.Add(transcriptId, new TranscriptMaker(transcriptId, GeneMaker.Id,
-                        (BioTypeEnum) (rec.Attributes.TryGetValue("transcript_biotype", out tmpLst)
+                        (rec.Attributes.TryGetValue("transcript_biotype", out tmpLst)
                             ? new BioType(tmpLst.First()).Value
                             : BioTypeEnum.Unknown),
                         rec.Attributes.TryGetValue("transcript_name", out tmpLst) ? tmpLst.First() : ""));

@@ -49,7 +49,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat.GenomeBioMap
                 {
                     if (!string.IsNullOrEmpty(tmpProteinId))
                     {
-                        BioTypeEnum bioType = (BioTypeEnum) (proteinRecord.Attributes.TryGetValue("transcript_biotype",
+                        BioTypeEnum bioType = (proteinRecord.Attributes.TryGetValue("transcript_biotype",
                             out tmpLst)
                             ? new BioType(tmpLst[0]).Value
                             : BioTypeEnum.Unknown);
@@ -93,7 +93,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat.GenomeBioMap
             // follows it.
             if (!string.IsNullOrEmpty(tmpProteinId))
             {
-                BioTypeEnum bioType = (BioTypeEnum) (proteinRecord.Attributes.TryGetValue("transcript_biotype",
+                BioTypeEnum bioType = (proteinRecord.Attributes.TryGetValue("transcript_biotype",
                     out tmpLst)
                     ? new BioType(tmpLst[0]).Value
                     : BioTypeEnum.Unknown);
@@ -134,7 +134,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat.GenomeBioMap
                 {
                     if (!string.IsNullOrEmpty(tmpTranscriptId))
                     {
-                        BioTypeEnum bioType = (BioTypeEnum) (transcriptRecord.Attributes.TryGetValue(
+                        BioTypeEnum bioType = (transcriptRecord.Attributes.TryGetValue(
                             "transcript_biotype", out tmpLst)
                             ? new BioType(tmpLst[0]).Value
                             : BioTypeEnum.Unknown);
@@ -177,7 +177,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat.GenomeBioMap
             if (!string.IsNullOrEmpty(tmpTranscriptId))
             {
                 BioTypeEnum bioType =
-                    (BioTypeEnum) (transcriptRecord.Attributes.TryGetValue("transcript_biotype", out tmpLst)
+                    (transcriptRecord.Attributes.TryGetValue("transcript_biotype", out tmpLst)
                         ? new BioType(tmpLst[0]).Value
                         : BioTypeEnum.Unknown);
                 if (filterTag != null)
@@ -215,7 +215,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat.GenomeBioMap
                 proteins.Count != 0 ? proteins.Select(x => x.Id).ToArray() : null,
                 new SpliceGraph(transcripts, exonRecords[0].Strand.IsPositive),
                 proteins.Count != 0 ? new SpliceGraph(proteins, exonRecords[0].Strand.IsPositive) : null,
-                (BioTypeEnum) (exonRecords[0].Attributes.TryGetValue("gene_biotype", out tmpLst) ||
+                (exonRecords[0].Attributes.TryGetValue("gene_biotype", out tmpLst) ||
                                exonRecords[0].Attributes.TryGetValue("gene_type", out tmpLst)
                     ? new BioType(tmpLst[0]).Value
                     : BioTypeEnum.Unknown),
