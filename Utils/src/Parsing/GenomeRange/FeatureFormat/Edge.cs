@@ -48,11 +48,11 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
         public static Edge Sum(int id, Edge[] a, bool normalise = true) {
             var score = new int[a[0].Score.Length];
             for (int i = 0; i < score.Length; i++) {
-                var temp = 0;
+                var sum = 0;
                 for (int j = 0; j < a.Length; j++) {
-                    temp += a[j].Score[i];
+                    sum += a[j].Score[i];
                 }
-                score[i] = normalise ? (int)((double)temp / a.Length) : temp;
+                score[i] = normalise ? (int)((double)sum / a.Length) : sum;
             }
             return new Edge(id, a[0].NodeFrom, a[a.Length - 1].NodeTo, score);
         }

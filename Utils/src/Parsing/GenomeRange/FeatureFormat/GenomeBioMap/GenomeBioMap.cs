@@ -125,12 +125,12 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat.GenomeBioMap
             // Same grouping for exons by transcript. Proteins are built first so each transcript
             // can list the protein ids that survived filtering.
             List<Exon> exons = new List<Exon>();
-            string transcriptId1;
+            string exonTranscriptId;
             string tmpTranscriptId = string.Empty;
             GtfRecord transcriptRecord = null;
             foreach (GtfRecord exonRecord in exonRecords)
             {
-                if ((transcriptId1 = exonRecord.Attributes["transcript_id"][0]) != tmpTranscriptId)
+                if ((exonTranscriptId = exonRecord.Attributes["transcript_id"][0]) != tmpTranscriptId)
                 {
                     if (!string.IsNullOrEmpty(tmpTranscriptId))
                     {
@@ -166,7 +166,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat.GenomeBioMap
                         }
                     }
                     transcriptRecord = exonRecord;
-                    tmpTranscriptId = transcriptId1;
+                    tmpTranscriptId = exonTranscriptId;
                     exons.Clear();
                 }
                 exons.Add(new Exon(exonRecord.Start, exonRecord.End,

@@ -35,11 +35,11 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat.GenomeBioMap
             Sequence = sequence;
         }
 
-        public Protein(ProteinMaker tmp, string sequence = "")
+        public Protein(ProteinMaker maker, string sequence = "")
         {
-            Id = tmp.Id;
-            TranscriptId = tmp.TranscriptId;
-            Cdss = tmp.Cdss.OrderBy(x => x.Start).ToArray();
+            Id = maker.Id;
+            TranscriptId = maker.TranscriptId;
+            Cdss = maker.Cdss.OrderBy(x => x.Start).ToArray();
             Sequence = sequence;
         }
 
