@@ -90,7 +90,7 @@ namespace Utils.Tests
                     s.Seek(new Offset(c.Offset));
                     for (int i = 0; i < c.Count; i++)
                     {
-                        PositionRecord p = new PositionRecord(br, is2Bases: b => new SpileupPosition(b), fnsc: names.Length);
+                        PositionRecord p = new PositionRecord(br, readPosition: b => new SpileupPosition(b), sampleCount: names.Length);
                         result.Add(c.ChrName + ":" + p.Coordinate + ":" + string.Join("|", p.MultiPosition.Select(Alleles)));
                     }
                 }

@@ -115,8 +115,8 @@ namespace Utils.Ngs.Calling
 				for (var j = 0; j < chr.Count; j++)
 				{
 					var p = new PositionRecord(positionBr,
-						is2Bases: br => new SpileupPosition(br),
-						fnsc: fileNames.Length);
+						readPosition: br => new SpileupPosition(br),
+						sampleCount: fileNames.Length);
 					if (!IsCallable(p, vs, chrSeq, (int)p.Coordinate, chr.ChrName, minTotalDepth, minAltDepth, minAltFrequency))
 						continue;
 

@@ -21,18 +21,18 @@ namespace Utils.Parsing.Ngs.Positions
 			MultiPosition = new[] {p};
 		}
 
-		public PositionRecord(BinaryReader br, Func<BinaryReader, IPosition> is2Bases, int fnsc)
+		public PositionRecord(BinaryReader br, Func<BinaryReader, IPosition> readPosition, int sampleCount)
 		{
 			RefId = br.ReadInt32();
 			Coordinate = br.ReadInt32();
-			byte[] bitmap = br.ReadBytes(((fnsc - 1) >> 3) + 1);
+			byte[] bitmap = br.ReadBytes(((sampleCount - 1) >> 3) + 1);
 			br.ReadInt32();
-			MultiPosition = new IPosition[fnsc];
-			for (int i = 0; i < fnsc; i++)
+			MultiPosition = new IPosition[sampleCount];
+			for (int i = 0; i < sampleCount; i++)
 			{
 				if ((bitmap[i >> 3] & (0x80 >> (i & 7))) != 0)
 				{
-					MultiPosition[i] = is2Bases(br);
+					MultiPosition[i] = readPosition(br);
 				}
 			}
 		}
