@@ -62,7 +62,7 @@ namespace Utils.Tests
             using (Bam bam = new Bam(new BgzfStream(File.OpenRead("data/samtools.bam"), CompressionMode.Decompress)))
             {
                 Assert.Equal(new[] {"chr1", "chr2"}, bam.Head.Id2RefName.Values);
-                Record2[] reads = bam.GetAlignment(b => new Record2(b), false).Select(a => a.SeqL).ToArray();
+                BamRecord[] reads = bam.GetAlignment(b => new BamRecord(b), false).Select(a => a.SeqL).ToArray();
                 Assert.Equal(new[] {110, 120, 180, 130, 549, 599}, reads.Select(r => r.Pos));
                 Assert.Equal(new[] {160, 170, 330, 180, 589, 639}, reads.Select(r => r.PosEnd));
                 Assert.Equal(16, reads[1].Flag);
@@ -224,7 +224,7 @@ namespace Utils.Tests
             using (BgzfStream output = new BgzfStream(File.OpenRead(F("out")), CompressionMode.Decompress))
             {
                 Assert.Equal(6, new BinaryReader(output).ReadInt32());
-                string[] order = RecordUtils.GetBlock(output).Select(b => new Record2(b))
+                string[] order = RecordUtils.GetBlock(output).Select(b => new BamRecord(b))
                     .Select(r => r.RefId + ":" + r.Pos).ToArray();
                 Assert.Equal(byCoordinate
                     ? new[] {"0:20", "0:100", "0:300", "1:10", "1:50", "-1:-1"}

@@ -73,9 +73,9 @@ namespace Utils.Tests
             return g;
         }
 
-        private static Record2 Read(int pos, string cigar, int flag = 0) => new Record2(Rec("r", 0, pos, flag, 60, cigar, ""));
+        private static BamRecord Read(int pos, string cigar, int flag = 0) => new BamRecord(Rec("r", 0, pos, flag, 60, cigar, ""));
 
-        private static Alignment<Record2> Pair(Record2 l, Record2 r) => new Alignment<Record2>(l) {SeqR = r};
+        private static Alignment<BamRecord> Pair(BamRecord l, BamRecord r) => new Alignment<BamRecord>(l) {SeqR = r};
 
         [Fact]
         public void SpliceGraphCountsSegmentsAndJunctions()
@@ -83,9 +83,9 @@ namespace Utils.Tests
             SpliceGraph g = Graph(true, "10-50 100-150", "10-80 100-150");
             Assert.Equal(new uint[] {90, 120}, g.Lengths);
             Assert.Equal(new ulong[] {3, 2, 3}, g.TopologyBinary);
-            foreach (Record2 r in new[] {Read(20, "20M"), Read(40, "10M50N10M"), Read(60, "20M20N10M"), Read(45, "10M")})
+            foreach (BamRecord r in new[] {Read(20, "20M"), Read(40, "10M50N10M"), Read(60, "20M20N10M"), Read(45, "10M")})
             {
-                g.Add(new Alignment<Record2>(r), StrandSpecificityEnum.NotStranded, 0);
+                g.Add(new Alignment<BamRecord>(r), StrandSpecificityEnum.NotStranded, 0);
             }
             Assert.Equal(new[] {3, 2, 2}, g.Nodes.Select(n => n.Score[0]));
             Assert.Equal(new[] {1, 1, 1}, g.Edges.Select(n => n.Score[0]));
@@ -99,7 +99,7 @@ namespace Utils.Tests
         public void SpliceGraphCountsReadsAtSegmentBoundaries(int pos, string cigar, int[] nodes)
         {
             SpliceGraph g = Graph(true, "10-50 100-150", "10-80 100-150");
-            g.Add(new Alignment<Record2>(Read(pos, cigar)), StrandSpecificityEnum.NotStranded, 0);
+            g.Add(new Alignment<BamRecord>(Read(pos, cigar)), StrandSpecificityEnum.NotStranded, 0);
             Assert.Equal(nodes, g.Nodes.Select(n => n.Score[0]));
         }
 
@@ -118,7 +118,7 @@ namespace Utils.Tests
         public void StrandedPairOnMinusGeneIsAcceptedAndCounted()
         {
             SpliceGraph g = Graph(false, "0-100");
-            Alignment<Record2> pair = Pair(Read(10, "20M", 0xA1), Read(50, "20M", 0x51));
+            Alignment<BamRecord> pair = Pair(Read(10, "20M", 0xA1), Read(50, "20M", 0x51));
             Assert.True(g.Add(pair, StrandSpecificityEnum.StrandedForward, false));
             g.Add(pair, StrandSpecificityEnum.StrandedForward, 0);
             Assert.Equal(1, g.Nodes[0].Score[0]);
@@ -148,7 +148,7 @@ namespace Utils.Tests
             int[] l = new int[50], r = new int[50];
             bool[] b = new bool[100];
             bool[] accepted = new[] {Read(20, "20M"), Read(40, "10M50N10M"), Read(5, "20M"), Read(210, "20M"), Read(520, "20M")}
-                .Select(x => map.Add2Gene(new Alignment<Record2>(x), FeatureEnum.Exon, StrandSpecificityEnum.StrandedForward,
+                .Select(x => map.Add2Gene(new Alignment<BamRecord>(x), FeatureEnum.Exon, StrandSpecificityEnum.StrandedForward,
                     map.Chromosomes["1"], 0, ref cluster, ref l, ref r, ref b, false)).ToArray();
             Assert.Equal(new[] {true, true, false, false, false}, accepted);
             Assert.Equal(new[] {2}, ga.Score);

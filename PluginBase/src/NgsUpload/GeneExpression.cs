@@ -61,7 +61,7 @@ namespace PluginBase.NgsUpload
             var exonCounter = 0;
             var prevChrLen = -1;
             Chromosome chromosome = null;
-            foreach (var alignment in bamHandle.GetAlignment(t => new Record2(t), false))
+            foreach (var alignment in bamHandle.GetAlignment(t => new BamRecord(t), false))
             {
                 // Unmapped reads (at the end of a sorted file) have no reference.
                 if (alignment.SeqL.RefId < 0)

@@ -709,13 +709,13 @@ namespace Utils.Ngs.Calling
 										? Extract(
 											bam.GetAlignmentSe(
 												b =>
-													new Record1(b)
+													new BamPileupRecord(b)
 											, false), es,
 											new SpileupPositions(), minBaseQuality, minAlignmentQuality, infos, () => bgzfOut.Offset.Compact)
 										: Extract(
 											bam.GetAlignment(
 												b =>
-													new Record1(b)
+													new BamPileupRecord(b)
 											, false), es,
 											new SpileupPositions(), minBaseQuality, minAlignmentQuality, infos, () => bgzfOut.Offset.Compact));
 							}
@@ -731,7 +731,7 @@ namespace Utils.Ngs.Calling
 			}
 		}
 
-		public static IEnumerable<PositionRecord> Extract(IEnumerable<Record1> alignments, ExtractSummary es,
+		public static IEnumerable<PositionRecord> Extract(IEnumerable<BamPileupRecord> alignments, ExtractSummary es,
 			IPositions ps, byte minBaseQuality, byte minAlignmentQuality, ChrInfo[] chrs, Func<long> getOffset)
 		{
 			using (var ae = alignments.GetEnumerator())
@@ -812,7 +812,7 @@ namespace Utils.Ngs.Calling
 			}
 		}
 
-		public static IEnumerable<PositionRecord> Extract(IEnumerable<Alignment<Record1>> alignments, ExtractSummary es,
+		public static IEnumerable<PositionRecord> Extract(IEnumerable<Alignment<BamPileupRecord>> alignments, ExtractSummary es,
 			IPositions ps, byte minBaseQuality, byte minAlignmentQuality, ChrInfo[] chrs, Func<long> getOffset)
 		{
 			using (var ae = alignments.GetEnumerator())
@@ -903,7 +903,7 @@ namespace Utils.Ngs.Calling
 		/// Walks the CIGAR and adds each base, insertion and deletion to the position counts. It
 		/// returns the reference position just past the read's alignment.
 		/// </summary>
-		private static int AddRead(Record1 r, IPositions p, byte minBaseQ)
+		private static int AddRead(BamPileupRecord r, IPositions p, byte minBaseQ)
 		{
 			var c = new Cigar(r.CigarB);
 			var gp = r.Pos;
@@ -918,7 +918,7 @@ namespace Utils.Ngs.Calling
 		/// CIGAR operation that ends at or before previousGlobalPosition, so overlapping bases are
 		/// not counted twice.
 		/// </summary>
-		private static void AddRead(Record1 r, byte minBaseQ, IPositions p, int previousGlobalPosition)
+		private static void AddRead(BamPileupRecord r, byte minBaseQ, IPositions p, int previousGlobalPosition)
 		{
 			var c = new Cigar(r.CigarB);
 			var s = r.GetBitArray16();
@@ -945,7 +945,7 @@ namespace Utils.Ngs.Calling
 
 		/// <param name="gp">global position</param>
 		/// <param name="lp">local position</param>
-		private static void AddRead0(IPositions p, byte minq, Record1 r, Parsing.Dna.BitArray16 s, char t, int v, ref int gp, ref int lp)
+		private static void AddRead0(IPositions p, byte minq, BamPileupRecord r, Parsing.Dna.BitArray16 s, char t, int v, ref int gp, ref int lp)
 		{
 			switch (t)
 			{

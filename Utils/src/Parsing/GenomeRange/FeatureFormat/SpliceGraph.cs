@@ -469,7 +469,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
             Add(result, index);
         }
 
-        public void Add(Alignment<Record2> alignment, StrandSpecificityEnum strandSpecificity, int index) {
+        public void Add(Alignment<BamRecord> alignment, StrandSpecificityEnum strandSpecificity, int index) {
             if (alignment.SeqR == null) {
                 var nodeEdge = new List<ulong>();
                 switch (strandSpecificity) {
@@ -510,7 +510,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
             Add(nodeEdgeL.ToArray(), nodeEdgeR.ToArray(), index);
         }
 
-        private void CollectNodeEdges(Record2 seq, bool switchStrand, ref List<ulong> result) {
+        private void CollectNodeEdges(BamRecord seq, bool switchStrand, ref List<ulong> result) {
             // 0x10 is the SAM reverse-strand flag. The read is used only when its effective
             // strand, after the optional switch, matches Orient. A second mate (0x1 and 0x80) is
             // turned to the fragment strand, as in the acceptance test.
@@ -542,7 +542,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
             }
         }
 
-        public bool Add(Alignment<Record2> alignment, StrandSpecificityEnum strandSpecificity, bool includeBoundaryRead) {
+        public bool Add(Alignment<BamRecord> alignment, StrandSpecificityEnum strandSpecificity, bool includeBoundaryRead) {
             if (alignment.SeqR == null) {
                 switch (strandSpecificity) {
                     case StrandSpecificityEnum.NotStranded:
@@ -569,7 +569,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
             }
         }
 
-        public bool Add(Record2 rec, StrandSpecificityEnum strandSpecificity, bool includeBoundaryRead) {
+        public bool Add(BamRecord rec, StrandSpecificityEnum strandSpecificity, bool includeBoundaryRead) {
             switch (strandSpecificity) {
                 case StrandSpecificityEnum.NotStranded:
                     return (Fits(rec, true, includeBoundaryRead) || Fits(rec, false, includeBoundaryRead));
@@ -582,7 +582,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
             }
         }
 
-        private bool Fits(Record2 seq, bool switchStrand, bool includeBoundaryRead) {
+        private bool Fits(BamRecord seq, bool switchStrand, bool includeBoundaryRead) {
             int i;
             Cigar cigar;
             bool flag;

@@ -446,7 +446,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat.GenomeBioMap
         /// position order per chromosome. The arrays are reused buffers and may be replaced when
         /// they grow.
         /// </summary>
-        public bool Add2Gene(Alignment<Record2> alignment, FeatureEnum feature, StrandSpecificityEnum specificity,
+        public bool Add2Gene(Alignment<BamRecord> alignment, FeatureEnum feature, StrandSpecificityEnum specificity,
             Chromosome chr, int index, ref int curGeneCluster, ref int[] arrIntL, ref int[] arrIntR, ref bool[] arrBool,
             bool includeUncertainRead, CountEnum countEnum = CountEnum.Gene)
         {
@@ -574,7 +574,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat.GenomeBioMap
         /// For each candidate gene, records whether its splice graph accepts the record. For CDS, a
         /// gene without a protein graph always rejects.
         /// </summary>
-        private static void MarkAcceptingGenes(int[] roughGeneArr, StrandSpecificityEnum specificity, Record2 rec,
+        private static void MarkAcceptingGenes(int[] roughGeneArr, StrandSpecificityEnum specificity, BamRecord rec,
             Chromosome chr, Dictionary<string, Gene> genes,
             FeatureEnum feature, bool includeUncertainRead, ref bool[] arrBool)
         {
@@ -603,7 +603,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat.GenomeBioMap
             }
         }
 
-        private static int GetRoughGeneList(Record2 record, int indexGenesCluster, Chromosome chr, ref int[] arr)
+        private static int GetRoughGeneList(BamRecord record, int indexGenesCluster, Chromosome chr, ref int[] arr)
         {
             return GetRoughGeneList(record, ref indexGenesCluster, chr, ref arr);
         }
@@ -613,7 +613,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat.GenomeBioMap
         /// whose transcript span overlaps the half-open read span. Ends the list with -1 and
         /// returns the count.
         /// </summary>
-        private static int GetRoughGeneList(Record2 record, ref int indexGenesCluster, Chromosome chr, ref int[] arr)
+        private static int GetRoughGeneList(BamRecord record, ref int indexGenesCluster, Chromosome chr, ref int[] arr)
         {
             int ind = 0;
             while (indexGenesCluster != chr.TranscriptsClusters.Length &&

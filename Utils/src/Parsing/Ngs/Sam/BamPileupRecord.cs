@@ -6,13 +6,13 @@ namespace Utils.Parsing.Ngs.Sam
 	/// <summary>
 	/// A BAM record with its sequence and base qualities, for pileups.
 	/// </summary>
-	public class Record1 : Record2
+	public class BamPileupRecord : BamRecord
 	{
 		private readonly byte[] record;
 		private readonly int seqOffset;
 		public byte[] Qual { get; }
 
-		public Record1(byte[] b) : base(b)
+		public BamPileupRecord(byte[] b) : base(b)
 		{
 			record = b;
 			seqOffset = 36 + b[12] + CigarB.Length;

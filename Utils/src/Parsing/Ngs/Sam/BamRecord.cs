@@ -7,7 +7,7 @@ namespace Utils.Parsing.Ngs.Sam
 	/// The fields of one BAM record (the bytes start with its int32 block_size) used for counting.
 	/// Pos is 0-based and PosEnd exclusive.
 	/// </summary>
-	public class Record2
+	public class BamRecord
 	{
 		public int RefId { get; }
 		public int Pos { get; }
@@ -16,7 +16,7 @@ namespace Utils.Parsing.Ngs.Sam
 		public int Flag { get; }
 		public byte[] CigarB { get; }
 
-		public Record2(byte[] b)
+		public BamRecord(byte[] b)
 		{
 			RefId = BitConverter.ToInt32(b, 4);
 			Pos = BitConverter.ToInt32(b, 8);
