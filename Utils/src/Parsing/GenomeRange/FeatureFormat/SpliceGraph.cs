@@ -226,29 +226,29 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
                             // at or below the next Start.
                             var distance = nodeMaker[j].Start - nodeMaker[old].End;
                             if (orient) {
-                                var nodeId = ((long)old << 32) | (uint)j;
-                                if (!pair2Id.ContainsKey(nodeId)) {
-                                    pair2Id.Add(nodeId, id);
-                                    id2Pair.Add(id, nodeId);
+                                var pair = ((long)old << 32) | (uint)j;
+                                if (!pair2Id.ContainsKey(pair)) {
+                                    pair2Id.Add(pair, id);
+                                    id2Pair.Add(id, pair);
                                     id++;
                                 }
                                 // Only the first edge seen for a given gap length is reachable
                                 // through Distance2EdgeId. Another target at the same distance is
                                 // stored in neither map.
                                 if (!nodeMaker[old].Distance2EdgeId.ContainsKey(distance)) {
-                                    nodeMaker[old].Distance2EdgeId.Add(distance, pair2Id[nodeId]);
-                                    nodeMaker[old].NodeToId2EdgeId.Add(j, pair2Id[nodeId]);
+                                    nodeMaker[old].Distance2EdgeId.Add(distance, pair2Id[pair]);
+                                    nodeMaker[old].NodeToId2EdgeId.Add(j, pair2Id[pair]);
                                 }
                             } else {
-                                var nodeId = ((long)j << 32) | (uint)old;
-                                if (!pair2Id.ContainsKey(nodeId)) {
-                                    pair2Id.Add(nodeId, id);
-                                    id2Pair.Add(id, nodeId);
+                                var pair = ((long)j << 32) | (uint)old;
+                                if (!pair2Id.ContainsKey(pair)) {
+                                    pair2Id.Add(pair, id);
+                                    id2Pair.Add(id, pair);
                                     id++;
                                 }
                                 if (!nodeMaker[j].Distance2EdgeId.ContainsKey(distance)) {
-                                    nodeMaker[j].Distance2EdgeId.Add(distance, pair2Id[nodeId]);
-                                    nodeMaker[j].NodeToId2EdgeId.Add(old, pair2Id[nodeId]);
+                                    nodeMaker[j].Distance2EdgeId.Add(distance, pair2Id[pair]);
+                                    nodeMaker[j].NodeToId2EdgeId.Add(old, pair2Id[pair]);
                                 }
                             }
                         }
@@ -272,8 +272,8 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat {
                 foreach (var d in n.Distance2EdgeId.Keys.ToArray()) {
                     n.Distance2EdgeId[d] = pair2Index[id2Pair[n.Distance2EdgeId[d]]];
                 }
-                foreach (var t2Id in n.NodeToId2EdgeId.Keys.ToArray()) {
-                    n.NodeToId2EdgeId[t2Id] = pair2Index[id2Pair[n.NodeToId2EdgeId[t2Id]]];
+                foreach (var nodeTo in n.NodeToId2EdgeId.Keys.ToArray()) {
+                    n.NodeToId2EdgeId[nodeTo] = pair2Index[id2Pair[n.NodeToId2EdgeId[nodeTo]]];
                 }
             }
             return result;
