@@ -49,7 +49,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat.GenomeBioMap
                 {
                     if (!string.IsNullOrEmpty(tmpProteinId))
                     {
-                        BioTypeEnum bioType = (BioTypeEnum) (proteinRecord.Attributes.TryGetValue("transcript_biotype",
+                        BioTypeEnum bioType = (proteinRecord.Attributes.TryGetValue("transcript_biotype",
                             out tmpLst)
                             ? new BioType(tmpLst[0]).Value
                             : BioTypeEnum.Unknown);
@@ -93,7 +93,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat.GenomeBioMap
             // follows it.
             if (!string.IsNullOrEmpty(tmpProteinId))
             {
-                BioTypeEnum bioType = (BioTypeEnum) (proteinRecord.Attributes.TryGetValue("transcript_biotype",
+                BioTypeEnum bioType = (proteinRecord.Attributes.TryGetValue("transcript_biotype",
                     out tmpLst)
                     ? new BioType(tmpLst[0]).Value
                     : BioTypeEnum.Unknown);
@@ -125,16 +125,16 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat.GenomeBioMap
             // Same grouping for exons by transcript. Proteins are built first so each transcript
             // can list the protein ids that survived filtering.
             List<Exon> exons = new List<Exon>();
-            string transcriptId1;
+            string exonTranscriptId;
             string tmpTranscriptId = string.Empty;
             GtfRecord transcriptRecord = null;
             foreach (GtfRecord exonRecord in exonRecords)
             {
-                if ((transcriptId1 = exonRecord.Attributes["transcript_id"][0]) != tmpTranscriptId)
+                if ((exonTranscriptId = exonRecord.Attributes["transcript_id"][0]) != tmpTranscriptId)
                 {
                     if (!string.IsNullOrEmpty(tmpTranscriptId))
                     {
-                        BioTypeEnum bioType = (BioTypeEnum) (transcriptRecord.Attributes.TryGetValue(
+                        BioTypeEnum bioType = (transcriptRecord.Attributes.TryGetValue(
                             "transcript_biotype", out tmpLst)
                             ? new BioType(tmpLst[0]).Value
                             : BioTypeEnum.Unknown);
@@ -166,7 +166,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat.GenomeBioMap
                         }
                     }
                     transcriptRecord = exonRecord;
-                    tmpTranscriptId = transcriptId1;
+                    tmpTranscriptId = exonTranscriptId;
                     exons.Clear();
                 }
                 exons.Add(new Exon(exonRecord.Start, exonRecord.End,
@@ -177,7 +177,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat.GenomeBioMap
             if (!string.IsNullOrEmpty(tmpTranscriptId))
             {
                 BioTypeEnum bioType =
-                    (BioTypeEnum) (transcriptRecord.Attributes.TryGetValue("transcript_biotype", out tmpLst)
+                    (transcriptRecord.Attributes.TryGetValue("transcript_biotype", out tmpLst)
                         ? new BioType(tmpLst[0]).Value
                         : BioTypeEnum.Unknown);
                 if (filterTag != null)
@@ -215,7 +215,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat.GenomeBioMap
                 proteins.Count != 0 ? proteins.Select(x => x.Id).ToArray() : null,
                 new SpliceGraph(transcripts, exonRecords[0].Strand.IsPositive),
                 proteins.Count != 0 ? new SpliceGraph(proteins, exonRecords[0].Strand.IsPositive) : null,
-                (BioTypeEnum) (exonRecords[0].Attributes.TryGetValue("gene_biotype", out tmpLst) ||
+                (exonRecords[0].Attributes.TryGetValue("gene_biotype", out tmpLst) ||
                                exonRecords[0].Attributes.TryGetValue("gene_type", out tmpLst)
                     ? new BioType(tmpLst[0]).Value
                     : BioTypeEnum.Unknown),
@@ -340,7 +340,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat.GenomeBioMap
                     {
                         using (BinaryReader reader = new BinaryReader(gZipStream))
                         {
-                            GenomeBioMap0(reader, Chromosomes, Genes, Transcripts, Proteins);
+                            ReadSections(reader, Chromosomes, Genes, Transcripts, Proteins);
                         }
                     }
                     else
@@ -357,7 +357,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat.GenomeBioMap
                 {
                     using (BinaryReader reader = new BinaryReader(baseStream))
                     {
-                        GenomeBioMap0(reader, Chromosomes, Genes, Transcripts, Proteins);
+                        ReadSections(reader, Chromosomes, Genes, Transcripts, Proteins);
                     }
                 }
                 else
@@ -371,7 +371,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat.GenomeBioMap
         /// Order must match Write: proteins, transcripts, genes, then chromosomes. Chromosomes come
         /// last because they resolve genes from geneD.
         /// </summary>
-        private static void GenomeBioMap0(BinaryReader reader, Dictionary<string, Chromosome> chrD,
+        private static void ReadSections(BinaryReader reader, Dictionary<string, Chromosome> chrD,
             Dictionary<string, Gene> geneD, Dictionary<string, Transcript> trD, Dictionary<string, Protein> prD)
         {
             int count = reader.ReadInt32();
@@ -446,7 +446,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat.GenomeBioMap
         /// position order per chromosome. The arrays are reused buffers and may be replaced when
         /// they grow.
         /// </summary>
-        public bool Add2Gene(Alignment<Record2> alignment, FeatureEnum feature, StrandSpecificityEnum specificity,
+        public bool Add2Gene(Alignment<BamRecord> alignment, FeatureEnum feature, StrandSpecificityEnum specificity,
             Chromosome chr, int index, ref int curGeneCluster, ref int[] arrIntL, ref int[] arrIntR, ref bool[] arrBool,
             bool includeUncertainRead, CountEnum countEnum = CountEnum.Gene)
         {
@@ -459,7 +459,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat.GenomeBioMap
                 arrBool = new bool[arrIntL.Length - 1];
             }
 
-            Add2Gene0(arrIntL, specificity, alignment.SeqL, chr, Genes, feature, includeUncertainRead, ref arrBool);
+            MarkAcceptingGenes(arrIntL, specificity, alignment.SeqL, chr, Genes, feature, includeUncertainRead, ref arrBool);
 
             if (alignment.SeqR != null)
             {
@@ -574,7 +574,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat.GenomeBioMap
         /// For each candidate gene, records whether its splice graph accepts the record. For CDS, a
         /// gene without a protein graph always rejects.
         /// </summary>
-        private static void Add2Gene0(int[] roughGeneArr, StrandSpecificityEnum specificity, Record2 rec,
+        private static void MarkAcceptingGenes(int[] roughGeneArr, StrandSpecificityEnum specificity, BamRecord rec,
             Chromosome chr, Dictionary<string, Gene> genes,
             FeatureEnum feature, bool includeUncertainRead, ref bool[] arrBool)
         {
@@ -603,7 +603,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat.GenomeBioMap
             }
         }
 
-        private static int GetRoughGeneList(Record2 record, int indexGenesCluster, Chromosome chr, ref int[] arr)
+        private static int GetRoughGeneList(BamRecord record, int indexGenesCluster, Chromosome chr, ref int[] arr)
         {
             return GetRoughGeneList(record, ref indexGenesCluster, chr, ref arr);
         }
@@ -613,7 +613,7 @@ namespace Utils.Parsing.GenomeRange.FeatureFormat.GenomeBioMap
         /// whose transcript span overlaps the half-open read span. Ends the list with -1 and
         /// returns the count.
         /// </summary>
-        private static int GetRoughGeneList(Record2 record, ref int indexGenesCluster, Chromosome chr, ref int[] arr)
+        private static int GetRoughGeneList(BamRecord record, ref int indexGenesCluster, Chromosome chr, ref int[] arr)
         {
             int ind = 0;
             while (indexGenesCluster != chr.TranscriptsClusters.Length &&
