@@ -47,7 +47,7 @@ namespace Utils.Ngs.SiteGraph
 					j0List.Add(p0.Sites[i + 1]);
 				}
 
-				if ((j = BinarySearchSiteIn(p1, p0.Sites[i])) != -1 && p1.Sites[j].Type != SiteType.Root && p1.Sites[j + 1].Type != SiteType.Leaf)
+				if ((j = SearchSiteIn(p1, p0.Sites[i])) != -1 && p1.Sites[j].Type != SiteType.Root && p1.Sites[j + 1].Type != SiteType.Leaf)
 				{
 					j1List.Add(p0.Sites[i]);
 					j1List.Add(p0.Sites[i]);
@@ -66,7 +66,7 @@ namespace Utils.Ngs.SiteGraph
 					j1List.Add(p1.Sites[i + 1]);
 				}
 
-				if ((j = BinarySearchSiteIn(p0, p1.Sites[i])) != -1 && p0.Sites[j].Type != SiteType.Root && p0.Sites[j + 1].Type != SiteType.Leaf)
+				if ((j = SearchSiteIn(p0, p1.Sites[i])) != -1 && p0.Sites[j].Type != SiteType.Root && p0.Sites[j + 1].Type != SiteType.Leaf)
 				{
 					j0List.Add(p1.Sites[i]);
 					j0List.Add(p1.Sites[i]);
@@ -186,11 +186,11 @@ namespace Utils.Ngs.SiteGraph
 		}
 
 		/// <summary>
-		/// Despite the name, this is a linear scan over exon intervals in pairs of sites. The
+		/// A linear scan over exon intervals in pairs of sites. The
 		/// interval bounds are exclusive, and it returns the index of the interval's first site or
 		/// -1.
 		/// </summary>
-		public static int BinarySearchSiteIn(SitePath path, Site site)
+		public static int SearchSiteIn(SitePath path, Site site)
 		{
 			for (var i = path.Sites[0].Type == SiteType.ExonStart ? 0 : 1;
 				i + 1 < path.Sites.Length;
