@@ -1,4 +1,6 @@
+using System.Linq;
 using System.Windows.Forms;
+using PerseusLibS.Workflow;
 
 namespace PerseusLib.Forms
 {
@@ -25,7 +27,7 @@ namespace PerseusLib.Forms
 
         private class Entry
         {
-            public PerseusLibS.Workflow.ActivityNode Node;
+            public ActivityNode Node;
             public override string ToString() => Node.TypeName + ": " + Node.Name;
         }
 
@@ -37,12 +39,11 @@ namespace PerseusLib.Forms
                 c = c.Parent;
             }
             if (!(c is IMainWindow main)) return;
-            PerseusLibS.Workflow.ActivityNode[] running = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(
-                System.Linq.Enumerable.OfType<PerseusLibS.Workflow.ActivityNode>(main.WorkflowModel.nodes), a => a.running));
-            if (running.Length == list.Items.Count && System.Linq.Enumerable.All(System.Linq.Enumerable.Range(0, running.Length),
+            ActivityNode[] running = main.WorkflowModel.nodes.OfType<ActivityNode>().Where(a => a.running).ToArray();
+            if (running.Length == list.Items.Count && Enumerable.Range(0, running.Length).All(
                     i => ((Entry)list.Items[i]).Node == running[i])) return;
             list.Items.Clear();
-            foreach (PerseusLibS.Workflow.ActivityNode a in running)
+            foreach (ActivityNode a in running)
             {
                 list.Items.Add(new Entry { Node = a });
             }
